@@ -624,4 +624,14 @@ namespace donetwo
         public float[] Strength; // Damage a weapon does to something if it hits, at each of the skill levels.
         public float[] Speed; // Initial velocity of weapon - time zero thrust.
     }
+
+    public enum WallType
+    {
+        WallTypesOPEN = Constants.WALL_OPEN,
+    }
+
+    public enum tmapInfoClFlags
+    {
+        Background = Constants.WCF_TMAP1,
+    }
 }

@@ -257,9 +257,8 @@ namespace donetwo
                 return (FaceVertex fv) =>
                 {
                     int idx;
-                    // FaceVertex does not override Equals or GetHashCode, so this dictionary
-                    // compares by reference. Every new FaceVertex gets its own index, and no
-                    // vertices are actually shared.
+                    // FaceVertex compares by value, so a vertex seen before on the same side
+                    // reuses its index.
                     if (faceVertMap.TryGetValue(fv, out idx))
                     {
                         return idx;
@@ -286,8 +285,7 @@ namespace donetwo
             // one submesh with one material.
             Func<int,int,List<int>> mineMeshCreoleForTmapPair = (int tmap, int tmap2) =>
             {
-                // TmapPair implements IComparer but not equality, so the dictionary matches keys
-                // by reference. Every call makes a fresh key and a fresh list.
+                // TmapPair compares by value, so every side with this pair shares one list.
                 var tmapPair = new TmapPair(tmap, tmap2);
                 List<int> results;
                 if(mineSubmeshTrianglesByTmaps.TryGetValue(tmapPair, out results))
@@ -461,8 +459,6 @@ namespace donetwo
                     mesh.RecalculateBounds();
 
                     // Walls share cached materials with the mine faces whenever the key matches.
-                    // Because keys compare by reference, a new material is created here every
-                    // time.
                     mr.material = RegisterMineMaterial(shaderSingleTMap, shaderDoubleTMap, seg.Sides[sidenum].TmapNum, seg.Sides[sidenum].TmapNum2);
                     mr.shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
                     mr.receiveShadows = false;
@@ -995,8 +991,7 @@ foreach(var objIdx in uniqueObjectTextureIndices)
         }
 
     /// <summary>
-    /// This implements IComparer only; Equals and GetHashCode are inherited, so as a dictionary key
-    /// it matches by reference.
+    /// Equals and GetHashCode agree with Compare, so as a dictionary key it matches by value.
     /// </summary>
     class TmapPair : IComparer<TmapPair>, IComparer
     {
@@ -1020,6 +1015,16 @@ foreach(var objIdx in uniqueObjectTextureIndices)
         public int Compare(object x, object y)
         {
             return Compare((TmapPair)x, (TmapPair)y);
+        }
+
+        public override bool Equals(object obj)
+        {
+            return obj is TmapPair && Compare(this, (TmapPair)obj) == 0;
+        }
+
+        public override int GetHashCode()
+        {
+            return TMap1 * 65599 + TMap2;
         }
 
         public int Compare(TmapPair x, TmapPair y)
@@ -1049,8 +1054,7 @@ foreach(var objIdx in uniqueObjectTextureIndices)
     }
 
     /// <summary>
-    /// Like TmapPair, this has comparer methods but reference equality when used as a dictionary
-    /// key.
+    /// Like TmapPair, this has value equality matching its comparer when used as a dictionary key.
     /// </summary>
     class FaceVertex : IComparer<FaceVertex>, IComparer
     {
@@ -1070,6 +1074,16 @@ foreach(var objIdx in uniqueObjectTextureIndices)
         public int Compare(object x, object y)
         {
             return Compare((FaceVertex)x, (FaceVertex)y);
+        }
+
+        public override bool Equals(object obj)
+        {
+            return obj is FaceVertex && Compare(this, (FaceVertex)obj) == 0;
+        }
+
+        public override int GetHashCode()
+        {
+            return (m_globalVertPosIdx * 8 + m_sideIdx) ^ m_u.GetHashCode() ^ (m_v.GetHashCode() * 31);
         }
 
         public int Compare(FaceVertex x, FaceVertex y)
@@ -1638,8 +1652,8 @@ foreach(var objIdx in uniqueObjectTextureIndices)
             class SubMeshBuilder
             {
                 /// <summary>
-                /// As with the other comparers, dictionary lookups use reference equality, so
-                /// RegisterVertex never merges vertices.
+                /// As with the other comparers, dictionary lookups use value equality, so
+                /// RegisterVertex merges equal vertices.
                 /// </summary>
                 public class FatVertex : IComparer<FatVertex>, IComparer
                 {
@@ -1659,6 +1673,16 @@ foreach(var objIdx in uniqueObjectTextureIndices)
                     public int Compare(object a, object b)
                     {
                         return Compare((FatVertex)a, (FatVertex)b);
+                    }
+
+                    public override bool Equals(object obj)
+                    {
+                        return obj is FatVertex && Compare(this, (FatVertex)obj) == 0;
+                    }
+
+                    public override int GetHashCode()
+                    {
+                        return (SubmodelIndex * 65599 + VertColor) ^ Pos.x.GetHashCode() ^ (Pos.y.GetHashCode() * 31) ^ (Pos.z.GetHashCode() * 17) ^ (UV.x.GetHashCode() * 7) ^ UV.y.GetHashCode();
                     }
 
                     public int Compare(FatVertex a, FatVertex b)
