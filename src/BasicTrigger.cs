@@ -12,7 +12,7 @@ public class BasicTrigger : MonoBehaviour
     /// </summary>
     void OnTriggerStay(Collider other)
     {
-        if (other.gameObject.layer == (int)PhysicsLayers.PLAYER_TRIGGER)
+        if (other.gameObject.layer == (int)UnityObjectLayers.PLAYER_TRIGGER)
         {
             if (parent_door != null)
             {

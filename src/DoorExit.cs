@@ -20,7 +20,7 @@ public class DoorExit : MonoBehaviour
     {
         GameObject other = collision.collider.gameObject;
         // Only the player ship ends the level; other objects hitting the exit are ignored.
-        if (other != null && other.layer == (int)PhysicsLayers.PLAYER_SHIP)
+        if (other != null && other.layer == (int)UnityObjectLayers.PLAYER)
         {
             Debug.Log("Exit the level!");
             // Sounds, shakes, projectiles and effects are cleared before the level change because

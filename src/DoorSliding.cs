@@ -56,7 +56,9 @@ public class DoorSliding : DoorBase
 
         GameObject obj_player_trigger = new GameObject("_player_trigger");
         obj_player_trigger.transform.position = c_transform.position;
-        obj_player_trigger.layer = (int)PhysicsLayers.TRIGGER;
+        // Layer 2 ("Ignore Raycast") collides with PLAYER_TRIGGER: the only layer pair the code ignores is
+        // ENEMIES/ENEMIES, and the default raycast mask leaves this trigger sphere out of ray tests.
+        obj_player_trigger.layer = (int)UnityObjectLayers.BUILTIN_2;
 
         BasicTrigger b = obj_player_trigger.AddComponent<BasicTrigger>();
         b.parent_door_sliding = this;
@@ -84,7 +86,7 @@ public class DoorSliding : DoorBase
             case DoorAnimState.OPEN:
                 if (m_open_timer <= 0.0f)
                 {
-                    GameManager.m_audio_layer.PlayCuePos((int)SoundCueList.door_close, c_transform.position, 1f, 0.1f);
+                    GameManager.m_audio_layer.PlayCuePos((int)SoundEffect.door_close, c_transform.position, 1f, 0.1f);
                     m_anim_state = DoorAnimState.CLOSING;
                     m_close_timer = 1f;
                 }
@@ -129,7 +131,7 @@ public class DoorSliding : DoorBase
         {
             if (m_anim_state == DoorAnimState.CLOSED)
             {
-                GameManager.m_audio_layer.PlayCuePos((int)SoundCueList.door_open, c_transform.position, 1f, 0.1f);
+                GameManager.m_audio_layer.PlayCuePos((int)SoundEffect.door_open, c_transform.position, 1f, 0.1f);
                 m_anim_state = DoorAnimState.OPEN;
             }
             else if (m_anim_state == DoorAnimState.CLOSING)

@@ -180,10 +180,10 @@ public class GameManager : MonoBehaviour
         m_audio_layer.InitAudio();
 
         // Setup Projectile Manager //
-        int num_proj = (int)ProjectileType.NUM;
+        int num_proj = (int)ProjType.NUM;
 
         // One manager per projectile type, so m_proj_max_alive and m_proj_prefab need at least
-        // ProjectileType.NUM entries or this throws.
+        // ProjType.NUM entries or this throws.
         m_proj_manager = new ProjectileManager[num_proj];
         
         for (int i = 0; i < num_proj; i++)
@@ -330,7 +330,7 @@ public class GameManager : MonoBehaviour
 
         for (int i = 0; i < currObj.Length; i++)
         {
-            if (currObj[i].layer == (int)PhysicsLayers.ENEMY_SHIP)
+            if (currObj[i].layer == (int)UnityObjectLayers.ENEMIES)
             {
                 m_robot_list.Add(currObj[i].GetComponent<Robot>());
             }
@@ -445,7 +445,7 @@ public class GameManager : MonoBehaviour
     public static void KillAllProjectilesAndEffects()
     {
         // Projectiles
-        for (int i = 0; i < (int)ProjectileType.NUM; i++)
+        for (int i = 0; i < (int)ProjType.NUM; i++)
         {
             m_proj_manager[i].KillAll();
         }

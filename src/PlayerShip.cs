@@ -297,7 +297,7 @@ public class PlayerShip : MonoBehaviour
         }
         else
         {
-            GameManager.m_audio_layer.PlayCue2D((int)SFXList.XPL_SEEK_WEAP, 0.6f);
+            GameManager.m_audio_layer.PlayCue2D((int)SoundEffect.XPL_SEEK_WEAP, 0.6f);
         }
     }
 
@@ -314,7 +314,7 @@ public class PlayerShip : MonoBehaviour
             }
             else
             {
-                GameManager.m_audio_layer.PlayCue2D((int)SFXList.XPL_SEEK_MISSILE, 0.6f);
+                GameManager.m_audio_layer.PlayCue2D((int)SoundEffect.XPL_SEEK_MISSILE, 0.6f);
             }
         }
     }
@@ -333,7 +333,7 @@ public class PlayerShip : MonoBehaviour
         else
         {
             if (CanFireMissileAmmo())
-                GameManager.m_audio_layer.PlayCue2D((int)SFXList.XPL_SEEK_MISSILE, 0.6f);
+                GameManager.m_audio_layer.PlayCue2D((int)SoundEffect.XPL_SEEK_MISSILE, 0.6f);
             else if (m_missile_type != m_old_missile_type) NextMissileWithAmmo();
         }
     }
@@ -365,7 +365,7 @@ public class PlayerShip : MonoBehaviour
 
             if (!silent) GameManager.AddHUDMessage("NEW WEAPON! PICKED UP [" + type.ToString().Replace('_', ' ') + "]");
             if (!silent) m_weapon_type = type;
-            if (!silent) GameManager.m_audio_layer.PlayCue2D((int)SFXList.XPL_SEEK_WEAP, 0.6f);
+            if (!silent) GameManager.m_audio_layer.PlayCue2D((int)SoundEffect.XPL_SEEK_WEAP, 0.6f);
             
             m_pickup_flash += 1.0f;
 
@@ -463,8 +463,8 @@ public class PlayerShip : MonoBehaviour
         if (!m_dying && di.damage > 5f)
         {
             float snd_val = Mathf.Min(1f, di.damage * 0.05f);
-            GameManager.m_audio_layer.PlayCue2D((int)SFXList.XPL_SMALL_HIT, snd_val, 0.1f);
-            GameManager.m_audio_layer.PlayCue2D((int)SFXList.XPL_SMALL_HIT, snd_val * 0.4f + 0.6f, -0.2f);
+            GameManager.m_audio_layer.PlayCue2D((int)SoundEffect.XPL_SMALL_HIT, snd_val, 0.1f);
+            GameManager.m_audio_layer.PlayCue2D((int)SoundEffect.XPL_SMALL_HIT, snd_val * 0.4f + 0.6f, -0.2f);
 
             float shake_val = di.damage / 20f;
             GameManager.m_shake_manager.PlayCameraShake(CameraShakeType.PLAYER_DAMAGE, 0.25f + shake_val, 0.5f + shake_val);
@@ -480,7 +480,7 @@ public class PlayerShip : MonoBehaviour
                 m_dying_timer = UnityEngine.Random.Range(7f, 8.5f);
 
                 GameManager.m_shake_manager.PlayCameraShake(CameraShakeType.EXPLODE_MEDIUM, 1.0f, 1.0f);
-                GameManager.m_audio_layer.PlayCue2D((int)SFXList.XPL_XPLODE, 0.9f);
+                GameManager.m_audio_layer.PlayCue2D((int)SoundEffect.XPL_XPLODE, 0.9f);
                 
                 c_rigidbody.drag *= 0.9f;
                 float push_force = di.push_force * 2f + 50f;
@@ -567,7 +567,7 @@ public class PlayerShip : MonoBehaviour
 
     void OnCollisionEnter(Collision collision)
     {
-        if (collision.collider.gameObject != null && collision.collider.gameObject.layer == (int)Layer.LEVEL)
+        if (collision.collider.gameObject != null && collision.collider.gameObject.layer == (int)UnityObjectLayers.LEVEL)
         {
             PlayLevelCollideSound(collision.impulse.magnitude);
         }
@@ -575,7 +575,7 @@ public class PlayerShip : MonoBehaviour
 
     void OnCollisionStay(Collision collision)
     {
-        if (collision.collider.gameObject != null && collision.collider.gameObject.layer == (int)Layer.LEVEL)
+        if (collision.collider.gameObject != null && collision.collider.gameObject.layer == (int)UnityObjectLayers.LEVEL)
         {
             PlayLevelCollideSound(collision.impulse.magnitude);
         }
@@ -590,8 +590,8 @@ public class PlayerShip : MonoBehaviour
         if (impulse_str > 5f)
         {
             float vol = Mathf.Clamp(Mathf.Pow((impulse_str - 5f) * 0.08f, 2f), 0f, 1f);
-            GameManager.m_audio_layer.PlayCue2D((int)SFXList.XPL_CRAH, vol * 0.6f + 0.2f, UnityEngine.Random.Range(-0.4f, -0.2f));
-            if (vol > 0.1f) GameManager.m_audio_layer.PlayCue2D((int)SFXList.XPL_MID_HIT, vol, UnityEngine.Random.Range(-0.3f, -0.1f));
+            GameManager.m_audio_layer.PlayCue2D((int)SoundEffect.XPL_CRAH, vol * 0.6f + 0.2f, UnityEngine.Random.Range(-0.4f, -0.2f));
+            if (vol > 0.1f) GameManager.m_audio_layer.PlayCue2D((int)SoundEffect.XPL_MID_HIT, vol, UnityEngine.Random.Range(-0.3f, -0.1f));
         }
     }
 
@@ -661,8 +661,8 @@ public class PlayerShip : MonoBehaviour
                 {
                     GameManager.m_shake_manager.PlayCameraShake(CameraShakeType.START_BOOST, 1f, 1f);
                     GameManager.m_audio_layer.StopSound(m_boost_loop_index);
-                    m_boost_start_index = GameManager.m_audio_layer.PlayCue2D((int)SFXList.XPL_BSTR_START, 1.0f);
-                    m_boost_loop_index = GameManager.m_audio_layer.PlayCue2DLoop((int)SFXList.XPL_BSTR_LOOP, 1.0f);
+                    m_boost_start_index = GameManager.m_audio_layer.PlayCue2D((int)SoundEffect.XPL_BSTR_START, 1.0f);
+                    m_boost_loop_index = GameManager.m_audio_layer.PlayCue2DLoop((int)SoundEffect.XPL_BSTR_LOOP, 1.0f);
                     m_boost_loop_base_vol = GameManager.m_audio_layer.GetSoundVolume(m_boost_loop_index);
                     // The loop starts silent and its volume is then raised by Update each frame.
                     // m_boost_loop_base_vol records its natural volume so the fades scale to it.
@@ -680,7 +680,7 @@ public class PlayerShip : MonoBehaviour
                 {
                     // The stop cue's volume matches how far the loop had faded in, as a 0..1
                     // fraction of its base volume.
-                    GameManager.m_audio_layer.PlayCue2D((int)SFXList.XPL_BSTR_STOP, Mathf.Clamp(m_boost_loop_volume / m_boost_loop_base_vol, 0f, 1f));
+                    GameManager.m_audio_layer.PlayCue2D((int)SoundEffect.XPL_BSTR_STOP, Mathf.Clamp(m_boost_loop_volume / m_boost_loop_base_vol, 0f, 1f));
                 }
                 m_boosting = false;
             }
@@ -1014,13 +1014,13 @@ public class PlayerShip : MonoBehaviour
             switch (UnityEngine.Random.Range(0, 4))
             {
                 case 0:
-                    GameManager.m_audio_layer.PlayCuePos((int)SFXList.XPL_XPLODE_1, c_transform.position, UnityEngine.Random.Range(0.3f, 0.6f), UnityEngine.Random.Range(0f, 0.3f));
+                    GameManager.m_audio_layer.PlayCuePos((int)SoundEffect.XPL_XPLODE_1, c_transform.position, UnityEngine.Random.Range(0.3f, 0.6f), UnityEngine.Random.Range(0f, 0.3f));
                     break;
                 case 1:
-                    GameManager.m_audio_layer.PlayCuePos((int)SFXList.XPL_XPLODE_0, c_transform.position, UnityEngine.Random.Range(0.3f, 0.6f), UnityEngine.Random.Range(0f, 0.3f));
+                    GameManager.m_audio_layer.PlayCuePos((int)SoundEffect.XPL_XPLODE_0, c_transform.position, UnityEngine.Random.Range(0.3f, 0.6f), UnityEngine.Random.Range(0f, 0.3f));
                     break;
                 case 2:
-                    GameManager.m_audio_layer.PlayCuePos((int)SFXList.XPL_ROBOT_SM_XPLODE, c_transform.position, UnityEngine.Random.Range(0.3f, 0.5f), UnityEngine.Random.Range(0f, 0.2f));
+                    GameManager.m_audio_layer.PlayCuePos((int)SoundEffect.XPL_ROBOT_SM_XPLODE, c_transform.position, UnityEngine.Random.Range(0.3f, 0.5f), UnityEngine.Random.Range(0f, 0.2f));
                     break;
             }
 
@@ -1037,8 +1037,8 @@ public class PlayerShip : MonoBehaviour
             m_dead_timer = 1f;
 
             GameManager.m_shake_manager.PlayCameraShake(CameraShakeType.EXPLODE_MEDIUM, 2.0f, 0.5f);
-            GameManager.m_audio_layer.PlayCuePos((int)SFXList.XPL_XPLODE_0, c_transform.position, 1.0f, UnityEngine.Random.Range(-0.2f, -0.1f));
-            GameManager.m_audio_layer.PlayCuePos((int)SFXList.XPL_XPLODE_1, c_transform.position, 1.0f, UnityEngine.Random.Range(-0.3f, -0.2f));
+            GameManager.m_audio_layer.PlayCuePos((int)SoundEffect.XPL_XPLODE_0, c_transform.position, 1.0f, UnityEngine.Random.Range(-0.2f, -0.1f));
+            GameManager.m_audio_layer.PlayCuePos((int)SoundEffect.XPL_XPLODE_1, c_transform.position, 1.0f, UnityEngine.Random.Range(-0.3f, -0.2f));
 
 
         }
@@ -1474,7 +1474,7 @@ public class PlayerShip : MonoBehaviour
             {
                 Robot.AI_debug_robot_collisions_disabled = !Robot.AI_debug_robot_collisions_disabled;
 
-                Physics.IgnoreLayerCollision((int)Layer.ROBOT, (int)Layer.ROBOT, Robot.AI_debug_robot_collisions_disabled);
+                Physics.IgnoreLayerCollision((int)UnityObjectLayers.ENEMIES, (int)UnityObjectLayers.ENEMIES, Robot.AI_debug_robot_collisions_disabled);
 
                 print("AI DEBUG: " + (Robot.AI_debug_robot_collisions_disabled == true ? "NOT detecting robot-robot collisions" : "detecting robot-robot collisions"));
             }
@@ -1711,8 +1711,8 @@ public class PlayerShip : MonoBehaviour
                             GameManager.m_proj_manager[(int)pt].FireProjectile(m_muzzle_right.position, rot, c_go);
                             GameManager.m_proj_manager[(int)pt].FireProjectile(m_muzzle_left.position, c_transform.rotation, c_go);
                             m_refire_time = 0.25f;
-                            GameManager.m_audio_layer.PlayCue2D((int)SFXList.XPL_PLAYER_FIRE_SML, 0.7f, 0.25f);
-                            GameManager.m_audio_layer.PlayCue2D((int)SFXList.XPL_ROBOT_HIT_1_EXP, 0.2f);
+                            GameManager.m_audio_layer.PlayCue2D((int)SoundEffect.XPL_PLAYER_FIRE_SML, 0.7f, 0.25f);
+                            GameManager.m_audio_layer.PlayCue2D((int)SoundEffect.XPL_ROBOT_HIT_1_EXP, 0.2f);
                             GameManager.m_shake_manager.PlayCameraShake(CameraShakeType.FIRE_IMPULSE, 1f, 1f);
                             UseEnergy(0.5f);
                         }
@@ -1751,7 +1751,7 @@ public class PlayerShip : MonoBehaviour
                                 rot = AngleRandomize(c_transform.rotation, 8f);
                                 GameManager.m_proj_manager[(int)pt].FireProjectile(m_muzzle_left.position, rot, c_go);
                                 m_refire_time = 0.03f;
-                                GameManager.m_audio_layer.PlayCue2D((int)SFXList.XPL_ROBOT_MULTI_XPLODE, UnityEngine.Random.Range(0.3f, 0.4f), UnityEngine.Random.Range(-0.1f, 0f));
+                                GameManager.m_audio_layer.PlayCue2D((int)SoundEffect.XPL_ROBOT_MULTI_XPLODE, UnityEngine.Random.Range(0.3f, 0.4f), UnityEngine.Random.Range(-0.1f, 0f));
 
                                 c_rigidbody.AddForce(UnityEngine.Random.onUnitSphere * UnityEngine.Random.Range(10f, 20f) * c_rigidbody.mass);
                                 c_rigidbody.AddTorque(UnityEngine.Random.onUnitSphere * UnityEngine.Random.Range(1f, 2f) * c_rigidbody.mass);
@@ -1767,7 +1767,7 @@ public class PlayerShip : MonoBehaviour
                             Quaternion rot;
                             rot = AngleRandomize(c_transform.rotation, 0.1f);
                             GameManager.m_proj_manager[(int)pt].FireProjectile(m_muzzle_center.position, rot, c_go);
-                            GameManager.m_audio_layer.PlayCue2D((int)SFXList.XPL_DRILLER_FIRE, 1.0f);
+                            GameManager.m_audio_layer.PlayCue2D((int)SoundEffect.XPL_DRILLER_FIRE, 1.0f);
                             m_refire_time = 0.25f;
                             GameManager.m_shake_manager.PlayCameraShake(CameraShakeType.FIRE_DRILLER, 1f, 1f);
                             UseAmmo(2);
@@ -1777,8 +1777,8 @@ public class PlayerShip : MonoBehaviour
                         {
                             ProjType pt = ProjType.VORTEX;
 
-                            GameManager.m_audio_layer.PlayCue2D((int)SFXList.XPL_PLAYER_FIRE_SML, 0.3f, 0.35f);
-                            GameManager.m_audio_layer.PlayCue2D((int)SFXList.XPL_ROBOT_HIT_1, 0.4f, 0.1f);
+                            GameManager.m_audio_layer.PlayCue2D((int)SoundEffect.XPL_PLAYER_FIRE_SML, 0.3f, 0.35f);
+                            GameManager.m_audio_layer.PlayCue2D((int)SoundEffect.XPL_ROBOT_HIT_1, 0.4f, 0.1f);
 
                             GameManager.m_shake_manager.PlayCameraShake(CameraShakeType.FIRE_DRILLER, 0.7f, 0.7f);
 
@@ -1819,9 +1819,9 @@ public class PlayerShip : MonoBehaviour
                             Vector3 torque1 = (Vector3)RUtility.RandomUnitVector();
                             c_rigidbody.AddTorque((torque1 + UnityEngine.Random.onUnitSphere * 0.2f) * UnityEngine.Random.Range(2000f, 3000f) * (0.5f + m_thunder_power * 1.5f));
 
-                            GameManager.m_audio_layer.PlayCue2D((int)SFXList.XPL_PLAYER_FIRE_SML, 0.4f + m_thunder_power * 0.4f, -0.15f + m_thunder_power * 0.3f);
-                            GameManager.m_audio_layer.PlayCue2D((int)SFXList.XPL_PLAYER_FIRE_SML, 0.45f + m_thunder_power * 0.4f, -0.25f + m_thunder_power * 0.1f);
-                            GameManager.m_audio_layer.PlayCue2D((int)SFXList.XPL_ROBOT_HIT_1, 0.4f, -0.5f);
+                            GameManager.m_audio_layer.PlayCue2D((int)SoundEffect.XPL_PLAYER_FIRE_SML, 0.4f + m_thunder_power * 0.4f, -0.15f + m_thunder_power * 0.3f);
+                            GameManager.m_audio_layer.PlayCue2D((int)SoundEffect.XPL_PLAYER_FIRE_SML, 0.45f + m_thunder_power * 0.4f, -0.25f + m_thunder_power * 0.1f);
+                            GameManager.m_audio_layer.PlayCue2D((int)SoundEffect.XPL_ROBOT_HIT_1, 0.4f, -0.5f);
                             GameManager.m_shake_manager.PlayCameraShake(CameraShakeType.FIRE_THUNDER, 1f + m_thunder_power * 2f, 1f + m_thunder_power);
 
                             // Costs between 1.5 energy (no charge) and 4.5 energy (full charge).
@@ -1867,7 +1867,7 @@ public class PlayerShip : MonoBehaviour
             m_thunder_sound_timer -= RUtility.FRAMETIME_GAME;
             if (m_thunder_sound_timer <= 0f)
             {
-                GameManager.m_audio_layer.PlayCue2D((int)SFXList.XPL_THUNDER_CHARGE, 0.35f + snd_power * UnityEngine.Random.Range(0.4f, 0.5f), -0.25f + snd_power * 0.3f);
+                GameManager.m_audio_layer.PlayCue2D((int)SoundEffect.XPL_THUNDER_CHARGE, 0.35f + snd_power * UnityEngine.Random.Range(0.4f, 0.5f), -0.25f + snd_power * 0.3f);
                 m_thunder_sound_timer = 0.22f - snd_power * 0.08f;
             }
         }
@@ -1875,7 +1875,7 @@ public class PlayerShip : MonoBehaviour
 
     public void FireFlare()
     {
-        GameManager.m_audio_layer.PlayCue2D((int)SFXList.XPL_FLARE, 1.0f, UnityEngine.Random.Range(0f, 0.2f));
+        GameManager.m_audio_layer.PlayCue2D((int)SoundEffect.XPL_FLARE, 1.0f, UnityEngine.Random.Range(0f, 0.2f));
         GameManager.m_proj_manager[(int)ProjType.FLARE].FireProjectile(m_muzzle_center.position, c_transform.rotation, c_go);
     }
 
@@ -1923,7 +1923,7 @@ public class PlayerShip : MonoBehaviour
                             rot = AngleSpreadX(c_transform.rotation, -0.5f);
                             GameManager.m_proj_manager[(int)pt].FireProjectile(m_muzzle_left2.position, rot, c_go);
                             m_refire_missile_time = 0.35f;
-                            GameManager.m_audio_layer.PlayCue2D((int)SFXList.XPL_ROBOT_HIT_2, 0.8f, 0.2f);
+                            GameManager.m_audio_layer.PlayCue2D((int)SoundEffect.XPL_ROBOT_HIT_2, 0.8f, 0.2f);
 
                             // The second decrement makes each hunter salvo cost two.
                             m_missile_ammo[(int)m_missile_type]--; //Double ammo cost
@@ -1948,8 +1948,8 @@ public class PlayerShip : MonoBehaviour
                             ProjType pt = ProjType.DETONATOR;
                             GameManager.m_proj_manager[(int)pt].FireProjectile(m_muzzle_center2.position, c_transform.rotation, c_go);
                             m_refire_missile_time = 20f; //refire forever, until detonator explodes
-                            GameManager.m_audio_layer.PlayCue2D((int)SFXList.XPL_ROBOT_HIT_2, 0.7f, -0.35f);
-                            GameManager.m_audio_layer.PlayCue2D((int)SFXList.XPL_ROBOT_HIT_1, 0.7f, -0.3f);
+                            GameManager.m_audio_layer.PlayCue2D((int)SoundEffect.XPL_ROBOT_HIT_2, 0.7f, -0.35f);
+                            GameManager.m_audio_layer.PlayCue2D((int)SoundEffect.XPL_ROBOT_HIT_1, 0.7f, -0.3f);
                             GameManager.m_shake_manager.PlayCameraShake(CameraShakeType.FIRE_DEVASTATOR, 1.5f, 2f);
                         }
                         break;
@@ -1961,7 +1961,7 @@ public class PlayerShip : MonoBehaviour
                             if (m_alternating_missile_fire) { GameManager.m_proj_manager[(int)pt].FireProjectile(m_muzzle_right2.position, rot, c_go); }
                             else { GameManager.m_proj_manager[(int)pt].FireProjectile(m_muzzle_left2.position, rot, c_go); }
                             m_refire_missile_time = 0.3f;
-                            GameManager.m_audio_layer.PlayCue2D((int)SFXList.XPL_ROBOT_HIT_1, 1.0f, 0f);
+                            GameManager.m_audio_layer.PlayCue2D((int)SoundEffect.XPL_ROBOT_HIT_1, 1.0f, 0f);
                             GameManager.m_shake_manager.PlayCameraShake(CameraShakeType.FIRE_FALCON, 1f, 1f);
                         }
                         break;
@@ -1978,8 +1978,8 @@ public class PlayerShip : MonoBehaviour
                             else { GameManager.m_proj_manager[(int)pt].FireProjectile(m_muzzle_right2.position, rot, c_go); }
 
                             m_refire_missile_time = 0.1f;
-                            GameManager.m_audio_layer.PlayCue2D((int)SFXList.XPL_DRILLER_FIRE, 0.4f, 0.35f);
-                            GameManager.m_audio_layer.PlayCue2D((int)SFXList.XPL_ROBOT_HIT_1, 0.5f, 0.3f);
+                            GameManager.m_audio_layer.PlayCue2D((int)SoundEffect.XPL_DRILLER_FIRE, 0.4f, 0.35f);
+                            GameManager.m_audio_layer.PlayCue2D((int)SoundEffect.XPL_ROBOT_HIT_1, 0.5f, 0.3f);
                             GameManager.m_shake_manager.PlayCameraShake(CameraShakeType.FIRE_DRILLER, 0.7f, 0.7f);
                         }
                         break;

@@ -47,8 +47,8 @@ public partial class Robot : MonoBehaviour
 						for (int i=0; i<fire_pos.Length; i++)
 						{
 							Quaternion q = RUtility.AngleRandomize( fire_pos[fire_pos_index].rotation, 7f);
-							GameManager.m_proj_manager[(int)ProjPrefab.proj_drone].FireProjectile(fire_pos[fire_pos_index].position, q, c_go, 0f);
-							GameManager.m_audio_layer.PlayCuePos((int)SfxID.fire_drone, c_transform.position, 1f, 0f);
+							GameManager.m_proj_manager[(int)ProjType.ENEMY_CORE1].FireProjectile(fire_pos[fire_pos_index].position, q, c_go, 0f);
+							GameManager.m_audio_layer.PlayCuePos((int)SoundEffect.fire_drone, c_transform.position, 1f, 0f);
 
 							fire_pos_index = (fire_pos_index+1) % fire_pos.Length;
 							// Each extra barrel fires with 20% chance, so usually one shot goes
@@ -92,15 +92,15 @@ public partial class Robot : MonoBehaviour
 
 						Quaternion q1 = RUtility.AngleRandomize (fire_pos [0].rotation, 3f);
 						Vector3 p1 = fire_pos [fire_pos_index].position;
-						GameManager.m_proj_manager [(int)ProjPrefab.proj_dual].FireProjectile (p1, q1, null, 0f);
+						GameManager.m_proj_manager [(int)ProjType.CORE3].FireProjectile (p1, q1, null, 0f);
 						Quaternion q2 = RUtility.AngleRandomize (fire_pos [0].rotation, 3f);
 						Vector3 p2 = fire_pos [(fire_pos_index + 1) % fire_pos.Length].position;
-						GameManager.m_proj_manager [(int)ProjPrefab.proj_dual].FireProjectile (p2, q2, null, 0f);
+						GameManager.m_proj_manager [(int)ProjType.CORE3].FireProjectile (p2, q2, null, 0f);
 
 						refire_time = UnityEngine.Random.Range (0.8f, 1.2f) * GameManager.dl_dual_refire_average[GameManager.m_difficulty_level];
 
-						GameManager.m_audio_layer.PlayCuePos ((int)SfxID.fire_dual_left, c_transform.position, 0.4f, -0.2f);
-						GameManager.m_audio_layer.PlayCuePos ((int)SfxID.fire_dual_right, c_transform.position, 0.5f, -0.2f);
+						GameManager.m_audio_layer.PlayCuePos ((int)SoundEffect.fire_dual_left, c_transform.position, 0.4f, -0.2f);
+						GameManager.m_audio_layer.PlayCuePos ((int)SoundEffect.fire_dual_right, c_transform.position, 0.5f, -0.2f);
 
 						// This uses > rather than >=, so a dual fires fire_pattern_next + 1
 						// volleys before the long pause. The muzzle pair then advances by two.
@@ -118,10 +118,10 @@ public partial class Robot : MonoBehaviour
 					if (target_dist < AI_fire_dist && target_angle_diff < AI_fire_angle && target_visible)
 					{
 						Quaternion q1 = RUtility.AngleRandomize (fire_pos[0].rotation, 2f);
-						GameManager.m_proj_manager[(int)ProjPrefab.proj_dual].FireProjectile(fire_pos[0].position, q1, null, 0f);
+						GameManager.m_proj_manager[(int)ProjType.CORE3].FireProjectile(fire_pos[0].position, q1, null, 0f);
 						Quaternion q2 = RUtility.AngleRandomize (fire_pos[1].rotation, 2f);
-						GameManager.m_proj_manager[(int)ProjPrefab.proj_dual].FireProjectile(fire_pos[1].position, q2, null, 0f);
-						GameManager.m_audio_layer.PlayCuePos ((int)SfxID.fire_miniboss, c_transform.position, 1f, 0f);
+						GameManager.m_proj_manager[(int)ProjType.CORE3].FireProjectile(fire_pos[1].position, q2, null, 0f);
+						GameManager.m_audio_layer.PlayCuePos ((int)SoundEffect.fire_miniboss, c_transform.position, 1f, 0f);
 
 						fire_pattern++;
 						if (fire_pattern < fire_pattern_next)
@@ -722,7 +722,7 @@ public partial class Robot : MonoBehaviour
 					set_AI_mode (AIModeType.CHARGE, UnityEngine.Random.Range (3f, 4f));
 					AI_submode = AISubmodeType.ATTACK;
 					charger_collided_count = 0;
-					GameManager.m_audio_layer.PlayCueTransform ((int)SfxID.charger_charge, c_transform, UnityEngine.Random.Range (0.4f, 0.5f), UnityEngine.Random.Range (0f, 0.1f));
+					GameManager.m_audio_layer.PlayCueTransform ((int)SoundEffect.charger_charge, c_transform, UnityEngine.Random.Range (0.4f, 0.5f), UnityEngine.Random.Range (0f, 0.1f));
 				}
 			}
 			else

@@ -438,6 +438,35 @@ public partial class Robot : MonoBehaviour
         return true;
     }
 
+    /// <summary>
+    /// A zigzag leg of 8 to 15 units in a random direction, on the side away from directionToAvoid
+    /// when that is non-zero, kept only if a ray along it (plus 2 units) meets no level geometry.
+    /// Gives up after five blocked tries.
+    /// </summary>
+    private bool ChooseRandomRay(Vector3 directionToAvoid, out Vector3 goal)
+    {
+        int layerMask = 1 << (int)Overload.UnityObjectLayers.LEVEL;
+        for (int i = 0; i < 5; i++)
+        {
+            Vector3 dir = UnityEngine.Random.onUnitSphere;
+            if (Vector3.Dot(dir, directionToAvoid) > 0f)
+            {
+                dir = -dir;
+            }
+            float dist = UnityEngine.Random.Range(8f, 15f);
+            RaycastHit hitInfo;
+            AI_debug_raycast_count++;
+            if (!Physics.Raycast(c_transform.position, dir, out hitInfo, dist + 2f, layerMask))
+            {
+                AI_debug_success_raycast_count++;
+                goal = c_transform.position + dir * dist;
+                return true;
+            }
+        }
+        goal = c_transform.position;
+        return false;
+    }
+
     private bool UpdateVisibility()
     {
         // Only one frame in eight (staggered by robot_id) does a raycast; other frames return the

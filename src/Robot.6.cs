@@ -18,7 +18,7 @@ public partial class Robot : MonoBehaviour
 	{
 		AI_mode = AIModeType.DYING;
 		m_dying = true;
-		GameManager.m_audio_layer.PlayCuePos((int)Cues.robot_die, c_transform.position, 0.8f, UnityEngine.Random.Range(-0.1f,0.1f));
+		GameManager.m_audio_layer.PlayCuePos((int)SoundEffect.robot_die, c_transform.position, 0.8f, UnityEngine.Random.Range(-0.1f,0.1f));
 		// The counter starts at -3 to 0, so the first death loop cues play at a slightly raised
 		// pitch, because DyingAction uses count*-0.05 as the pitch offset.
 		m_death_sound_count = UnityEngine.Random.Range(-3,1);
@@ -140,8 +140,8 @@ public partial class Robot : MonoBehaviour
 		}
 
 		GameManager.m_shake_manager.PlayCameraShake(CameraShakeType.EXPLODE_LARGE, 1.2f, 2.0f);
-		GameManager.m_audio_layer.PlayCuePos((int)Cues.robot_explode, c_transform.position, 1f, UnityEngine.Random.Range(-0.2f,-0.1f));
-		GameManager.m_audio_layer.PlayCuePos((int)Cues.robot_die, c_transform.position, 1f, UnityEngine.Random.Range(-0.3f,-0.2f));
+		GameManager.m_audio_layer.PlayCuePos((int)SoundEffect.robot_explode, c_transform.position, 1f, UnityEngine.Random.Range(-0.2f,-0.1f));
+		GameManager.m_audio_layer.PlayCuePos((int)SoundEffect.robot_die, c_transform.position, 1f, UnityEngine.Random.Range(-0.3f,-0.2f));
 	}
 
 	public void DislodgeRandomPiecesAndAddFlames(int count, bool with_sparks = true)
@@ -288,7 +288,7 @@ public partial class Robot : MonoBehaviour
 				{
 					m_staged_timer = UnityEngine.Random.Range(0.3f,0.8f);				
 					DislodgeRandomPiecesAndAddFlames(1,RUtility.RandomBool());
-					GameManager.m_audio_layer.PlayCuePos((int)Cues.robot_explode_small, c_transform.position, UnityEngine.Random.Range(0.4f,0.9f), UnityEngine.Random.Range(-0.3f,0.1f));
+					GameManager.m_audio_layer.PlayCuePos((int)SoundEffect.robot_explode_small, c_transform.position, UnityEngine.Random.Range(0.4f,0.9f), UnityEngine.Random.Range(-0.3f,0.1f));
 				}
 				break;
 			case ExplosionType.REACTOR:
@@ -298,7 +298,7 @@ public partial class Robot : MonoBehaviour
 					m_staged_timer = UnityEngine.Random.Range(0.2f,0.4f);
 					ExplosionOnRandomPiece();
 					GameManager.m_shake_manager.PlayCameraShake(CameraShakeType.EXPLODE_SMALL, UnityEngine.Random.Range(0.1f,0.5f), UnityEngine.Random.Range(0.6f,0.9f));
-					GameManager.m_audio_layer.PlayCuePos((int)Cues.robot_die, c_transform.position, UnityEngine.Random.Range(0.6f,1f), UnityEngine.Random.Range(-0.2f,0.2f));
+					GameManager.m_audio_layer.PlayCuePos((int)SoundEffect.robot_die, c_transform.position, UnityEngine.Random.Range(0.6f,1f), UnityEngine.Random.Range(-0.2f,0.2f));
 				}
 				break;
 		}
@@ -322,8 +322,8 @@ public partial class Robot : MonoBehaviour
 		m_damage_flicker = UnityEngine.Random.Range(0.25f,0.35f);
 		UpdateMaterialGlows(false);
 
-		GameManager.m_audio_layer.PlayCuePos((int)Cues.robot_explode, c_transform.position, 1f, UnityEngine.Random.Range(-0.1f,0.1f));
-		GameManager.m_audio_layer.PlayCuePos((int)Cues.robot_die, c_transform.position, 0.8f, UnityEngine.Random.Range(-0.1f,0.1f));
+		GameManager.m_audio_layer.PlayCuePos((int)SoundEffect.robot_explode, c_transform.position, 1f, UnityEngine.Random.Range(-0.1f,0.1f));
+		GameManager.m_audio_layer.PlayCuePos((int)SoundEffect.robot_die, c_transform.position, 0.8f, UnityEngine.Random.Range(-0.1f,0.1f));
 		ExplosionManager.CreateExplosionEffectFromResources("exp_flash1", transform);
 		ExplosionManager.CreateExplosionEffectFromResources("exp_streaks_large", transform);
 
@@ -598,7 +598,7 @@ public partial class Robot : MonoBehaviour
 			{
 				MaybeDislodgePiece(di.pos, false);
 				m_dislodge_timer = UnityEngine.Random.Range(0.35f,0.55f);
-				GameManager.m_audio_layer.PlayCuePos((int)Cues.robot_damage_explode, c_transform.position, UnityEngine.Random.Range(0.4f,0.7f), UnityEngine.Random.Range(-0.1f,0.2f));
+				GameManager.m_audio_layer.PlayCuePos((int)SoundEffect.robot_damage_explode, c_transform.position, UnityEngine.Random.Range(0.4f,0.7f), UnityEngine.Random.Range(-0.1f,0.2f));
 
 				if (RUtility.RandomBool(0.25f))
 					{ GameManager.m_audio_layer.PlayCuePos((int)m_sound_death, c_transform.position, UnityEngine.Random.Range(0.2f,0.3f), UnityEngine.Random.Range(0.2f,0.4f)); }

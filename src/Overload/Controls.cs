@@ -135,7 +135,7 @@ public static class Controls
 
 
         m_input_joy[(int)CCInput.MENU_SELECT].SetButton(0, 0);
-        m_input_joy[(int)CCInput.BACK].SetButton(0, 1);
+        m_input_joy[(int)CCInput.MENU_BACK].SetButton(0, 1);
     }
 
     /// <summary>
@@ -150,61 +150,55 @@ public static class Controls
         if (gamepad)
         {
             // Strafe:
-            m_input_joy[(int)CCInput.STRAFE_LEFT].SetAxis(0, 0, false);
-            m_input_joy[(int)CCInput.STRAFE_RIGHT].SetAxis(0, 0, true);
+            m_input_joy[(int)CCInput.MOVE_LEFT].SetAxis(0, 0, false);
+            m_input_joy[(int)CCInput.MOVE_RIGHT].SetAxis(0, 0, true);
             // Forward/reverse:
-            m_input_joy[(int)CCInput.FORWARD].SetAxis(0, 1, true);
-            m_input_joy[(int)CCInput.REVERSE].SetAxis(0, 1, false);
+            m_input_joy[(int)CCInput.MOVE_FORE].SetAxis(0, 1, true);
+            m_input_joy[(int)CCInput.MOVE_BACK].SetAxis(0, 1, false);
             if (alt_version)
             {
-                m_input_joy[(int)CCInput.STRAFE_DOWN].SetButton(0, 0);
-                m_input_joy[(int)CCInput.STRAFE_UP].SetButton(0, 3);
+                m_input_joy[(int)CCInput.MOVE_DOWN].SetButton(0, 0);
+                m_input_joy[(int)CCInput.MOVE_UP].SetButton(0, 3);
 
-                m_input_joy[(int)CCInput.WEAPON_NEXT].SetButton(0, 1);
-                m_input_joy[(int)CCInput.WEAPON_PREV].SetButton(0, 2);
+                m_input_joy[(int)CCInput.SWITCH_WEAPON].SetButton(0, 1);
                 m_input_joy[(int)CCInput.FIRE_SECONDARY].SetAxis(0, 4, true);
 
-                m_input_joy[(int)CCInput.MISSILE_NEXT].SetButton(0, 4);
-                m_input_joy[(int)CCInput.MISSILE_PREV].SetButton(0, 5);
+                m_input_joy[(int)CCInput.SWITCH_MISSILE].SetButton(0, 4);
             }
             else
             {
-                m_input_joy[(int)CCInput.STRAFE_DOWN].SetAxis(0, 4, true);
-                m_input_joy[(int)CCInput.STRAFE_UP].SetButton(0, 4);
+                m_input_joy[(int)CCInput.MOVE_DOWN].SetAxis(0, 4, true);
+                m_input_joy[(int)CCInput.MOVE_UP].SetButton(0, 4);
 
-                m_input_joy[(int)CCInput.WEAPON_NEXT].SetButton(0, 1);
-                m_input_joy[(int)CCInput.WEAPON_PREV].SetButton(0, 3);
+                m_input_joy[(int)CCInput.SWITCH_WEAPON].SetButton(0, 1);
                 m_input_joy[(int)CCInput.FIRE_SECONDARY].SetButton(0, 5);
 
-                m_input_joy[(int)CCInput.MISSILE_NEXT].SetButton(0, 2);
-                m_input_joy[(int)CCInput.MISSILE_PREV].SetButton(0, 0);
+                m_input_joy[(int)CCInput.SWITCH_MISSILE].SetButton(0, 2);
             }
   
-            m_input_joy[(int)CCInput.FIRE_PRIMARY].SetAxis(0, 5, true);
+            m_input_joy[(int)CCInput.FIRE_WEAPON].SetAxis(0, 5, true);
 
             // Action buttons
             m_input_joy[(int)CCInput.FIRE_FLARE].SetButton(0, 9);
-            m_input_joy[(int)CCInput.BOOST].SetButton(0, 10);
-            m_input_joy[(int)CCInput.FLIP_INVERT].SetButton(0, 11);
-            m_input_joy[(int)CCInput.FLIP_180].SetButton(0, 13);
+            m_input_joy[(int)CCInput.USE_BOOST].SetButton(0, 10);
 
             // Turning
-            m_input_joy[(int)CCInput.YAW_LEFT].SetAxis(0, 2, false);
-            m_input_joy[(int)CCInput.YAW_RIGHT].SetAxis(0, 2, true);
-            m_input_joy[(int)CCInput.PITCH_DOWN].SetAxis(0, 3, true);
-            m_input_joy[(int)CCInput.PITCH_UP].SetAxis(0, 3, false);
-            m_input_joy[(int)CCInput.START].SetButton(0, 7);
+            m_input_joy[(int)CCInput.TURN_LEFT].SetAxis(0, 2, false);
+            m_input_joy[(int)CCInput.TURN_RIGHT].SetAxis(0, 2, true);
+            m_input_joy[(int)CCInput.TURN_DOWN].SetAxis(0, 3, true);
+            m_input_joy[(int)CCInput.TURN_UP].SetAxis(0, 3, false);
+            m_input_joy[(int)CCInput.PAUSE].SetButton(0, 7);
         }
         else
         {
             // Yaw:
-            m_input_joy[(int)CCInput.YAW_LEFT].SetAxis(0, 0, false);
-            m_input_joy[(int)CCInput.YAW_RIGHT].SetAxis(0, 0, true);
+            m_input_joy[(int)CCInput.TURN_LEFT].SetAxis(0, 0, false);
+            m_input_joy[(int)CCInput.TURN_RIGHT].SetAxis(0, 0, true);
             // Pitch:
-            m_input_joy[(int)CCInput.PITCH_DOWN].SetAxis(0, 1, false);
-            m_input_joy[(int)CCInput.PITCH_UP].SetAxis(0, 1, true);
+            m_input_joy[(int)CCInput.TURN_DOWN].SetAxis(0, 1, false);
+            m_input_joy[(int)CCInput.TURN_UP].SetAxis(0, 1, true);
             // Stick buttons to fire
-            m_input_joy[(int)CCInput.FIRE_PRIMARY].SetButton(0, 0);
+            m_input_joy[(int)CCInput.FIRE_WEAPON].SetButton(0, 0);
             m_input_joy[(int)CCInput.FIRE_SECONDARY].SetButton(0, 1);
         }
     }
@@ -222,19 +216,19 @@ public static class Controls
         m_input_kc[(int)CCInput.MENU_DOWN] = KeyCode.DownArrow;
         m_input_kc[(int)CCInput.MENU_SELECT] = KeyCode.Return;
         m_input_kc_alt[(int)CCInput.MENU_SELECT] = KeyCode.Mouse0;
-        m_input_kc[(int)CCInput.BACK] = KeyCode.Escape;
-        m_input_kc[(int)CCInput.START] = KeyCode.Escape;
-        m_input_kc_alt[(int)CCInput.START] = KeyCode.Pause;
+        m_input_kc[(int)CCInput.MENU_BACK] = KeyCode.Escape;
+        m_input_kc[(int)CCInput.PAUSE] = KeyCode.Escape;
+        m_input_kc_alt[(int)CCInput.PAUSE] = KeyCode.Pause;
     }
 
     /// <summary>
-    /// A key may serve only one main action. Any slot below NUM_MAIN that holds kc, primary or alt,
-    /// is cleared before kc is assigned. For example, binding W to BOOST unbinds it from FORWARD.
+    /// A key may serve only one main action. Any slot below MENU_UP that holds kc, primary or alt,
+    /// is cleared before kc is assigned. For example, binding W to USE_BOOST unbinds it from MOVE_FORE.
     /// Menu slots are not checked, so a key can drive both a game action and a menu action.
     /// </summary>
     public static void SetInputKB(int idx, bool alt, KeyCode kc)
     {
-        for (int i = 0; i < (int)CCInput.NUM_MAIN; ++i)
+        for (int i = 0; i < (int)CCInput.MENU_UP; ++i)
         {
             if (m_input_kc[i] == kc)
             {
@@ -261,7 +255,7 @@ public static class Controls
     /// </summary>
     public static void SetInputJoystick(int idx, bool alt, RWInput rwi)
     {
-        for (int i = 0; i < (int)CCInput.NUM_MAIN; ++i)
+        for (int i = 0; i < (int)CCInput.MENU_UP; ++i)
         {
             if (m_input_joy[i].Match(rwi))
             {
@@ -294,60 +288,54 @@ public static class Controls
         if (kb_only)
         {
             // Mouse as alternates for firing
-            m_input_kc_alt[(int)CCInput.FIRE_PRIMARY] = KeyCode.Mouse0;
+            m_input_kc_alt[(int)CCInput.FIRE_WEAPON] = KeyCode.Mouse0;
             m_input_kc_alt[(int)CCInput.FIRE_SECONDARY] = KeyCode.Mouse1;
             m_input_kc_alt[(int)CCInput.FIRE_FLARE] = KeyCode.Mouse2;
             // Action buttons
-            m_input_kc[(int)CCInput.FIRE_PRIMARY] = KeyCode.Space;
+            m_input_kc[(int)CCInput.FIRE_WEAPON] = KeyCode.Space;
             m_input_kc[(int)CCInput.FIRE_SECONDARY] = KeyCode.LeftShift;
             m_input_kc[(int)CCInput.FIRE_FLARE] = KeyCode.LeftControl;
-            m_input_kc[(int)CCInput.BOOST] = KeyCode.RightControl;
-            m_input_kc[(int)CCInput.FLIP_INVERT] = KeyCode.F;
-            m_input_kc[(int)CCInput.FLIP_180] = KeyCode.H;
+            m_input_kc[(int)CCInput.USE_BOOST] = KeyCode.RightControl;
             // Movement
-            m_input_kc[(int)CCInput.STRAFE_LEFT] = KeyCode.A;
-            m_input_kc[(int)CCInput.STRAFE_RIGHT] = KeyCode.D;
-            m_input_kc[(int)CCInput.FORWARD] = KeyCode.W;
-            m_input_kc[(int)CCInput.REVERSE] = KeyCode.S;
-            m_input_kc[(int)CCInput.STRAFE_UP] = KeyCode.E;
-            m_input_kc[(int)CCInput.STRAFE_DOWN] = KeyCode.C;
-            m_input_kc[(int)CCInput.ROLL_LEFT] = KeyCode.Q;
-            m_input_kc[(int)CCInput.ROLL_RIGHT] = KeyCode.R;
+            m_input_kc[(int)CCInput.MOVE_LEFT] = KeyCode.A;
+            m_input_kc[(int)CCInput.MOVE_RIGHT] = KeyCode.D;
+            m_input_kc[(int)CCInput.MOVE_FORE] = KeyCode.W;
+            m_input_kc[(int)CCInput.MOVE_BACK] = KeyCode.S;
+            m_input_kc[(int)CCInput.MOVE_UP] = KeyCode.E;
+            m_input_kc[(int)CCInput.MOVE_DOWN] = KeyCode.C;
+            m_input_kc[(int)CCInput.TURN_ROLL_LEFT] = KeyCode.Q;
+            m_input_kc[(int)CCInput.TURN_ROLL_RIGHT] = KeyCode.R;
         }
 
         // Keyboard and mouse
         else
         {
             // Action buttons
-            m_input_kc[(int)CCInput.FIRE_PRIMARY] = KeyCode.Mouse0;
+            m_input_kc[(int)CCInput.FIRE_WEAPON] = KeyCode.Mouse0;
             m_input_kc[(int)CCInput.FIRE_SECONDARY] = KeyCode.Mouse1;
             m_input_kc[(int)CCInput.FIRE_FLARE] = KeyCode.Mouse4;
             m_input_kc_alt[(int)CCInput.FIRE_FLARE] = KeyCode.R;
-            m_input_kc[(int)CCInput.BOOST] = KeyCode.Mouse2;
-            m_input_kc[(int)CCInput.FLIP_INVERT] = KeyCode.F;
-            m_input_kc[(int)CCInput.FLIP_180] = KeyCode.H;
+            m_input_kc[(int)CCInput.USE_BOOST] = KeyCode.Mouse2;
             // Weapon cycling on the mouse wheel
-            m_input_kc_alt[(int)CCInput.WEAPON_PREV] = (KeyCode)MOUSE_WHEEL_NEG;
-            m_input_kc_alt[(int)CCInput.WEAPON_NEXT] = (KeyCode)MOUSE_WHEEL_POS;
+            m_input_kc_alt[(int)CCInput.SWITCH_WEAPON] = (KeyCode)MOUSE_WHEEL_POS;
             // Main controls
-            m_input_kc[(int)CCInput.STRAFE_LEFT] = KeyCode.A;
-            m_input_kc[(int)CCInput.STRAFE_RIGHT] = KeyCode.D;
-            m_input_kc[(int)CCInput.FORWARD] = KeyCode.W;
-            m_input_kc[(int)CCInput.REVERSE] = KeyCode.S;
-            m_input_kc[(int)CCInput.STRAFE_UP] = KeyCode.Space;
-            m_input_kc[(int)CCInput.STRAFE_DOWN] = KeyCode.LeftShift;
-            m_input_kc[(int)CCInput.ROLL_LEFT] = KeyCode.Q;
-            m_input_kc[(int)CCInput.ROLL_RIGHT] = KeyCode.E;
+            m_input_kc[(int)CCInput.MOVE_LEFT] = KeyCode.A;
+            m_input_kc[(int)CCInput.MOVE_RIGHT] = KeyCode.D;
+            m_input_kc[(int)CCInput.MOVE_FORE] = KeyCode.W;
+            m_input_kc[(int)CCInput.MOVE_BACK] = KeyCode.S;
+            m_input_kc[(int)CCInput.MOVE_UP] = KeyCode.Space;
+            m_input_kc[(int)CCInput.MOVE_DOWN] = KeyCode.LeftShift;
+            m_input_kc[(int)CCInput.TURN_ROLL_LEFT] = KeyCode.Q;
+            m_input_kc[(int)CCInput.TURN_ROLL_RIGHT] = KeyCode.E;
         }
 
         // Turning
-        m_input_kc[(int)CCInput.YAW_LEFT] = KeyCode.LeftArrow;
-        m_input_kc[(int)CCInput.YAW_RIGHT] = KeyCode.RightArrow;
-        m_input_kc[(int)CCInput.PITCH_DOWN] = KeyCode.DownArrow;
-        m_input_kc[(int)CCInput.PITCH_UP] = KeyCode.UpArrow;
+        m_input_kc[(int)CCInput.TURN_LEFT] = KeyCode.LeftArrow;
+        m_input_kc[(int)CCInput.TURN_RIGHT] = KeyCode.RightArrow;
+        m_input_kc[(int)CCInput.TURN_DOWN] = KeyCode.DownArrow;
+        m_input_kc[(int)CCInput.TURN_UP] = KeyCode.UpArrow;
         // Weapon select
-        m_input_kc[(int)CCInput.WEAPON_NEXT] = KeyCode.Alpha1;
-        m_input_kc[(int)CCInput.WEAPON_PREV] = KeyCode.Alpha2;
+        m_input_kc[(int)CCInput.SWITCH_WEAPON] = KeyCode.Alpha1;
         // Menu buttons
         m_input_kc[(int)CCInput.MENU_LEFT] = KeyCode.LeftArrow;
         m_input_kc[(int)CCInput.MENU_RIGHT] = KeyCode.RightArrow;
@@ -355,9 +343,9 @@ public static class Controls
         m_input_kc[(int)CCInput.MENU_DOWN] = KeyCode.DownArrow;
             m_input_kc[(int)CCInput.MENU_SELECT] = KeyCode.Return;
             m_input_kc_alt[(int)CCInput.MENU_SELECT] = KeyCode.Mouse0;
-        m_input_kc[(int)CCInput.BACK] = KeyCode.Escape;
-        m_input_kc[(int)CCInput.START] = KeyCode.Escape;
-            m_input_kc_alt[(int)CCInput.START] = KeyCode.Pause;
+        m_input_kc[(int)CCInput.MENU_BACK] = KeyCode.Escape;
+        m_input_kc[(int)CCInput.PAUSE] = KeyCode.Escape;
+            m_input_kc_alt[(int)CCInput.PAUSE] = KeyCode.Pause;
     }
 
     /// <summary>
@@ -366,23 +354,23 @@ public static class Controls
     /// </summary>
     public static void InvertAllY()
     {
-        KeyCode temp = m_input_kc[(int)CCInput.PITCH_UP];
-        m_input_kc[(int)CCInput.PITCH_UP] = m_input_kc[(int)CCInput.PITCH_DOWN];
-        m_input_kc[(int)CCInput.PITCH_DOWN] = temp;
+        KeyCode temp = m_input_kc[(int)CCInput.TURN_UP];
+        m_input_kc[(int)CCInput.TURN_UP] = m_input_kc[(int)CCInput.TURN_DOWN];
+        m_input_kc[(int)CCInput.TURN_DOWN] = temp;
 
-        temp = m_input_kc_alt[(int)CCInput.PITCH_UP];
-        m_input_kc_alt[(int)CCInput.PITCH_UP] = m_input_kc_alt[(int)CCInput.PITCH_DOWN];
-        m_input_kc_alt[(int)CCInput.PITCH_DOWN] = temp;
+        temp = m_input_kc_alt[(int)CCInput.TURN_UP];
+        m_input_kc_alt[(int)CCInput.TURN_UP] = m_input_kc_alt[(int)CCInput.TURN_DOWN];
+        m_input_kc_alt[(int)CCInput.TURN_DOWN] = temp;
 
         // Temporary copy, because Copy overwrites the destination in place.
         RWInput rwi = new RWInput();
-        rwi.Copy(m_input_joy[(int)CCInput.PITCH_UP]);
-        m_input_joy[(int)CCInput.PITCH_UP].Copy(m_input_joy[(int)CCInput.PITCH_DOWN]);
-        m_input_joy[(int)CCInput.PITCH_DOWN].Copy(rwi);
+        rwi.Copy(m_input_joy[(int)CCInput.TURN_UP]);
+        m_input_joy[(int)CCInput.TURN_UP].Copy(m_input_joy[(int)CCInput.TURN_DOWN]);
+        m_input_joy[(int)CCInput.TURN_DOWN].Copy(rwi);
 
-        rwi.Copy(m_input_joy_alt[(int)CCInput.PITCH_UP]);
-        m_input_joy_alt[(int)CCInput.PITCH_UP].Copy(m_input_joy_alt[(int)CCInput.PITCH_DOWN]);
-        m_input_joy_alt[(int)CCInput.PITCH_DOWN].Copy(rwi);
+        rwi.Copy(m_input_joy_alt[(int)CCInput.TURN_UP]);
+        m_input_joy_alt[(int)CCInput.TURN_UP].Copy(m_input_joy_alt[(int)CCInput.TURN_DOWN]);
+        m_input_joy_alt[(int)CCInput.TURN_DOWN].Copy(rwi);
     }
 
     public static void ResetControlJoy(int idx)
@@ -643,12 +631,12 @@ public static class Controls
     }
 
     /// <summary>
-    /// Mouse buttons on main inputs obey the mouse option. Menu slots (NUM_MAIN and above) ignore
+    /// Mouse buttons on main inputs obey the mouse option. Menu slots (MENU_UP and above) ignore
     /// it, so Mouse0 still selects in menus with the mouse turned off.
     /// </summary>
     public static bool CanUseKBControl(CCInput cc_type)
     {
-        if ((int)cc_type < (int)CCInput.NUM_MAIN)
+        if ((int)cc_type < (int)CCInput.MENU_UP)
         {
             if (m_input_kc[(int)cc_type] == KeyCode.Mouse0 || m_input_kc[(int)cc_type] == KeyCode.Mouse1 || m_input_kc[(int)cc_type] == KeyCode.Mouse2)
             {
@@ -660,7 +648,7 @@ public static class Controls
 
     public static bool CanUseKBControlAlt(CCInput cc_type)
     {
-        if ((int)cc_type < (int)CCInput.NUM_MAIN)
+        if ((int)cc_type < (int)CCInput.MENU_UP)
         {
             if (m_input_kc_alt[(int)cc_type] == KeyCode.Mouse0 || m_input_kc_alt[(int)cc_type] == KeyCode.Mouse1 || m_input_kc_alt[(int)cc_type] == KeyCode.Mouse2)
             {
@@ -771,10 +759,10 @@ public static class Controls
     // (or the other, it checks both)
     public static bool JoyStickMaxMove()
     {
-        float up = m_input_joy[(int)CCInput.FORWARD].Value();
-        float down = m_input_joy[(int)CCInput.REVERSE].Value();
-        float left = m_input_joy[(int)CCInput.STRAFE_LEFT].Value();
-        float right = m_input_joy[(int)CCInput.STRAFE_RIGHT].Value();
+        float up = m_input_joy[(int)CCInput.MOVE_FORE].Value();
+        float down = m_input_joy[(int)CCInput.MOVE_BACK].Value();
+        float left = m_input_joy[(int)CCInput.MOVE_LEFT].Value();
+        float right = m_input_joy[(int)CCInput.MOVE_RIGHT].Value();
         Vector2 dir = Mathf.Max(up, down) * Vector2.up + Mathf.Max(left, right) * Vector2.right;
         // 0.95 is compared against the squared length, so the stick must reach about 0.975
         // combined travel.
@@ -782,10 +770,10 @@ public static class Controls
     }
     public static bool JoyStickMaxTurn()
     {
-        float up = m_input_joy[(int)CCInput.PITCH_UP].Value();
-        float down = m_input_joy[(int)CCInput.PITCH_DOWN].Value();
-        float left = m_input_joy[(int)CCInput.YAW_LEFT].Value();
-        float right = m_input_joy[(int)CCInput.YAW_RIGHT].Value();
+        float up = m_input_joy[(int)CCInput.TURN_UP].Value();
+        float down = m_input_joy[(int)CCInput.TURN_DOWN].Value();
+        float left = m_input_joy[(int)CCInput.TURN_LEFT].Value();
+        float right = m_input_joy[(int)CCInput.TURN_RIGHT].Value();
         Vector2 dir = Mathf.Max(up, down) * Vector2.up + Mathf.Max(left, right) * Vector2.right;
         return dir.sqrMagnitude > 0.95f;
     }

@@ -645,5 +645,26 @@ public partial class UIManager
 			}
 		}
 	}
+
+	/// <summary>
+	/// Turns every quad drawn since first_quad by rad about pivot (screen position). The turn is
+	/// counter-clockwise in vertex space (y up), so DrawWavesFan's top-left corner shape turned by
+	/// 3*pi/2, pi and pi/2 lands on the top-right, bottom-right and bottom-left corners.
+	/// </summary>
+	public void PreviousQuadsRotate(int first_quad, Vector2 pivot, float rad)
+	{
+		float sine = Mathf.Sin(rad);
+		float cosine = Mathf.Cos(rad);
+		float px = pivot.x;
+		float py = -pivot.y;
+
+		for (int i = first_quad * 4; i < m_quad_index * 4; i++)
+		{
+			float x = m_vertices[i].x - px;
+			float y = m_vertices[i].y - py;
+			m_vertices[i].x = px + cosine * x - sine * y;
+			m_vertices[i].y = py + sine * x + cosine * y;
+		}
+	}
 }
 }

@@ -811,7 +811,7 @@ public partial class UIManager
 			// selection, so resting on one item does not repeat the sound every frame.
 			if( m_mouse_menu_selection != m_menu_selection )
 			{
-				GameManager.m_audio_layer.PlayCue2D((int)SFXID.click_nav, 1.0f, 0.0f);
+				GameManager.m_audio_layer.PlayCue2D((int)SoundEffect.click_nav, 1.0f, 0.0f);
 			}
 
 			// The mouse selection is copied even when it is unchanged, so the menu selection
@@ -877,6 +877,195 @@ public partial class UIManager
 		}
 
 		return false;
+	}
+
+	// Takes the next free pool slot; with all MAX_ELEMENTS alive the request is dropped
+	public void CreateUIElement(Vector2 pos, int sort, UIElementType type, string msg = "", string header = "", float time = -1f)
+	{
+		for (int i = 0; i < MAX_ELEMENTS; i++)
+		{
+			int e = (m_next_element + i) % MAX_ELEMENTS;
+			if (!m_ui_element[e].m_alive)
+			{
+				m_ui_element[e].Init(pos, sort, type, msg, header, time);
+				m_next_element = (e + 1) % MAX_ELEMENTS;
+				return;
+			}
+		}
+		Debug.Log("No free UI element for " + type);
+	}
+
+	public void DestroyAll()
+	{
+		for (int i = 0; i < MAX_ELEMENTS; i++)
+		{
+			m_ui_element[i].m_alive = false;
+		}
+		m_sl_num = 0;
+		m_sl_prev_valid = false;
+	}
+
+	public void DestroyType(UIElementType type)
+	{
+		for (int i = 0; i < MAX_ELEMENTS; i++)
+		{
+			if (m_ui_element[i].m_alive && m_ui_element[i].m_type == type)
+			{
+				m_ui_element[i].m_alive = false;
+			}
+		}
+	}
+
+	public bool TypeExists(UIElementType type)
+	{
+		for (int i = 0; i < MAX_ELEMENTS; i++)
+		{
+			if (m_ui_element[i].m_alive && m_ui_element[i].m_type == type)
+			{
+				return true;
+			}
+		}
+		return false;
+	}
+
+	// m_sorter[j] becomes live element j's place in draw order (-1 when dead); equal sort values
+	// keep slot order because a taken place pushes the later element one further
+	public void SortUIElements()
+	{
+		m_num_elements = 0;
+		for (int j = 0; j < MAX_ELEMENTS; j++)
+		{
+			m_sort_used[j] = false;
+			m_sorter[j] = -1;
+			if (m_ui_element[j].m_alive)
+			{
+				m_num_elements++;
+			}
+		}
+
+		for (int j = 0; j < MAX_ELEMENTS; j++)
+		{
+			if (!m_ui_element[j].m_alive)
+				continue;
+
+			int place = 0;
+			for (int k = 0; k < MAX_ELEMENTS; k++)
+			{
+				if (m_ui_element[k].m_alive && m_ui_element[k].m_sort < m_ui_element[j].m_sort)
+					place++;
+			}
+			while (m_sort_used[place])
+				place++;
+			m_sort_used[place] = true;
+			m_sorter[j] = place;
+		}
+	}
+
+	//=========================================================================
+	// Selection list: the menu items drawn last frame, entry i at screen position m_sl_pos[i]
+	// (y down) standing for menu selection m_sl_menu_select[i]. Draw empties it and the elements
+	// add their items as they draw.
+	//=========================================================================
+	public void InitSelectionList()
+	{
+		m_sl_pos = new Vector2[MAX_SL];
+		m_sl_menu_select = new int[MAX_SL];
+		m_sl_num = 0;
+		m_sl_prev_valid = false;
+	}
+
+	/// <summary>
+	/// Menu directions move m_menu_selection to the item that lies best that way from the current
+	/// one (distance over how straight ahead, within 60 degrees) and hand control back from the
+	/// mouse. Left and right navigate only while StateManager.option_dir leaves them to the menu.
+	/// With no known current item the first one is taken.
+	/// </summary>
+	public void ControllerMenu()
+	{
+		Vector2 dir = Vector2.zero;
+		if (Controls.JustPressed(CCInput.MENU_UP))
+			dir.y = -1f;
+		else if (Controls.JustPressed(CCInput.MENU_DOWN))
+			dir.y = 1f;
+		else if (!StateManager.option_dir && Controls.JustPressed(CCInput.MENU_LEFT))
+			dir.x = -1f;
+		else if (!StateManager.option_dir && Controls.JustPressed(CCInput.MENU_RIGHT))
+			dir.x = 1f;
+
+		if (dir == Vector2.zero || m_sl_num == 0)
+			return;
+
+		m_menu_use_mouse = false;
+		for (int i = 0; i < m_sl_num; i++)
+		{
+			if (m_sl_menu_select[i] == m_menu_selection)
+			{
+				m_sl_prev_pos = m_sl_pos[i];
+				m_sl_prev_valid = true;
+			}
+		}
+
+		int best = m_sl_prev_valid ? -1 : 0;
+		for (int i = 0; i < m_sl_num && m_sl_prev_valid; i++)
+		{
+			Vector2 d = m_sl_pos[i] - m_sl_prev_pos;
+			float dist = d.magnitude;
+			m_sl_score[i] = -1f;
+			if (m_sl_menu_select[i] == m_menu_selection || dist < 1f)
+				continue;
+
+			m_sl_dir[i] = d / dist;
+			float ahead = m_sl_dir[i].x * dir.x + m_sl_dir[i].y * dir.y;
+			if (ahead < 0.5f)
+				continue;
+
+			m_sl_score[i] = dist / ahead;
+			if (best < 0 || m_sl_score[i] < m_sl_score[best])
+				best = i;
+		}
+
+		if (best > -1)
+		{
+			m_menu_selection = m_sl_menu_select[best];
+			m_sl_prev_pos = m_sl_pos[best];
+			m_sl_prev_valid = true;
+			GameManager.m_audio_layer.PlayCue2D((int)SoundEffect.click_nav, 1.0f, 0.0f);
+		}
+	}
+
+	// Half size of the box around an item's position that counts as pointing at it
+	const float SL_MOUSE_HALF_W = 240f;
+	const float SL_MOUSE_HALF_H = 20f;
+
+	/// <summary>
+	/// Turns the mouse pixel position into UI units (SCREEN_CENTER origin, y down, the UI camera's
+	/// half height) and sets m_mouse_menu_selection to the nearest item whose box holds the
+	/// pointer; otherwise it is left as is (StateManager clears it each frame). A mouse that moves
+	/// takes menu control back from the controller.
+	/// </summary>
+	public void FindMousePosition()
+	{
+		Vector2 raw = new Vector2(Input.mousePosition.x, Input.mousePosition.y);
+		if ((raw - m_raw_mouse_pos).sqrMagnitude > 4f)
+		{
+			m_menu_use_mouse = true;
+		}
+		m_raw_mouse_pos = raw;
+
+		float units_per_pixel = 2f * gm.m_ui_camera.orthographicSize / Screen.height;
+		m_mouse_pos.x = SCREEN_CENTER.x + (raw.x - Screen.width * 0.5f) * units_per_pixel;
+		m_mouse_pos.y = SCREEN_CENTER.y + (Screen.height * 0.5f - raw.y) * units_per_pixel;
+
+		float best = float.MaxValue;
+		for (int i = 0; i < m_sl_num; i++)
+		{
+			Vector2 d = m_sl_pos[i] - m_mouse_pos;
+			if (Mathf.Abs(d.x) < SL_MOUSE_HALF_W && Mathf.Abs(d.y) < SL_MOUSE_HALF_H && d.sqrMagnitude < best)
+			{
+				best = d.sqrMagnitude;
+				m_mouse_menu_selection = m_sl_menu_select[i];
+			}
+		}
 	}
 } // end class
 

@@ -609,6 +609,87 @@ namespace Overload
 			m_url_drawing.EndDrawing(m_quad_index);
 		}
 
+		BackgroundImages m_bg_image = BackgroundImages.NUM;		// NUM: no background chosen yet
+
+		/// <summary>
+		/// Called once a frame after Update. The BG layer gets the background image and the BASE
+		/// layer the live elements from low to high sort value, so higher ones land on top. The
+		/// selection list is emptied first; the elements refill it as they draw, for the next
+		/// frame's FindMousePosition and ControllerMenu.
+		/// </summary>
+		public void Draw()
+		{
+			m_sl_num = 0;
+			for (int i = 0; i < url.Length; i++)
+			{
+				StartDrawing(url[i]);
+				if (i == (int)UIRenderLayer.BG)
+				{
+					DrawBackground();
+				}
+				else if (i == (int)UIRenderLayer.BASE)
+				{
+					for (int place = 0; place < m_num_elements; place++)
+						for (int j = 0; j < MAX_ELEMENTS; j++)
+							if (m_ui_element[j].m_alive && m_sorter[j] == place)
+								m_ui_element[j].Draw();
+				}
+				EndDrawing();
+			}
+		}
+
+		/// <summary>
+		/// The image goes on the BG layer's material; its quad samples the whole texture.
+		/// </summary>
+		public void ShowBackground(BackgroundImages img)
+		{
+			Texture tex = gm.m_ui_bg_texture[(int)img];
+			url[(int)UIRenderLayer.BG].GetComponent<Renderer>().material.mainTexture = tex;
+			bg_ratio = (float)tex.width / (float)tex.height;
+			m_bg_image = img;
+			m_bg_fade = false;
+			ui_bg_fade = 0f;
+		}
+
+		// The background fades out over half a second of UI time
+		public void HideBackground()
+		{
+			m_bg_fade = true;
+		}
+
+		// One quad covering the whole view at the image's aspect ratio (cropped, never stretched)
+		void DrawBackground()
+		{
+			if (m_bg_fade)
+				ui_bg_fade = Mathf.Min(1f, ui_bg_fade + RUtility.FRAMETIME_UI * 2f);
+			m_bg_alpha = 1f - ui_bg_fade;
+			if (m_bg_image == BackgroundImages.NUM || m_bg_alpha <= 0f || m_quad_index >= m_num_total_quads)
+				return;
+
+			float h = TOP_OFFSET;
+			float w = h * bg_ratio;
+			float view_w = TOP_OFFSET * Screen.width / Screen.height;
+			if (w < view_w)
+			{
+				w = view_w;
+				h = w / bg_ratio;
+			}
+
+			Color c = m_col_white;
+			c.a = m_bg_alpha;
+			int bi = m_quad_index * 4;
+			m_vertices[bi + 0] = new Vector3(SCREEN_CENTER.x - w, -SCREEN_CENTER.y - h, m_z_offset);
+			m_vertices[bi + 1] = new Vector3(SCREEN_CENTER.x - w, -SCREEN_CENTER.y + h, m_z_offset);
+			m_vertices[bi + 2] = new Vector3(SCREEN_CENTER.x + w, -SCREEN_CENTER.y + h, m_z_offset);
+			m_vertices[bi + 3] = new Vector3(SCREEN_CENTER.x + w, -SCREEN_CENTER.y - h, m_z_offset);
+			m_colors[bi + 0] = m_colors[bi + 1] = m_colors[bi + 2] = m_colors[bi + 3] = c;
+			m_uvs[bi + 0] = new Vector2(0f, 0f);
+			m_uvs[bi + 1] = new Vector2(0f, 1f);
+			m_uvs[bi + 2] = new Vector2(1f, 1f);
+			m_uvs[bi + 3] = new Vector2(1f, 0f);
+			m_quad_index++;
+		}
+
 
 		// ---------------------------------------- non-rotated text stuff
 

@@ -116,7 +116,7 @@ namespace UnityEngine
 			foreach (var r in s_Resources.Values.ToArray()) if (r is GameObject) Object.DestroyNow(r);
 			s_Objects.Clear(); s_Destroys.Clear(); s_Scenes.Clear(); s_Resources.Clear(); s_Labels.Clear();
 			s_PendingLevel = -1; QuitRequested = false;
-			Time.Reset(); Input.Reset(); Application.Reset();
+			Time.Reset(); Input.Reset(); Application.Reset(); Physics.ResetState();
 		}
 
 		public static void SetKeys(params KeyCode[] held) { Input.s_NextKeys = new HashSet<KeyCode>(held); }

@@ -97,7 +97,7 @@ namespace UnityEngine
 			{
 				if (comp is Transform) { Debug.LogError("Destroying the transform component is not allowed."); return; }
 				DestroyComponent(comp);
-				comp.m_GameObject.m_Components.Remove(comp);
+				comp.m_GameObject.m_Components.RemoveAll(c => (object)c == comp);
 			}
 			else { obj.m_Destroyed = true; obj.OnEngineDestroy(); }
 		}

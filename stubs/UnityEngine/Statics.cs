@@ -119,6 +119,10 @@ namespace UnityEngine
 		public static AnisotropicFiltering anisotropicFiltering { get; set; } = AnisotropicFiltering.Enable;
 	}
 
+	public sealed class GUIStyleState { public Color textColor = Color.white; }
+	public sealed class GUIStyle { public GUIStyleState normal = new GUIStyleState(); }
+	public sealed class GUISkin { public GUIStyle label = new GUIStyle(); }
+	public static class GUI { public static GUISkin skin { get; set; } = new GUISkin(); }
 	public sealed class GUILayoutOption { }
 	public static class GUILayout
 	{

@@ -114,7 +114,7 @@ namespace UnityEngine
 		}
 		internal void DetachFromParent()
 		{
-			if (m_Parent != null) m_Parent.m_Children.Remove(this);
+			if (m_Parent != null) m_Parent.m_Children.RemoveAll(c => (object)c == this);
 			m_Parent = null;
 		}
 		public void DetachChildren() { foreach (var c in m_Children.ToArray()) c.parent = null; }
