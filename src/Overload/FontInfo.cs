@@ -2,19 +2,6 @@ using UnityEngine;
 
 namespace Overload
 {
-	// One glyph of a bitmap font: its rectangle on the font sheet (pixels, top-left origin),
-	// where it sits relative to the pen and how far the pen then moves
-	public struct CharInfo
-	{
-		public int x;
-		public int y;
-		public int width;
-		public int height;
-		public int xoffset;
-		public int yoffset;
-		public int xadvance;
-	}
-
 	public class FontInfo
 	{
 		public const int NUM_CHARS = 256;
@@ -23,7 +10,7 @@ namespace Overload
 		public int char_res_h;
 		public int char_height;			// line height in pixels
 		public int char_base;			// baseline, from the top of the line
-		public CharInfo[] char_infos = new CharInfo[NUM_CHARS];
+		public CharacterInfo[] char_infos = new CharacterInfo[NUM_CHARS];
 
 		// Per character code, in text units (see InitTextUVs) and atlas UVs
 		public Vector2[] text_offset = new Vector2[NUM_CHARS];
@@ -48,7 +35,7 @@ namespace Overload
 
 			for (int i = 0; i < NUM_CHARS; i++)
 			{
-				CharInfo ci = char_infos[i];
+				CharacterInfo ci = char_infos[i];
 
 				text_offset[i].x = ci.xoffset * unit;
 				text_offset[i].y = ci.yoffset * unit;
