@@ -1,8 +1,11 @@
 // The host's part: builds the objects a scene would hold, runs frames and feeds input read from
-// standard input, then prints what the screen would show.
+// standard input, then prints what the screen would show (the level viewer, or the game with "game").
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using Overload;
+using Rewired;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -10,6 +13,7 @@ public static class Program
 {
 	public static int Main(string[] args)
 	{
+		if (args.Length > 0 && args[0] == "game") return Game(args.Length > 1 ? args[1] : Path.Combine("example", "data-game"));
 		string dataPath = args.Length > 0 ? args[0] : Path.Combine("example", "data");
 		EngineHost.PersistentDataPath = Path.GetFullPath(dataPath);
 		ViewerScene.Build();
@@ -49,6 +53,90 @@ public static class Program
 		}
 		EngineHost.ApplicationQuit();
 		return 0;
+	}
+
+	// The game: scene 0 loaded, then one command a line (keys, frames, mouse, joy) until the game quits.
+	static int Game(string dataPath)
+	{
+		EngineHost.PersistentDataPath = Path.GetFullPath(dataPath);
+		var pad = ReInput.controllers.AddJoystick("Gamepad", 6, 16, true);
+		GameScenes.Register();
+		EngineHost.LoadScene(0);
+		GameFrame();
+		PrintGame();
+		string line;
+		while (!EngineHost.QuitRequested && (line = Console.ReadLine()) != null)
+		{
+			var words = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+			if (words.Length == 0) continue;
+			Console.WriteLine("> " + line);
+			switch (words[0])
+			{
+				case "keys":
+					// Held for the given number of frames (default one), then released for two frames (the controls
+					// count a release over two updates, so a tap right after one would be lost).
+					EngineHost.SetKeys(words.Length > 1 ? words[1].Split(',').Select(k => (KeyCode)Enum.Parse(typeof(KeyCode), k)).ToArray() : new KeyCode[0]);
+					for (int i = words.Length > 2 ? int.Parse(words[2]) : 1; i > 0 && !EngineHost.QuitRequested; i--) GameFrame();
+					EngineHost.SetKeys();
+					for (int i = 2; i > 0 && !EngineHost.QuitRequested; i--) GameFrame();
+					break;
+				case "frames":
+					for (int i = int.Parse(words[1]); i > 0 && !EngineHost.QuitRequested; i--) GameFrame();
+					break;
+				case "mouse":
+					// Unity's mouse axes: the move since the last position, 0.1 per pixel.
+					float x = float.Parse(words[1], CultureInfo.InvariantCulture), y = float.Parse(words[2], CultureInfo.InvariantCulture);
+					EngineHost.SetAxis("Mouse X", (x - Input.mousePosition.x) * 0.1f);
+					EngineHost.SetAxis("Mouse Y", (y - Input.mousePosition.y) * 0.1f);
+					EngineHost.SetMouse(x, y, words.Length > 3 ? int.Parse(words[3]) : 0);
+					GameFrame();
+					EngineHost.SetMouse(x, y, 0);
+					EngineHost.SetAxis("Mouse X", 0f);
+					EngineHost.SetAxis("Mouse Y", 0f);
+					for (int i = 2; i > 0 && !EngineHost.QuitRequested; i--) GameFrame();
+					break;
+				case "joy":
+					// The pad keeps the value until it is set again.
+					ReInput.controllers.AdvanceFrame();
+					float v = float.Parse(words[3], CultureInfo.InvariantCulture);
+					if (words[1] == "button") pad.SetButton(int.Parse(words[2]), v != 0f);
+					else pad.SetAxis(int.Parse(words[2]), v);
+					EngineHost.RunFrame();
+					break;
+				default:
+					Console.WriteLine("unknown command");
+					continue;
+			}
+			PrintGame();
+		}
+		EngineHost.ApplicationQuit();
+		return 0;
+	}
+
+	static void GameFrame()
+	{
+		ReInput.controllers.AdvanceFrame();
+		EngineHost.RunFrame();
+	}
+
+	static void PrintGame()
+	{
+		Console.WriteLine("state {0}{1}", StateManager.m_game_state, StateManager.m_game_state == GameState.GAMEPLAY && StateManager.m_paused ? " (paused)" : "");
+		var uim = GameManager.m_ui_manager;
+		if (uim != null)
+			foreach (var e in uim.m_ui_element.Where(e => e.m_alive).OrderBy(e => e.m_sort))
+			{
+				Console.WriteLine("ui {0}{1}{2}", e.m_type, e.m_header != "" ? " [" + e.m_header + "]" : "", e.m_message != "" ? ": " + e.m_message : "");
+				foreach (var row in e.m_rows) Console.WriteLine("  " + row);
+			}
+		var ship = GameManager.m_player_ship;
+		if (StateManager.m_game_state == GameState.GAMEPLAY && ship)
+		{
+			Console.WriteLine("ship hitpoints {0:0.#} energy {1:0.#} weapon {2} missile {3} x{4} ammo {5}{6}", ship.m_hitpoints, ship.m_energy, PlayerShip.m_weapon_type,
+				PlayerShip.m_missile_type, PlayerShip.m_missile_ammo.ElementAtOrDefault((int)PlayerShip.m_missile_type), PlayerShip.m_ammo, ship.m_dying ? " (dying)" : ship.m_dead ? " (dead)" : "");
+			foreach (var msg in GameManager.m_msg_strings.Where(m => m != "")) Console.WriteLine("hud " + msg);
+		}
+		foreach (var label in EngineHost.GuiLabels.Where(l => !string.IsNullOrEmpty(l))) Console.WriteLine("debug " + label);
 	}
 
 	static GameObject Find(string name)

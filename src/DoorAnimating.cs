@@ -118,7 +118,7 @@ public class DoorAnimating : DoorBase
                 float closing_percent = 0.0f;
                 AnimatorStateInfo anim_state_info = c_anim.GetCurrentAnimatorStateInfo(0);
                 closing_percent = anim_state_info.normalizedTime;
-                closing_percent = anim_state_info.length - closing_percent;
+                closing_percent = 1f - Mathf.Clamp01(closing_percent);
                 c_anim.Play(ANIM_CLOSE_REV, 0, closing_percent);
                 m_anim_state = DoorAnimState.OPEN;
             }

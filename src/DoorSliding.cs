@@ -115,10 +115,6 @@ public class DoorSliding : DoorBase
             m_openness = Mathf.Max(0.0f, m_openness - Time.deltaTime);
         }
 
-        // The open timer is lowered a second time here, so after Update it runs down at twice real
-        // time.
-        m_open_timer = Mathf.Max(0.0f, m_open_timer - Time.deltaTime);
-
         // The Hermite curve eases the slide in and out; both halves move the same distance in
         // opposite directions from the centre.
         door_left.position = c_transform.position + c_transform.right * (-Mathfx.Hermite(0.0f, 1.0f, m_openness) * m_open_distance);

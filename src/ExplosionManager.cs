@@ -332,12 +332,6 @@ public class ExplosionManager{
 	//apply explosion properties to particle systems
 	public static void ApplyExplosionPropsToAllPS(GameObject go, ExplosionProps ep)
 	{
-		foreach(ParticleSystem ps in go.GetComponents<ParticleSystem>()) 
-		{
-			ApplyExplosionProps(ps, ep);
-		}
-		// Includes the root again, so root systems get the props applied twice and the multipliers
-		// squared.
 		foreach(ParticleSystem ps in go.GetComponentsInChildren<ParticleSystem>()) 
 		{
 			ApplyExplosionProps(ps, ep);
@@ -356,11 +350,6 @@ public class ExplosionManager{
 	//emit all particles
 	public static void EmitAllParticles(GameObject go, int count)
 	{
-		foreach(ParticleSystem ps in go.GetComponents<ParticleSystem>())
-		{
-			ps.Emit(count);
-		}
-		// Root systems also come back from GetComponentsInChildren and emit count twice.
 		foreach(ParticleSystem ps in go.GetComponentsInChildren<ParticleSystem>()) 
 		{
 			ps.Emit(count);

@@ -317,6 +317,9 @@ public class GameManager : MonoBehaviour
             m_url[i].c_mesh.bounds = new Bounds(m_ui_camera.transform.position, Vector3.one * 10000.0f);
             m_url[i].DrawFinal();
         }
+
+        // The frame's sounds are played: cooldowns run down and the next free source is found
+        m_audio_layer.UpdateAudio();
     }
 
 

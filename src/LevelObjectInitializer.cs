@@ -63,7 +63,7 @@ public class LevelObjectInitializer : MonoBehaviour
             }
         }
 
-        LevelObjectInitializerAvatar[] Avatars = Instances.GetComponentsInChildren<LevelObjectInitializerAvatar>();
+        LevelObjectInitializerAvatar[] Avatars = Instances.GetComponentsInChildren<LevelObjectInitializerAvatar>(true);
         // a) an instance must be separately instantiated
         // b) an instance then _may_ be parented to a container based on its category
         // c) an instance then needs to be initialized with any yet-unresolved 

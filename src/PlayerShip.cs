@@ -281,7 +281,7 @@ public class PlayerShip : MonoBehaviour
 
         SCREEN_FOV = DEFAULT_FOV[StateManager.opt_fov] / screen_scale_factor; 
 
-        if (!GameManager.vr_active)
+        if (!GameManager.VR_ACTIVE)
             c_camera.fieldOfView = SCREEN_FOV;
     }
 
@@ -1202,7 +1202,7 @@ public class PlayerShip : MonoBehaviour
         //orient the camera
         Quaternion camera_tweak = c_trans_ship.rotation;
 
-        if (!GameManager.vr_active)
+        if (!GameManager.VR_ACTIVE)
         {
             camera_tweak = AngleSpreadX(camera_tweak, camera_shake.x);
             camera_tweak = AngleSpreadY(camera_tweak, camera_shake.y);
@@ -1211,7 +1211,7 @@ public class PlayerShip : MonoBehaviour
         }
 
         c_cam_controller.transform.rotation = camera_tweak;
-        if (!GameManager.vr_active)
+        if (!GameManager.VR_ACTIVE)
             c_camera.fieldOfView = SCREEN_FOV * m_zoom_amt + m_boost_zoom * 5f;
 
 
@@ -1663,9 +1663,9 @@ public class PlayerShip : MonoBehaviour
             case WeaponType.IMPULSE:
             case WeaponType.VORTEX:
             case WeaponType.THUNDERBOLT:
+            case WeaponType.REFLEX:
                 return m_energy > 0f;
             case WeaponType.DRILLER:
-            case WeaponType.REFLEX:
             case WeaponType.FLAK_CANNON:
                 return m_ammo > 0;
         }

@@ -470,19 +470,17 @@ public partial class Robot : MonoBehaviour
     private bool UpdateVisibility()
     {
         // Only one frame in eight (staggered by robot_id) does a raycast; other frames return the
-        // cached prior_target_visible.
+        // last test's result, cached in target_visible. prior_target_visible is last frame's value.
+        prior_target_visible = target_visible;
         if ((robot_id + Time.frameCount) % 8 != 0)
         {
-            return prior_target_visible;
+            return target_visible;
         }
         // Beyond 80 units the raycast is skipped and the cached value stands.
         if (target_dist > 80f)
         {
-            return prior_target_visible;
+            return target_visible;
         }
-        // The cache takes the value from before this test, so the next skipped frames repeat the
-        // previous result rather than this one.
-        prior_target_visible = target_visible;
         bool result = false;
         int layerMask = 147968;
         RaycastHit hitInfo = default(RaycastHit);

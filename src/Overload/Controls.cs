@@ -861,8 +861,8 @@ public static class Controls
                         CCInput idx = (CCInput)(int)Enum.Parse(typeof(CCInput), line);
                         if (idx != CCInput.NUM)
                         {
-                            ReadRWI(sr, i);
-                            ReadRWIAlt(sr, i);
+                            ReadRWI(sr, (int)idx);
+                            ReadRWIAlt(sr, (int)idx);
 
                             m_input_kc[(int)idx] = (KeyCode)Int32.Parse(sr.ReadLine());
                             m_input_kc_alt[(int)idx] = (KeyCode)Int32.Parse(sr.ReadLine());

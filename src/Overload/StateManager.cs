@@ -1106,6 +1106,7 @@ namespace Overload
 		{
 			if (!StateManager.m_paused)
 			{
+				GameManager.HUDMessageUpdateTimer();
 				switch (StateManager.m_sub_state)
 				{
 				case 0:
