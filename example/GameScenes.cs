@@ -33,7 +33,7 @@ public static class GameScenes
 			new[] { (int)UnityObjectLayers.ENEMY_PROJ, 0, (int)UnityObjectLayers.PLAYER, (int)UnityObjectLayers.LEVEL, (int)UnityObjectLayers.DOOR_SOLID, (int)UnityObjectLayers.DOOR_TRANSPARENT },
 			new[] { (int)UnityObjectLayers.PLAYER_PROJ_COL, 0, (int)UnityObjectLayers.LEVEL, (int)UnityObjectLayers.DOOR_SOLID, (int)UnityObjectLayers.DOOR_TRANSPARENT },
 			new[] { (int)UnityObjectLayers.ITEMS, 0, (int)UnityObjectLayers.PLAYER, (int)UnityObjectLayers.LEVEL, (int)UnityObjectLayers.DOOR_SOLID, (int)UnityObjectLayers.ITEM_LEVEL },
-			new[] { (int)UnityObjectLayers.PLAYER_TRIGGER, (int)UnityObjectLayers.PLAYER },
+			new[] { (int)UnityObjectLayers.PLAYER_TRIGGER, (int)UnityObjectLayers.BUILTIN_2 },
 			new[] { (int)UnityObjectLayers.PLAYER_LEVEL, (int)UnityObjectLayers.PLAYER },
 			new[] { (int)UnityObjectLayers.ENEMY_LEVEL, (int)UnityObjectLayers.ENEMIES },
 			new[] { (int)UnityObjectLayers.ITEM_LEVEL, (int)UnityObjectLayers.ITEMS },
@@ -160,12 +160,15 @@ public static class GameScenes
 		foreach (var p in gm.m_proj_prefab) Asset("Prefabs/" + p.name, p);
 
 		gm.m_enemy_prefab = LevelScenes.EnemyPrefabs();
-		gm.m_item_prefab = LevelScenes.ItemPrefabs();
-		foreach (var p in gm.m_enemy_prefab.Concat(gm.m_item_prefab).Where(p => p != null)) EngineHost.RegisterResource("Prefabs/" + p.name, p);
+		// In the order the robots' drops read them: shield, energy, then the five that runaways drop.
+		var items = LevelScenes.ItemPrefabs();
+		gm.m_item_prefab = new[] { ItemType.POWERUP_SHIELD, ItemType.POWERUP_ENERGY, ItemType.POWERUP_AMMO, ItemType.MISSILE_FALCON,
+			ItemType.MISSILE_HUNTER, ItemType.MISSILE_CREEPER, ItemType.MISSILE_DEVASTATOR }.Select(t => items[(int)t]).ToArray();
+		foreach (var p in gm.m_enemy_prefab.Concat(items).Where(p => p != null)) EngineHost.RegisterResource("Prefabs/" + p.name, p);
 		// Item prefabs LevelObjectInitializer loads by name for robot drops (entity_item_key_generic, ...).
 		foreach (var drop in new[] { ItemType.KEY_GENERIC, ItemType.POWERUP_SHIELD, ItemType.WEAPON_DRILLER })
-			if (Resources.Load("entity_item_" + drop.ToString().ToLower()) == null && gm.m_item_prefab.ElementAtOrDefault((int)drop) != null)
-				EngineHost.RegisterResource("entity_item_" + drop.ToString().ToLower(), gm.m_item_prefab[(int)drop]);
+			if (Resources.Load("entity_item_" + drop.ToString().ToLower()) == null && items.ElementAtOrDefault((int)drop) != null)
+				EngineHost.RegisterResource("entity_item_" + drop.ToString().ToLower(), items[(int)drop]);
 		return Asset("Prefabs/GameManager", go);
 	}
 
@@ -209,6 +212,12 @@ public static class GameScenes
 		rb.drag = 2f;
 		rb.angularDrag = 6f;
 		go.AddComponent<SphereCollider>().radius = 1f;
+		// What opens doors: the doors' trigger spheres wait for this layer.
+		var trigger = Child(go, "PlayerTrigger", Vector3.zero);
+		trigger.layer = (int)UnityObjectLayers.PLAYER_TRIGGER;
+		var triggerSphere = trigger.AddComponent<SphereCollider>();
+		triggerSphere.radius = 2f;
+		triggerSphere.isTrigger = true;
 		var ps = go.AddComponent<PlayerShip>();
 		var ship = Child(go, "Ship", Vector3.zero);
 		ps.c_trans_ship = ship.transform;
