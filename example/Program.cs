@@ -19,40 +19,54 @@ public static class Program
 		ViewerScene.Build();
 		EngineHost.RunFrame();
 		Print();
+		ReadCommands(ViewerCommand, Print);
+		return 0;
+	}
+
+	// Reads one command a line until the input ends or the program quits, printing the screen after each.
+	static void ReadCommands(Func<string[], bool> run, Action print)
+	{
 		string line;
 		while (!EngineHost.QuitRequested && (line = Console.ReadLine()) != null)
 		{
 			var words = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
 			if (words.Length == 0) continue;
 			Console.WriteLine("> " + line);
-			switch (words[0])
-			{
-				case "select":
-					var list = Find(words[1]).GetComponent<ListBox>();
-					list.SetSelectedIndex(int.Parse(words[2]));
-					EngineHost.RunFrame();
-					break;
-				case "click":
-					var button = Find(words[1]).GetComponent<Button>();
-					if (button.enabled && button.gameObject.activeInHierarchy) button.onClick.Invoke();
-					EngineHost.RunFrame();
-					break;
-				case "keys":
-					EngineHost.SetKeys(words.Length > 1 ? words[1].Split(',').Select(k => (KeyCode)Enum.Parse(typeof(KeyCode), k)).ToArray() : new KeyCode[0]);
-					EngineHost.RunFrame();
-					EngineHost.SetKeys();
-					break;
-				case "frames":
-					for (int i = int.Parse(words[1]); i > 0; i--) EngineHost.RunFrame();
-					break;
-				default:
-					Console.WriteLine("unknown command");
-					continue;
-			}
-			Print();
+			if (run(words)) print();
+			else Console.WriteLine("unknown command");
 		}
 		EngineHost.ApplicationQuit();
-		return 0;
+	}
+
+	static KeyCode[] Keys(string[] words)
+	{
+		return words.Length > 1 ? words[1].Split(',').Select(k => (KeyCode)Enum.Parse(typeof(KeyCode), k)).ToArray() : new KeyCode[0];
+	}
+
+	static bool ViewerCommand(string[] words)
+	{
+		switch (words[0])
+		{
+			case "select":
+				Find(words[1]).GetComponent<ListBox>().SetSelectedIndex(int.Parse(words[2]));
+				break;
+			case "click":
+				var button = Find(words[1]).GetComponent<Button>();
+				if (button.enabled && button.gameObject.activeInHierarchy) button.onClick.Invoke();
+				break;
+			case "keys":
+				EngineHost.SetKeys(Keys(words));
+				EngineHost.RunFrame();
+				EngineHost.SetKeys();
+				return true;
+			case "frames":
+				for (int i = int.Parse(words[1]); i > 1; i--) EngineHost.RunFrame();
+				break;
+			default:
+				return false;
+		}
+		EngineHost.RunFrame();
+		return true;
 	}
 
 	// The game: scene 0 loaded, then one command a line (keys, frames, mouse, joy) until the game quits.
@@ -64,18 +78,14 @@ public static class Program
 		EngineHost.LoadScene(0);
 		GameFrame();
 		PrintGame();
-		string line;
-		while (!EngineHost.QuitRequested && (line = Console.ReadLine()) != null)
+		ReadCommands(words =>
 		{
-			var words = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-			if (words.Length == 0) continue;
-			Console.WriteLine("> " + line);
 			switch (words[0])
 			{
 				case "keys":
 					// Held for the given number of frames (default one), then released for two frames (the controls
 					// count a release over two updates, so a tap right after one would be lost).
-					EngineHost.SetKeys(words.Length > 1 ? words[1].Split(',').Select(k => (KeyCode)Enum.Parse(typeof(KeyCode), k)).ToArray() : new KeyCode[0]);
+					EngineHost.SetKeys(Keys(words));
 					for (int i = words.Length > 2 ? int.Parse(words[2]) : 1; i > 0 && !EngineHost.QuitRequested; i--) GameFrame();
 					EngineHost.SetKeys();
 					for (int i = 2; i > 0 && !EngineHost.QuitRequested; i--) GameFrame();
@@ -104,12 +114,10 @@ public static class Program
 					EngineHost.RunFrame();
 					break;
 				default:
-					Console.WriteLine("unknown command");
-					continue;
+					return false;
 			}
-			PrintGame();
-		}
-		EngineHost.ApplicationQuit();
+			return true;
+		}, PrintGame);
 		return 0;
 	}
 
