@@ -18,23 +18,38 @@ namespace Tests
 		public static List<string> Log = new List<string>();
 
 		/// <summary>
-		/// The scripts' statics as they are before any game code runs; collections are copied on reset.
-		/// </summary>
-		static readonly List<KeyValuePair<FieldInfo, object>> s_initialStatics = typeof(GameManager).Assembly.GetTypes()
-			.Where(t => !t.ContainsGenericParameters)
-			.SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
-			.Where(f => !f.IsLiteral && !f.IsInitOnly)
-			.Select(f => new KeyValuePair<FieldInfo, object>(f, f.GetValue(null))).ToList();
-
-		/// <summary>
-		/// One data folder for every game test: the controls file path is read once per process.
+		/// One data folder for every game test: the controls file path is read once per process, when
+		/// the statics are first captured below, so the folder is set before that.
 		/// Its files are removed unless a test restarts the game on purpose.
 		/// </summary>
 		public static readonly string DataFolder = Path.Combine(Path.GetTempPath(), "game-tests-" + Environment.ProcessId);
 
-		public static void Start(bool keepPreferences = false)
+		/// <summary>
+		/// The scripts' statics as they are before any game code runs; collections are copied on reset.
+		/// </summary>
+		static readonly List<KeyValuePair<FieldInfo, object>> s_initialStatics = CaptureStatics();
+
+		static List<KeyValuePair<FieldInfo, object>> CaptureStatics()
+		{
+			EngineHost.PersistentDataPath = DataFolder;
+			return typeof(GameManager).Assembly.GetTypes()
+				.Where(t => !t.ContainsGenericParameters)
+				.SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+				.Where(f => !f.IsLiteral && !f.IsInitOnly)
+				.Select(f => new KeyValuePair<FieldInfo, object>(f, f.GetValue(null))).ToList();
+		}
+
+		/// <summary>
+		/// The gamepad (6 axes, 16 buttons, vibration) when Start added one, else null.
+		/// </summary>
+		public static Rewired.Joystick Pad;
+
+		public static void Start(bool keepPreferences = false, bool pad = false)
 		{
 			EngineHost.Reset();
+			QualitySettings.vSyncCount = 1;
+			QualitySettings.masterTextureLimit = 0;
+			QualitySettings.anisotropicFiltering = AnisotropicFiltering.Enable;
 			foreach (var pair in s_initialStatics) pair.Key.SetValue(null, Copy(pair.Value));
 			foreach (var joystick in Rewired.ReInput.controllers.Joysticks.ToList()) Rewired.ReInput.controllers.RemoveJoystick(joystick);
 			if (!keepPreferences && Directory.Exists(DataFolder)) Directory.Delete(DataFolder, true);
@@ -44,6 +59,8 @@ namespace Tests
 			EngineHost.Log = s => Log.Add(s);
 			GameScenes.Register();
 			EngineHost.LoadScene(0);
+			// Before the first frame, where GameManager.Start lists the joysticks.
+			Pad = pad ? Rewired.ReInput.controllers.AddJoystick("Gamepad", 6, 16, true) : null;
 		}
 
 		static object Copy(object value)
@@ -71,7 +88,12 @@ namespace Tests
 
 		public static void Frames(int n, float dt = 1f / 60f)
 		{
-			for (int i = 0; i < n; i++) EngineHost.RunFrame(dt);
+			for (int i = 0; i < n; i++)
+			{
+				EngineHost.RunFrame(dt);
+				// The pad's state during this frame becomes its previous state: what is set before the next frame is that frame's.
+				Rewired.ReInput.controllers.AdvanceFrame();
+			}
 		}
 
 		/// <summary>
@@ -82,6 +104,36 @@ namespace Tests
 			EngineHost.SetKeys(keys);
 			Frames(2);
 			EngineHost.SetKeys();
+			Frames(2);
+		}
+
+		/// <summary>
+		/// Holds the pad's button for two frames, then releases it for two.
+		/// </summary>
+		public static void PressButton(int button)
+		{
+			Pad.SetButton(button, true);
+			Frames(2);
+			Pad.SetButton(button, false);
+			Frames(2);
+		}
+
+		/// <summary>
+		/// Moves the mouse onto the menu item with this id as drawn last frame (two frames to hover),
+		/// then clicks it when asked (left button held two frames, released two).
+		/// </summary>
+		public static void Mouse(int id, bool click = true)
+		{
+			var uim = GameManager.m_ui_manager;
+			Vector2 pos = uim.m_sl_pos[Array.IndexOf(uim.m_sl_menu_select, id, 0, uim.m_sl_num)] - UIManager.SCREEN_CENTER;
+			float k = Screen.height / (2f * uim.gm.m_ui_camera.orthographicSize);
+			float x = Screen.width / 2 + pos.x * k, y = Screen.height / 2 - pos.y * k;
+			EngineHost.SetMouse(x, y, 0);
+			Frames(2);
+			if (!click) return;
+			EngineHost.SetMouse(x, y, 1);
+			Frames(2);
+			EngineHost.SetMouse(x, y, 0);
 			Frames(2);
 		}
 
@@ -97,6 +149,37 @@ namespace Tests
 		public static string Selected(UIElementType type)
 		{
 			return Rows(type).FirstOrDefault(r => r.StartsWith("> "));
+		}
+
+		/// <summary>
+		/// Starts the game and plays a level as a player does: teaser notice, main menu, level select (scene 1
+		/// practice, 2 reactor, 4 and 5 the challenges), then the difficulty (0–2); returns on the level's
+		/// second gameplay frame. Setup runs at the main menu first (options a player sets there).
+		/// </summary>
+		public static void StartLevel(int scene = 1, int difficulty = 1, Action setup = null, bool pad = false)
+		{
+			Start(pad: pad);
+			Frames(65);
+			Press(KeyCode.Escape);
+			Frames(35);
+			if (setup != null)
+			{
+				setup();
+				Mouse(0);
+			}
+			else
+			{
+				Press(KeyCode.DownArrow);
+				Press(KeyCode.Return);
+			}
+			Frames(35);
+			for (int i = 0; i <= (scene < 4 ? scene - 1 : scene - 2); i++) Press(KeyCode.DownArrow);
+			Press(KeyCode.Return);
+			Frames(35);
+			if (difficulty != 1) Press(difficulty == 0 ? KeyCode.UpArrow : KeyCode.DownArrow);
+			Press(KeyCode.Return);
+			Frames(35);
+			Frames(2);
 		}
 	}
 }

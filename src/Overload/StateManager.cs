@@ -479,7 +479,7 @@ namespace Overload
 				StateManager.uim.ShowBackground(BackgroundImages.MAIN_MENU);
 				StateManager.uim.CreateUIElement(UIManager.SCREEN_CENTER, 7000, UIElementType.LOAD_LEVEL_MENU);
 				StateManager.m_menu_sub_state = 1;
-				this.SetDefaultSelection(0);
+				this.SetDefaultSelection(StateManager.BACK_INDEX + 1);
 				// Scene 0 is left out of the level count; the other scenes are labelled "Level 1"
 				// onward.
 				StateManager.m_available_levels = new string[Application.levelCount - 1];
