@@ -211,6 +211,7 @@ public static class GameScenes
 		rb.useGravity = false;
 		rb.drag = 2f;
 		rb.angularDrag = 6f;
+		rb.inertiaTensor = Vector3.one * 0.7f;   // the hull's (not the bump sphere's): the code's turn and 90° roll forces are tuned to it
 		go.AddComponent<SphereCollider>().radius = 1f;
 		// What opens doors: the doors' trigger spheres wait for this layer.
 		var trigger = Child(go, "PlayerTrigger", Vector3.zero);

@@ -316,6 +316,7 @@ public static class LevelScenes
 			var lite = p.AddComponent<ExplosionLite>();
 			if (!big) return;
 			p.AddComponent<SparkleLight>();
+			p.AddComponent<ExplosionSubEmitterScale>().sub_emitters = new[] { Child(p, "_sub_emitter", Vector3.zero).AddComponent<ParticleSystem>() };
 			lite.m_exp_radius = 6f;
 			lite.m_exp_force = 2f;
 			lite.m_camera_shake = CameraShakeType.EXPLODE_SMALL;
@@ -344,6 +345,7 @@ public static class LevelScenes
 				var anim = p.AddComponent<Animator>();
 				foreach (string state in new[] { DoorAnimating.ANIM_OPEN, DoorAnimating.ANIM_CLOSE, DoorAnimating.ANIM_CLOSE_REV }) anim.stateLengths[state] = 1f;
 				p.AddComponent<DoorAnimating>();
+				p.AddComponent<DoorClips>();
 				return;
 			}
 			var door = p.AddComponent<DoorSliding>();
@@ -380,5 +382,18 @@ public static class LevelScenes
 			p.AddComponent<SphereCollider>().radius = 1f;
 			p.AddComponent<DestroyableMine>().m_death_particle = Fx("fx_mine_explode", true);
 		});
+	}
+}
+
+// Stands in for the animating door's clips (the engine stand-in's Animator plays states, not clips): the panels slide
+// apart, up and down, as the open clip plays, back as the close clip plays, and apart again from where they were as the
+// reversed close plays.
+public class DoorClips : MonoBehaviour
+{
+	void Update()
+	{
+		AnimatorStateInfo info = GetComponent<Animator>().GetCurrentAnimatorStateInfo(0);
+		float t = Mathf.Clamp01(info.normalizedTime), open = info.IsName(DoorAnimating.ANIM_CLOSE) ? 1f - t : info.IsName(DoorAnimating.ANIM_OPEN) || info.IsName(DoorAnimating.ANIM_CLOSE_REV) ? t : 0f;
+		for (int i = 0; i < 2; i++) transform.GetChild(i).localPosition = Vector3.up * ((i - 0.5f) * LevelScenes.S * open);
 	}
 }

@@ -24,6 +24,8 @@ public class Debug3DText : MonoBehaviour {
 
     public void UpdateText(string s)
     {
+        // Robots set their label in their own Start, which may run before this one's.
+        if (c_text_mesh == null) c_text_mesh = gameObject.GetComponent<TextMesh>();
         if (c_text_mesh != null)
         {
             c_text_mesh.text = s;

@@ -159,6 +159,7 @@ namespace Tests
 		public static void StartLevel(int scene = 1, int difficulty = 1, Action setup = null, bool pad = false)
 		{
 			Start(pad: pad);
+			UnityEngine.Random.InitState(scene);
 			Frames(65);
 			Press(KeyCode.Escape);
 			Frames(35);
