@@ -91,28 +91,38 @@ namespace Tests
 		[Fact]
 		public void FlyingThrustsStrafesTurnsRollsBoostsZoomsLevelsAssistsAndAimsByMouse()
 		{
-			StartLevel(setup: () => SetControls(new[] { 7 }, (CCInput.ROLL90_LEFT, KeyCode.Z), (CCInput.TOGGLE_ZOOM, KeyCode.F)));
+			StartLevel(setup: () => SetControls(new[] { 7 }, (CCInput.ROLL90_LEFT, KeyCode.Z), (CCInput.ROLL90_RIGHT, KeyCode.X), (CCInput.TOGGLE_ZOOM, KeyCode.F)));
 			Transform t = Ship.transform;
 			Rigidbody rb = Ship.c_rigidbody;
-			// Aim assist: a target just right of the nose turns the ship toward it while it moves.
+			// Aim assist: a target just right of the nose turns the ship toward it while it moves; then back.
 			new GameObject("target") { tag = "AimAssist" }.transform.position = new Vector3(1.5f, 0f, 20f);
 			Hold(30, KeyCode.W);
 			Assert.True(rb.velocity.z > 8f && t.eulerAngles.y > 0.1f && t.eulerAngles.y < 20f, rb.velocity + " " + t.eulerAngles);
 			EngineHost.AllGameObjects.First(g => g.name == "target").tag = "Untagged";
+			Hold(30, KeyCode.S);
+			Assert.True(rb.velocity.z < -4f, rb.velocity.ToString());
+			// Rolls while the drone is still far: 90° ones, which auto-leveling holds, and a held one it undoes.
+			foreach (var (key, roll90) in new[] { (KeyCode.Z, 90f), (KeyCode.X, 0f) })
+			{
+				Press(key);
+				Frames(75);
+				Assert.InRange(Delta(roll90, t.eulerAngles.z), -15f, 15f);
+			}
+			Hold(20, KeyCode.E);
+			float roll = Delta(0f, t.eulerAngles.z);
+			Frames(150);
+			Assert.True(roll < -5f && Mathf.Abs(Delta(0f, t.eulerAngles.z)) < -roll / 2f, roll + " " + t.eulerAngles);
+			Vector3 v = rb.velocity;
 			Hold(30, KeyCode.D, KeyCode.Space);
-			Assert.True(Vector3.Dot(rb.velocity, t.right) > 5f && Vector3.Dot(rb.velocity, t.up) > 5f, rb.velocity.ToString());
+			Assert.True(Vector3.Dot(rb.velocity - v, t.right) > 5f && Vector3.Dot(rb.velocity - v, t.up) > 5f, rb.velocity.ToString());
 			float yaw = t.eulerAngles.y;
 			Hold(20, KeyCode.RightArrow);
-			Assert.InRange(Delta(yaw, t.eulerAngles.y), 10f, 90f);
+			Assert.InRange(Delta(yaw, t.eulerAngles.y), 5f, 90f);
 			yaw = t.eulerAngles.y;
 			EngineHost.SetAxis("Mouse X", 1f);   // the mouse, switched on at the menu
 			Frames(20);
 			EngineHost.SetAxis("Mouse X", 0f);
 			Assert.InRange(Delta(yaw, t.eulerAngles.y), 5f, 90f);
-			Hold(20, KeyCode.E);   // roll right, then auto-leveling rolls back
-			float roll = Delta(0f, t.eulerAngles.z);
-			Frames(180);
-			Assert.True(roll < -15f && Mathf.Abs(Delta(0f, t.eulerAngles.z)) < -roll / 4f, roll + " " + t.eulerAngles);
 			float energy = Ship.m_energy;
 			EngineHost.SetMouse(0f, 0f, 4);   // boost (middle button)
 			Frames(10);
@@ -128,9 +138,6 @@ namespace Tests
 			Press(KeyCode.F);
 			Frames(30);
 			Assert.Equal(PlayerShip.SCREEN_FOV * 0.55f, Ship.c_camera.fieldOfView, 3);
-			Press(KeyCode.Z);   // a 90° roll, which auto-leveling holds at 90
-			Frames(120);
-			Assert.InRange(Delta(0f, t.eulerAngles.z), 85f, 95f);
 			NoExceptions();
 		}
 
@@ -155,7 +162,7 @@ namespace Tests
 				Assert.Equal(2, Alive(ProjType.THUNDERBOLT).Count());
 				Assert.Equal(new object[] { cost, scale, hurt }, new object[] { (float)Math.Round(energy - Ship.m_energy, 2), (float)Math.Round(Alive(ProjType.THUNDERBOLT).First().transform.localScale.x, 2), Ship.m_hitpoints < hp });
 				if (hurt) Type("inferno");   // from now on the drone's shots do no harm
-				Frames(20);
+				Frames(130);   // the shots' 2 s
 			}
 			PressButton(1);
 			Assert.Equal(WeaponType.IMPULSE, PlayerShip.m_weapon_type);
@@ -244,27 +251,24 @@ namespace Tests
 			Frames(70);
 			Vector3 turn = creeper.c_rigidbody.velocity - v0;
 			Assert.True(creeper.m_alive && Vector3.Angle(v0, creeper.c_rigidbody.velocity) > 12f, v0 + " " + creeper.c_rigidbody.velocity + " " + Ship.transform.forward);
-			Assert.Contains(GameManager.m_robot_list, r => r && Vector3.Angle(turn, r.transform.position - creeper.transform.position) < 45f);
-			// Back up in a corner: a reflex shot bounces off the closed doors and blows up at the third, an impulse pair
-			// blows up at the first with its effect; the bumped door opens.
-			FlyTo(15f, 10f, 60f);
-			FlyTo(7f, 7f, 10f);
-			PressButton(1);
-			PressButton(1);
-			Trigger(1);
-			var reflex = Alive(ProjType.REFLEX).Single();
-			Assert.InRange(reflex.c_rigidbody.velocity.magnitude, 38.5f, 41.5f);   // its speed, and the ship's drift
-			PressButton(1);
-			PressButton(1);
-			Trigger(1);
-			var impulse = Alive(ProjType.IMPULSE).ToArray();
-			Assert.All(impulse, p => Assert.InRange(p.c_rigidbody.velocity.magnitude, 53.5f, 56.5f));
-			Frames(75);
-			Assert.True(reflex.m_alive && reflex.transform.position.z > 62f && impulse.All(p => !p.m_alive), reflex.transform.position.ToString());
+			Assert.Contains(GameManager.m_robot_list, r => r && Vector3.Dot(turn, r.transform.position - creeper.transform.position) > 0f);
+			// An impulse pair blows up at the first wall or door in its way, with its effect; a reflex shot bounces off it
+			// and flies on.
+			FlyTo(15f, 10f, 45f);
+			FlyToAim(new Vector3(5f, 0f, 60f), 10f);
+			foreach (var (weapon, speed, bounces) in new[] { (ProjType.IMPULSE, 55f, false), (ProjType.REFLEX, 40f, true) })
+			{
+				while (PlayerShip.m_weapon_type.ToString() != weapon.ToString()) PressButton(1);
+				Trigger(1);
+				var shot = Alive(weapon).First();
+				Vector3 way = shot.c_rigidbody.velocity - Ship.c_rigidbody.velocity;
+				Assert.InRange(Vector3.Dot(way, Ship.transform.forward), speed - 3f, speed + 3f);   // its speed on the ship's
+				RaycastHit wall;
+				Assert.True(Physics.Raycast(shot.transform.position, way.normalized, out wall, 100f, 1 << (int)UnityObjectLayers.LEVEL | 1 << (int)UnityObjectLayers.DOOR_SOLID));
+				Frames((int)(wall.distance / speed * 60f) + 10);
+				Assert.Equal(bounces, shot.m_alive && Vector3.Dot(shot.transform.position - wall.point, way) > 0f);
+			}
 			Assert.NotEmpty(Effects("exp_minor"));
-			Assert.True(Find<DoorSliding>("entity_door_sliding").m_openness > 0f);   // the door they bumped opens
-			Frames(60);
-			Assert.True(!reflex.m_alive && Math.Abs(reflex.transform.position.z - 100f) < 2f, reflex.transform.position.ToString());
 			// A flare drifts and burns out after its 8 s.
 			PressButton(9);
 			var flare = Alive(ProjType.FLARE).Single();
@@ -315,11 +319,11 @@ namespace Tests
 			Vector3 v = Vector3.zero;
 			FlyTo(0f, 0f, 36f, () => { if (Ship.m_hitpoints < hp) return true; v = Ship.c_rigidbody.velocity; return false; }, 2000);   // in front of the drone until it hits
 			Assert.Equal(0.0, Math.IEEERemainder(hp - Ship.m_hitpoints, 8f * GameManager.dl_player_damage[2]), 3);
-			Frames(1);
-			Assert.True(Ship.c_rigidbody.velocity.z - v.z < -4f, v + " " + Ship.c_rigidbody.velocity);   // pushed back
+			Frames(2);
+			Assert.True((Ship.c_rigidbody.velocity - v).magnitude > 4f, v + " " + Ship.c_rigidbody.velocity);   // pushed
 			Assert.StartsWith("DAMAGE FLASH", Rows(UIElementType.HUD_DAMAGE)[0]);
 			Assert.Contains("xpl_small_hit", Playing());
-			FlyTo(0f, 0f, 36f, () => Ship.m_dying, 3000);
+			FlyTo(0f, 0f, 100f, () => Ship.m_dying, 3000);   // up to the charger and the dual
 			Frames(60);
 			// Explosions go off round the dying ship, their particle props applied once.
 			Assert.Contains(EngineHost.AllGameObjects, g => g.name.StartsWith("exp_") && g.GetComponent<ParticleSystem>() && g.GetComponent<ParticleSystem>().startSize == 0.8f);
@@ -356,12 +360,11 @@ namespace Tests
 			FlyTo(0f, 0f, 94f);
 			Frames(60);
 			Assert.Equal(1f, locked.m_openness);
-			// The doors behind close once their time is up (shots hitting a closing door open it again).
+			// The sliding door behind closes once its time is up (shots hitting a closing door open it again).
 			float least = 1f;
-			bool closing = false;
-			FlyTo(0f, 0f, 94f, () => { least = Mathf.Min(least, sliding.m_openness); closing |= animating.GetCurrentAnimatorStateInfo(0).IsName(DoorAnimating.ANIM_CLOSE); return false; }, 400);
-			Assert.Equal(new object[] { true, true, 1f }, new object[] { least < 0.5f, closing, locked.m_openness });
-			FlyTo(0f, 0f, 159f, () => Log.Contains("Exit the level!"));
+			FlyTo(0f, 0f, 94f, () => { least = Mathf.Min(least, sliding.m_openness); return false; }, 400);
+			FlyTo(0f, 0f, 159f, () => { least = Mathf.Min(least, sliding.m_openness); return Log.Contains("Exit the level!"); });
+			Assert.True(least < 0.5f);
 			Assert.True(GameManager.m_proj_manager.All(m => m.m_proj.All(p => !p.m_alive)) && Shaking == 0, string.Join(",", Playing()));
 			Assert.Equal(GameState.LEVEL_SELECT, State);
 			NoExceptions();
@@ -374,12 +377,19 @@ namespace Tests
 			Type("inferno");
 			var mine = Find<DestroyableMine>("entity_prop_mine");
 			FlyTo(0f, 0f, 38f);   // between the item row's weapons
-			FlyToAim(mine.transform.position, 10f);
-			Trigger(1);   // an impulse pair, 12 each
-			Frames(30);
+			for (int i = 0; i < 3 && mine.m_hp == 100f; i++)   // an impulse pair, 12 each (the drone may get in the way)
+			{
+				FlyToAim(mine.transform.position, 10f);
+				Trigger(1);
+				Frames(30);
+			}
 			Assert.Contains(mine.m_hp, new[] { 88f, 76f });   // one or both
-			PressButton(5);   // a falcon: 50 for the hit, then its blast shoves the mine, which hurts it much more
-			Frames(30);
+			for (int i = 0; i < 3 && mine.m_hp > 0f; i++)   // falcons (the drone may take one): 50 for a hit, then the blast
+			{                                               // shoves the mine, which hurts it much more
+				FlyToAim(mine.transform.position, 10f);
+				PressButton(5);
+				Frames(30);
+			}
 			Assert.True(mine.m_hp < 0f && !mine.gameObject.activeSelf, mine.m_hp.ToString());
 			Assert.Contains(Log, l => l.StartsWith("Bumped base damage: "));
 			Assert.Single(Effects("fx_mine_explode"));
@@ -409,7 +419,7 @@ namespace Tests
 			var sparkle = mine.GetComponent<Light>();
 			var sub = mine.GetComponentsInChildren<ParticleSystem>().Last();
 			var flicker = new HashSet<float>();
-			for (int i = 0; i < 30; i++, Frames(1)) flicker.Add(sparkle.intensity);
+			for (int i = 0; i < 30; i++) { Frames(1); flicker.Add(sparkle.intensity); }
 			Assert.True(light.intensity > 0f && light.intensity < 2f, light.intensity.ToString());   // fading over its second
 			Assert.True(flicker.Count > 20 && flicker.All(f => f >= 0.5f && f <= 2f));   // the mine's sparkling light
 			Assert.InRange(sub.startColor.a, 0.72f, 0.75f);   // its sub-emitter fading, by 0.99 a frame

@@ -325,10 +325,10 @@ namespace Tests
 			// without one makes the next likelier by 0.05, a drop starts that over.
 			Ship.m_invulnerable = true;
 			var debris = new Dictionary<RobotDebris, KeyValuePair<RobotDebris.DeathEffect, float>>();
-			Action watch = () =>
+			Action<float> watch = dt =>
 			{
 				foreach (var d in GameManager.m_container_debris.GetComponentsInChildren<RobotDebris>()) debris[d] = new KeyValuePair<RobotDebris.DeathEffect, float>(d.m_death_effect, d.transform.localScale.x);
-				Frames(1);
+				Frames(1, dt);
 			};
 			var pities = new List<float>();
 			for (int kill = 0; kill < 8; kill++)
@@ -338,7 +338,7 @@ namespace Tests
 				int drops = Drops().Length;
 				Hit(r, 1000f, Vector3.forward);
 				types.Add(Robot.m_last_explosion_type);
-				for (int i = 0; i < 300 && r.alive; i++) watch();
+				for (int i = 0; i < 300 && r.alive; i++) watch(1f / 60f);
 				var dropped = Drops().Skip(drops).Select(g => g.name).ToArray();
 				Assert.Equal(dropped.Length == 0 ? pity + 0.05f : 0f, Robot.PITY_DROPPER, 4);
 				Assert.Subset(new HashSet<string> { "entity_item_powerup_shield(Clone)", "entity_item_powerup_energy(Clone)" }, new HashSet<string>(dropped));
@@ -349,7 +349,7 @@ namespace Tests
 			// ends shrinking or shattering too.
 			Func<RobotDebris.DeathEffect, bool> gone = e => debris.Any(d => d.Key == null && d.Value.Key == e && (e != RobotDebris.DeathEffect.SHRINK || d.Value.Value < 0.1f));
 			Assert.Contains(debris, d => d.Value.Key == RobotDebris.DeathEffect.NEVER_DIE);
-			for (int i = 0; i < 60 * 95 && debris.Keys.Any(d => d != null); i++) watch();
+			for (int i = 0; i < 10 * 95 && debris.Keys.Any(d => d != null); i++) watch(0.1f);
 			Assert.True(gone(RobotDebris.DeathEffect.SHATTER) && gone(RobotDebris.DeathEffect.SHRINK) && (gone(RobotDebris.DeathEffect.EXPLODE_NORMAL) || gone(RobotDebris.DeathEffect.EXPLODE_MAJOR)));
 			Assert.DoesNotContain(debris.Keys, d => d != null);
 			Assert.All(types.Skip(1).Select((t, i) => t != types[i]), Assert.True);
@@ -373,9 +373,10 @@ namespace Tests
 			var counts = new List<string>();
 			while (StateManager.m_escape_timer > 3.5f)
 			{
-				Frames(1);
+				Frames(1, 0.05f);
+				bool first = counts.Count == 0;
 				counts.AddRange(Hud.Where(r => r.EndsWith("!") && char.IsDigit(r[0]) && !counts.Contains(r)));
-				if (StateManager.m_escape_timer < 9.9f && StateManager.m_escape_timer > 9.8f) Assert.True(Playing("count_10") && Playing("alarm"));
+				if (first && counts.Count == 1) Assert.True(Playing("count_10") && Playing("alarm"));
 			}
 			Assert.Equal(new[] { "10!", "9!", "8!", "7!", "6!", "5!", "4!" }, counts);
 			Assert.Contains("SELF DESTRUCT: 4", Hud);
@@ -390,7 +391,7 @@ namespace Tests
 			Ship.m_invulnerable = true;
 			reactor = R("Reactor");
 			Hit(reactor, 1000f, Vector3.forward);
-			for (int i = 0; i < 60 * 47 && !Ship.m_dying; i++) Frames(1);
+			for (int i = 0; i < 20 * 47 && !Ship.m_dying; i++) Frames(1, 0.05f);
 			Assert.True(Ship.m_dying && Playing("final_blast") && !reactor.alive);
 			for (int i = 0; i < 600 && Rows(UIElementType.TEASER_COMPLETE_MENU) == null; i++) Frames(1);
 			Assert.Equal("TEASER COMPLETE", Rows(UIElementType.TEASER_COMPLETE_MENU)[0]);
