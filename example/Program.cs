@@ -93,6 +93,11 @@ public static class Program
 				case "frames":
 					for (int i = int.Parse(words[1]); i > 0 && !EngineHost.QuitRequested; i--) GameFrame();
 					break;
+				case "type":
+					// Characters typed this frame (Input.inputString), as the cheat codes read them.
+					EngineHost.SetInputString(words[1]);
+					GameFrame();
+					break;
 				case "mouse":
 					// Unity's mouse axes: the move since the last position, 0.1 per pixel.
 					float x = float.Parse(words[1], CultureInfo.InvariantCulture), y = float.Parse(words[2], CultureInfo.InvariantCulture);
