@@ -146,6 +146,15 @@ namespace Tests
 			return element == null ? null : element.m_rows;
 		}
 
+		/// <summary>
+		/// The audio layer's sources now playing, of one clip or of any.
+		/// </summary>
+		public static AudioSource[] Playing(string clip = null)
+		{
+			return EngineHost.AllGameObjects.Where(g => g.name.StartsWith("zz_audio")).Select(g => g.GetComponent<AudioSource>())
+				.Where(a => a.isPlaying && (clip == null || a.clip.name == clip)).ToArray();
+		}
+
 		public static string Selected(UIElementType type)
 		{
 			return Rows(type).FirstOrDefault(r => r.StartsWith("> "));

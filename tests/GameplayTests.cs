@@ -16,7 +16,7 @@ namespace Tests
 		static IEnumerable<Projectile> Alive(ProjType t) { return GameManager.m_proj_manager[(int)t].m_proj.Where(p => p.m_alive); }
 		static IEnumerable<GameObject> Effects(string prefix) { return EngineHost.AllGameObjects.Where(g => g.transform.parent == GameManager.m_container_effects.transform && g.name.StartsWith(prefix)); }
 		static int Shaking { get { return GameManager.m_shake_manager.m_active_shakes.Count(s => !s.m_done_playing); } }
-		static string[] Playing() { return EngineHost.AllGameObjects.Where(g => g.name.StartsWith("zz_audio")).Select(g => g.GetComponent<AudioSource>()).Where(a => a.isPlaying).Select(a => a.clip.name).ToArray(); }
+		static string[] Playing() { return GameHarness.Playing().Select(a => a.clip.name).ToArray(); }
 		static float Delta(float from, float to) { return ((to - from) % 360f + 540f) % 360f - 180f; }
 		static void NoExceptions() { Assert.DoesNotContain(Log, l => l.StartsWith("Exception") || l.StartsWith("Error")); }
 

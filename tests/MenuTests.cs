@@ -46,8 +46,7 @@ namespace Tests
 
 		static AudioSource[] Playing(string clip = null)
 		{
-			return EngineHost.AllGameObjects.Where(g => g.name.StartsWith("zz_audio")).Select(g => g.GetComponent<AudioSource>())
-				.Where(a => a.isPlaying && (clip == null || a.clip.name == clip)).ToArray();
+			return GameHarness.Playing(clip);
 		}
 
 		// The rows without the selection mark.

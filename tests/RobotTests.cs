@@ -28,7 +28,7 @@ namespace Tests
 		static PlayerShip Ship { get { return GameManager.m_player_ship; } }
 		static List<string> Hud { get { return Rows(UIElementType.HUD) ?? new List<string>(); } }
 
-		static bool Playing(string clip) { return EngineHost.AllGameObjects.Where(g => g.name.StartsWith("zz_audio")).Any(g => g.GetComponent<AudioSource>().isPlaying && g.GetComponent<AudioSource>().clip.name == clip); }
+		static bool Playing(string clip) { return GameHarness.Playing(clip).Length > 0; }
 
 		// What a projectile sends to what it hits, struck a unit before the robot's centre along the shot.
 		static void Hit(Robot r, float damage, Vector3 dir, float push = 100f)
