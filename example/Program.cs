@@ -4,6 +4,7 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Overload;
 using Rewired;
 using UnityEngine;
@@ -58,6 +59,7 @@ public static class Program
 				EngineHost.SetKeys(Keys(words));
 				EngineHost.RunFrame();
 				EngineHost.SetKeys();
+				EngineHost.RunFrame();
 				return true;
 			case "frames":
 				for (int i = int.Parse(words[1]); i > 1; i--) EngineHost.RunFrame();
@@ -145,8 +147,12 @@ public static class Program
 		var ship = GameManager.m_player_ship;
 		if (StateManager.m_game_state == GameState.GAMEPLAY && ship)
 		{
-			Console.WriteLine("ship hitpoints {0:0.#} energy {1:0.#} weapon {2} missile {3} x{4} ammo {5}{6}", ship.m_hitpoints, ship.m_energy, PlayerShip.m_weapon_type,
-				PlayerShip.m_missile_type, PlayerShip.m_missile_ammo.ElementAtOrDefault((int)PlayerShip.m_missile_type), PlayerShip.m_ammo, ship.m_dying ? " (dying)" : ship.m_dead ? " (dead)" : "");
+			Console.WriteLine("ship at {7} hitpoints {0:0.#} energy {1:0.#} weapon {2} missile {3} x{4} ammo {5}{6}", ship.m_hitpoints, ship.m_energy, PlayerShip.m_weapon_type,
+				PlayerShip.m_missile_type, PlayerShip.m_missile_ammo.ElementAtOrDefault((int)PlayerShip.m_missile_type), PlayerShip.m_ammo, ship.m_dead ? " (dead)" : ship.m_dying ? " (dying)" : "", ship.transform.position);
+			// The robot's mode is private to the script; the host reads it as the engine's inspector would.
+			var mode = typeof(Robot).GetField("AI_mode", BindingFlags.Instance | BindingFlags.NonPublic);
+			foreach (var robot in GameManager.m_robot_list.Where(r => r))
+				Console.WriteLine("robot {0} {1} hitpoints {2:0.#} at {3}", robot.name, mode.GetValue(robot), robot.hp, robot.transform.position);
 			foreach (var msg in GameManager.m_msg_strings.Where(m => m != "")) Console.WriteLine("hud " + msg);
 		}
 		foreach (var label in EngineHost.GuiLabels.Where(l => !string.IsNullOrEmpty(l))) Console.WriteLine("debug " + label);

@@ -129,7 +129,7 @@ public partial class Robot : MonoBehaviour {
 		
 		int enemy = ChooseSpawnType(); 
 		
-		GameObject go = GameManager.SpawnNewRobotNoParent(pos, enemy);
+		GameObject go = GameManager.SpawnNewRobotNoParent(pos, (int)(enemy == spawn_blades ? Overload.EnemyType.BLADES : (enemy == spawn_recoil ? Overload.EnemyType.RECOIL : Overload.EnemyType.RECOIL_RED)));
 
 		Robot ro = go.GetComponent<Robot>();
 		// Type 0 keeps its default AI, and only the other types get random behaviour tweaks.

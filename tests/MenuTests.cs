@@ -216,8 +216,7 @@ namespace Tests
 			Mouse(5);   // invert all turning
 			Assert.Equal(new[] { KeyCode.DownArrow, KeyCode.UpArrow }, new[] { Controls.m_input_kc[(int)CCInput.TURN_UP], Controls.m_input_kc[(int)CCInput.TURN_DOWN] });
 			Assert.Equal("INVERTED Y-AXIS ON ALL TURNING CONTROLS", Rows(UIElementType.SIMPLE_POPUP)[0]);
-			Mouse(1);
-			Mouse(100);   // saves
+			Mouse(100);   // the page's BACK saves too
 
 			var saved = new object[] { Controls.m_input_kc.Clone(), Controls.m_input_kc_alt.Clone(), Controls.m_input_joy.Clone(), Controls.m_input_joy_alt.Clone() };
 			Start(keepPreferences: true, pad: true);

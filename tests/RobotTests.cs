@@ -425,7 +425,7 @@ namespace Tests
 			watch(60 * 7);
 			Assert.Equal(3, children().Length);
 
-			// Challenge mode: each kill brings one or two new robots (by type index 0 to 2) at the level's spawn segments.
+			// Challenge mode: each kill brings one or two new Blades, Recoil or red Recoil robots at the level's spawn segments.
 			StartLevel(4);
 			Ship.m_invulnerable = true;
 			var segs = new[] { 152, 158, 142, 136, 126, 206, 201, 187, 160, 104, 168, 120, 124, 181, 94 };   // Caverns' list
@@ -437,7 +437,7 @@ namespace Tests
 				var fresh = Robots().Except(before).ToArray();
 				Assert.InRange(fresh.Length, 1, 2);
 				Assert.All(fresh, r => Assert.Contains(r.FindSegmentContainingWorldPositionRobot(r.transform.position), segs));
-				Assert.All(fresh, r => Assert.Contains(r.type, new[] { EnemyType.CHARGER, EnemyType.DRONE, EnemyType.DUAL }));
+				Assert.All(fresh, r => Assert.Contains(r.type, new[] { EnemyType.BLADES, EnemyType.RECOIL, EnemyType.RECOIL_RED }));
 				Fly(new Vector3(0f, 0f, 10f), 40, null, () =>
 				{
 					var away = Robots().Where(r => r.alive && Mode(r) == AIModeType.RUNAWAY).ToArray();
@@ -533,6 +533,13 @@ namespace Tests
 			Assert.Equal(timer - 3f, Get<float>(child, "m_dying_timer"), 4);
 			Assert.Equal(vx + 500f / child.c_rigidbody.mass / 100f, child.c_rigidbody.velocity.x, 4);
 			Assert.Equal(dying, new object[] { Mode(child), Robot.m_last_explosion_type, reactor.gen_children, StateManager.m_challenge_robots_destroyed });
+
+			// A robot that explodes at once is inactive after the first lethal hit: a second one in the same step misses it.
+			Robot other = Robots().First(r => r.gen_parent == reactor && r != child);
+			UnityEngine.Random.InitState(1);
+			Hit(other, 1000f, Vector3.forward);
+			Hit(other, 1000f, Vector3.forward);
+			Assert.Equal(new object[] { Robot.ExplosionType.FIREY, false, kills + 2 }, new object[] { Robot.m_last_explosion_type, other.gameObject.activeSelf, StateManager.m_challenge_robots_destroyed });
 		}
 	}
 }

@@ -693,6 +693,7 @@ namespace Overload
 							StateManager.audio.PlayCue2D(83, 1f, 0f);
 							break;
 						case 100:
+							Controls.SaveControlData();
 							StateManager.ChangeMenuState(GameState.OPTIONS);
 							StateManager.uim.DestroyAll();
 							StateManager.audio.PlayCue2D(81, 1f, 0f);

@@ -104,6 +104,7 @@ namespace UnityEngine
 
 		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
 		{
+			if (!activeInHierarchy) return;
 			if (!Deliver(methodName, value) && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 		}
@@ -111,7 +112,7 @@ namespace UnityEngine
 		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
 		{
 			bool any = false;
-			foreach (var t in GetComponentsInChildren<Transform>(true)) any |= t.m_GameObject.Deliver(methodName, value);
+			foreach (var t in GetComponentsInChildren<Transform>(true)) if (t.m_GameObject.activeInHierarchy) any |= t.m_GameObject.Deliver(methodName, value);
 			if (!any && options == SendMessageOptions.RequireReceiver) Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
 		}
 
@@ -163,7 +164,6 @@ namespace UnityEngine
 			}
 			return EngineHost.Live().FirstOrDefault(go => go.m_Name == name && go.activeInHierarchy);
 		}
-		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
 		public static GameObject FindGameObjectWithTag(string tag) { return EngineHost.Live().FirstOrDefault(go => go.tag == tag && go.activeInHierarchy); }
 		public static GameObject[] FindGameObjectsWithTag(string tag) { return EngineHost.Live().Where(go => go.tag == tag && go.activeInHierarchy).ToArray(); }
 	}
