@@ -6,7 +6,6 @@ namespace UnityEngine
 	public sealed class AudioClip : Object
 	{
 		public int samples { get; private set; }
-		public int channels { get; private set; }
 		public int frequency { get; private set; }
 		public float length { get { return frequency > 0 ? (float)samples / frequency : 0f; } }
 
@@ -14,7 +13,7 @@ namespace UnityEngine
 		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
 		{
 			if (lengthSamples <= 0 || channels <= 0 || frequency <= 0) throw new ArgumentException("AudioClip.Create: samples, channels and frequency must be positive");
-			return new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency };
+			return new AudioClip { name = name, samples = lengthSamples, frequency = frequency };
 		}
 	}
 

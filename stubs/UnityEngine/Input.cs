@@ -15,15 +15,9 @@ namespace UnityEngine
 		public static bool GetKey(KeyCode key) { return s_Keys.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return s_Keys.Contains(key) && !s_PrevKeys.Contains(key); }
 		public static bool GetKeyUp(KeyCode key) { return !s_Keys.Contains(key) && s_PrevKeys.Contains(key); }
-		public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
-		public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
-		public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
 		public static float GetAxis(string axisName) { float v; return s_Axes.TryGetValue(axisName, out v) ? v : 0f; }
-		public static float GetAxisRaw(string axisName) { return GetAxis(axisName); }
 		public static Vector3 mousePosition { get { return s_MousePosition; } }
 		public static string inputString { get { return s_String; } }
-		public static bool anyKey { get { return s_Keys.Count > 0; } }
-		public static bool anyKeyDown { get { foreach (var k in s_Keys) if (!s_PrevKeys.Contains(k)) return true; return false; } }
 
 		internal static void BeginFrame()
 		{

@@ -126,7 +126,6 @@ namespace UnityEngine
 
 		public static void RegisterScene(string name, Action build) { s_Scenes.Add(new KeyValuePair<string, Action>(name, build)); }
 		internal static int SceneCount { get { return s_Scenes.Count; } }
-		internal static int SceneIndex(string name) { return s_Scenes.FindIndex(s => s.Key == name); }
 		public static void LoadScene(int index)
 		{
 			if (index < 0 || index >= s_Scenes.Count) { Debug.LogError("Level " + index + " couldn't be loaded because it is not in the list of registered scenes."); return; }

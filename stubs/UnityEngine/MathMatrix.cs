@@ -85,8 +85,6 @@ namespace UnityEngine
 				return m;
 			}
 		}
-		public static bool operator ==(Matrix4x4 a, Matrix4x4 b) => a.Equals(b);
-		public static bool operator !=(Matrix4x4 a, Matrix4x4 b) => !a.Equals(b);
 		public bool Equals(Matrix4x4 o) { for (int i = 0; i < 16; i++) if (!this[i].Equals(o[i])) return false; return true; }
 		public override bool Equals(object o) => o is Matrix4x4 m && Equals(m);
 		public override int GetHashCode() { int h = 0; for (int i = 0; i < 16; i++) h = h * 31 + this[i].GetHashCode(); return h; }
@@ -103,43 +101,12 @@ namespace UnityEngine
 		Vector3 m_Center, m_Extents;
 		public Bounds(Vector3 center, Vector3 size) { m_Center = center; m_Extents = size * 0.5f; }
 		public Vector3 center { get => m_Center; set => m_Center = value; }
-		public Vector3 size { get => m_Extents * 2f; set => m_Extents = value * 0.5f; }
 		public Vector3 extents { get => m_Extents; set => m_Extents = value; }
 		public Vector3 min { get => m_Center - m_Extents; set => SetMinMax(value, max); }
 		public Vector3 max { get => m_Center + m_Extents; set => SetMinMax(min, value); }
 		public void SetMinMax(Vector3 min, Vector3 max) { m_Extents = (max - min) * 0.5f; m_Center = min + m_Extents; }
 		public void Encapsulate(Vector3 p) { SetMinMax(Vector3.Min(min, p), Vector3.Max(max, p)); }
 		public void Encapsulate(Bounds b) { Encapsulate(b.center - b.extents); Encapsulate(b.center + b.extents); }
-		public bool Contains(Vector3 p)
-		{
-			Vector3 lo = min, hi = max;
-			return p.x >= lo.x && p.x <= hi.x && p.y >= lo.y && p.y <= hi.y && p.z >= lo.z && p.z <= hi.z;
-		}
-		public bool Intersects(Bounds b)
-		{
-			Vector3 lo = min, hi = max, blo = b.min, bhi = b.max;
-			return lo.x <= bhi.x && hi.x >= blo.x && lo.y <= bhi.y && hi.y >= blo.y && lo.z <= bhi.z && hi.z >= blo.z;
-		}
-		public Vector3 ClosestPoint(Vector3 p) => Vector3.Min(Vector3.Max(p, min), max);
-		public bool IntersectRay(Ray ray, out float distance)
-		{
-			// Slab test; a ray starting inside gives a negative distance (the entry point behind it), as in Unity.
-			float tmin = float.NegativeInfinity, tmax = float.PositiveInfinity;
-			Vector3 lo = min, hi = max, o = ray.origin, d = ray.direction;
-			for (int i = 0; i < 3; i++)
-			{
-				if (Math.Abs(d[i]) < 1e-12f) { if (o[i] < lo[i] || o[i] > hi[i]) { distance = 0f; return false; } continue; }
-				float t1 = (lo[i] - o[i]) / d[i], t2 = (hi[i] - o[i]) / d[i];
-				if (t1 > t2) { float t = t1; t1 = t2; t2 = t; }
-				if (t1 > tmin) tmin = t1;
-				if (t2 < tmax) tmax = t2;
-			}
-			if (tmax < tmin || tmax < 0f) { distance = 0f; return false; }
-			distance = tmin;
-			return true;
-		}
-		public static bool operator ==(Bounds a, Bounds b) => a.center == b.center && a.extents == b.extents;
-		public static bool operator !=(Bounds a, Bounds b) => !(a == b);
 		public bool Equals(Bounds o) => m_Center.Equals(o.m_Center) && m_Extents.Equals(o.m_Extents);
 		public override bool Equals(object o) => o is Bounds b && Equals(b);
 		public override int GetHashCode() => m_Center.GetHashCode() ^ (m_Extents.GetHashCode() << 2);
@@ -152,7 +119,6 @@ namespace UnityEngine
 		public Ray(Vector3 origin, Vector3 direction) { m_Origin = origin; m_Direction = direction.normalized; }
 		public Vector3 origin { get => m_Origin; set => m_Origin = value; }
 		public Vector3 direction { get => m_Direction; set => m_Direction = value.normalized; }
-		public Vector3 GetPoint(float distance) => m_Origin + m_Direction * distance;
 		public override string ToString() => string.Format(CultureInfo.InvariantCulture, "Origin: {0}, Dir: {1}", m_Origin, m_Direction);
 	}
 }

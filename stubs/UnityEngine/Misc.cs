@@ -17,7 +17,6 @@ namespace UnityEngine
 	{
 		internal string m_Name;
 		public float normalizedTime { get; internal set; }
-		public float length { get; internal set; }
 		public float speed { get; internal set; } // the speed the state plays at: the animator's speed (states have no multiplier here)
 		public int shortNameHash { get { return Animator.StringToHash(m_Name ?? ""); } }
 		public bool IsName(string name) { return m_Name != null && (name == m_Name || name == "Base Layer." + m_Name); }
@@ -64,7 +63,7 @@ namespace UnityEngine
 		}
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
 		{
-			return new AnimatorStateInfo { m_Name = m_State, normalizedTime = Norm, length = Length, speed = m_Speed };
+			return new AnimatorStateInfo { m_Name = m_State, normalizedTime = Norm, speed = m_Speed };
 		}
 		public bool IsInTransition(int layerIndex) { return false; }
 		// Back to no state at time 0, as after a rebind to a changed hierarchy.

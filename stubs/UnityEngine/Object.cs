@@ -7,13 +7,9 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-	[Flags]
-	public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
-
 	public class Object
 	{
 		internal string m_Name = "";
-		public HideFlags hideFlags;
 		internal bool m_Destroyed;
 
 		public string name
@@ -41,12 +37,8 @@ namespace UnityEngine
 
 		public static Object Instantiate(Object original) { return Clone(original, null, false, null, null); }
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Clone(original, null, true, position, rotation); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) { return Clone(original, parent, true, position, rotation); }
-		public static Object Instantiate(Object original, Transform parent) { return Clone(original, parent, false, null, null); }
-		public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) { return Clone(original, parent, instantiateInWorldSpace, null, null); }
 		public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Instantiate((Object)original, position, rotation); }
-		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Instantiate((Object)original, parent); }
 
 		public static void Destroy(Object obj) { Destroy(obj, 0f); }
 		public static void Destroy(Object obj, float t) { if (obj) EngineHost.ScheduleDestroy(obj, t); }
@@ -59,7 +51,6 @@ namespace UnityEngine
 			if (go) go.transform.root.gameObject.m_DontDestroy = true;
 		}
 
-		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
 		public static T[] FindObjectsOfType<T>() where T : Object { return (T[])FindObjectsOfType(typeof(T)); }
 		public static Object FindObjectOfType(Type type) { return Found(type).FirstOrDefault(); }
 		public static Object[] FindObjectsOfType(Type type)
@@ -147,7 +138,7 @@ namespace UnityEngine
 		static GameObject CopyTree(GameObject src, Dictionary<Object, Object> map, List<GameObject> newGos)
 		{
 			var go = new GameObject(src.m_Name, false);
-			go.m_ActiveSelf = src.m_ActiveSelf; go.tag = src.tag; go.layer = src.layer; go.isStatic = src.isStatic; go.hideFlags = src.hideFlags;
+			go.m_ActiveSelf = src.m_ActiveSelf; go.tag = src.tag; go.layer = src.layer; go.isStatic = src.isStatic;
 			newGos.Add(go);
 			map[src] = go;
 			var st = src.m_Transform; var t = go.m_Transform;

@@ -3,16 +3,11 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public struct LayerMask
-	{
-		int m_Mask;
-		public static implicit operator int(LayerMask m) { return m.m_Mask; }
-		public static implicit operator LayerMask(int i) { return new LayerMask { m_Mask = i }; }
-	}
+	public struct LayerMask { }
 
 	public struct RaycastHit
 	{
-		public Vector3 point, normal;
+		public Vector3 point;
 		public float distance;
 		internal Collider m_Collider;
 		public Collider collider { get { return m_Collider; } }
@@ -20,9 +15,8 @@ namespace UnityEngine
 
 	public struct ContactPoint
 	{
-		internal Vector3 m_Point, m_Normal;
+		internal Vector3 m_Point;
 		public Vector3 point { get { return m_Point; } }
-		public Vector3 normal { get { return m_Normal; } }
 	}
 
 	public class Collision
@@ -32,7 +26,6 @@ namespace UnityEngine
 		internal ContactPoint[] m_Contacts;
 		internal Vector3 m_Impulse;
 		public Collider collider { get { return m_Collider; } }
-		public Rigidbody rigidbody { get { return m_Rigidbody; } }
 		public GameObject gameObject { get { return m_Rigidbody != null ? m_Rigidbody.gameObject : m_Collider.gameObject; } }
 		public ContactPoint[] contacts { get { return m_Contacts; } }
 		public Vector3 impulse { get { return m_Impulse; } }
@@ -246,7 +239,7 @@ namespace UnityEngine
 				object arg = other;
 				if (!trig)
 					arg = new Collision { m_Collider = other, m_Rigidbody = otherRb, m_Impulse = sn * j,
-						m_Contacts = phase < 2 ? new[] { new ContactPoint { m_Point = p, m_Normal = sn } } : new ContactPoint[0] };
+						m_Contacts = phase < 2 ? new[] { new ContactPoint { m_Point = p } } : new ContactPoint[0] };
 				GameObject g1 = me.gameObject, g2 = myRb != null ? myRb.gameObject : null;
 				g1.SendMessage(msg, arg, SendMessageOptions.DontRequireReceiver);
 				if (g2 != null && g2 != g1 && g2.activeInHierarchy) g2.SendMessage(msg, arg, SendMessageOptions.DontRequireReceiver);

@@ -30,40 +30,34 @@ namespace UnityEngine
 			hit = default(RaycastHit);
 			Physics.Shape s;
 			if (!GetShape(out s)) return false;
-			float t; Vector3 n;
+			float t;
 			if (!s.box)
 			{
 				Vector3 m = o - s.c;
 				float b = Vector3.Dot(m, d), c = Vector3.Dot(m, m) - s.r * s.r, disc = b * b - c;
 				if (c <= 0f || b > 0f || disc < 0f) return false;
 				t = -b - Mathf.Sqrt(disc);
-				n = (o + d * t - s.c).normalized;
 			}
 			else
 			{
 				Quaternion inv = Quaternion.Inverse(s.q);
 				Vector3 lo = inv * (o - s.c), ld = inv * d;
 				float tmin = float.NegativeInfinity, tmax = float.PositiveInfinity;
-				int kin = 0, kout = 0;
 				for (int k = 0; k < 3; k++)
 				{
 					if (Mathf.Abs(ld[k]) < 1e-9f) { if (Mathf.Abs(lo[k]) > s.e[k]) return false; continue; }
 					float t1 = (-s.e[k] - lo[k]) / ld[k], t2 = (s.e[k] - lo[k]) / ld[k];
 					if (t1 > t2) { float x = t1; t1 = t2; t2 = x; }
-					if (t1 > tmin) { tmin = t1; kin = k; }
-					if (t2 < tmax) { tmax = t2; kout = k; }
+					if (t1 > tmin) tmin = t1;
+					if (t2 < tmax) tmax = t2;
 				}
 				if (tmax < tmin || tmax < 0f) return false;
-				int kk = kin;
 				if (tmin >= 0f) t = tmin;
-				else if (s.hollow) { t = tmax; kk = kout; }
+				else if (s.hollow) t = tmax;
 				else return false;
-				Vector3 nl = Vector3.zero;
-				nl[kk] = ld[kk] > 0f ? -1f : 1f;
-				n = s.q * nl;
 			}
 			if (t > max) return false;
-			hit.point = o + d * t; hit.normal = n; hit.distance = t; hit.m_Collider = this;
+			hit.point = o + d * t; hit.distance = t; hit.m_Collider = this;
 			return true;
 		}
 

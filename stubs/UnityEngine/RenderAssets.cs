@@ -5,8 +5,7 @@ using System.Collections.Generic;
 namespace UnityEngine
 {
 	public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
-	public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
-	public enum TextureWrapMode { Repeat = 0, Clamp = 1 }
+	public enum FilterMode { Point = 0, Bilinear = 1 }
 
 	public class Shader : Object
 	{
@@ -46,7 +45,6 @@ namespace UnityEngine
 		public float GetFloat(string name) { float f; return m_Floats.TryGetValue(name, out f) ? f : 0f; }
 		public void SetColor(string name, Color value) { m_Colors[name] = value; }
 		public Color GetColor(string name) { Color c; return m_Colors.TryGetValue(name, out c) ? c : default(Color); }
-		public bool HasProperty(string name) { return m_Textures.ContainsKey(name) || m_Floats.ContainsKey(name) || m_Colors.ContainsKey(name); }
 	}
 
 	public class Texture : Object
@@ -55,8 +53,6 @@ namespace UnityEngine
 		public int width { get { return m_Width; } }
 		public int height { get { return m_Height; } }
 		public FilterMode filterMode = FilterMode.Bilinear;
-		public TextureWrapMode wrapMode = TextureWrapMode.Repeat;
-		public int anisoLevel = 1;
 	}
 
 	public class Texture2D : Texture
@@ -87,14 +83,6 @@ namespace UnityEngine
 			if (colors == null || colors.Length < m_Pixels.Length) throw new ArgumentException("Texture2D.SetPixels: array size is smaller than the texture");
 			for (int i = 0; i < m_Pixels.Length; i++) m_Pixels[i] = Store(colors[i]);
 		}
-		public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < m_Width && y < m_Height) m_Pixels[y * m_Width + x] = Store(c); }
-		public Color GetPixel(int x, int y)
-		{
-			if (m_Width == 0 || m_Height == 0) return default(Color);
-			x = Wrap(x, m_Width); y = Wrap(y, m_Height);
-			return m_Pixels[y * m_Width + x];
-		}
-		int Wrap(int v, int n) { return wrapMode == TextureWrapMode.Clamp ? Math.Min(n - 1, Math.Max(0, v)) : ((v % n) + n) % n; }
 		public Color[] GetPixels() { return (Color[])m_Pixels.Clone(); }
 		public void Apply(bool updateMipmaps = true, bool makeNoLongerReadable = false) { } // no GPU copy to update here
 	}
@@ -109,8 +97,8 @@ namespace UnityEngine
 
 	public sealed class Mesh : Object
 	{
-		Vector3[] m_Vertices = new Vector3[0], m_Normals = new Vector3[0];
-		Vector2[] m_UV = new Vector2[0], m_UV2 = new Vector2[0];
+		Vector3[] m_Vertices = new Vector3[0];
+		Vector2[] m_UV = new Vector2[0];
 		Color[] m_Colors = new Color[0];
 		Color32[] m_Colors32; // set when colours came in as Color32, kept exact
 		BoneWeight[] m_BoneWeights = new BoneWeight[0];
@@ -132,9 +120,7 @@ namespace UnityEngine
 		static T[] Dup<T>(T[] a) { return a == null ? new T[0] : (T[])a.Clone(); }
 		public int vertexCount { get { return m_Vertices.Length; } }
 		public Vector3[] vertices { get { return Dup(m_Vertices); } set { m_Vertices = Dup(value); } }
-		public Vector3[] normals { get { return Dup(m_Normals); } set { m_Normals = Dup(value); } }
 		public Vector2[] uv { get { return Dup(m_UV); } set { m_UV = Dup(value); } }
-		public Vector2[] uv2 { get { return Dup(m_UV2); } set { m_UV2 = Dup(value); } }
 		public BoneWeight[] boneWeights { get { return Dup(m_BoneWeights); } set { m_BoneWeights = Dup(value); } }
 		public Matrix4x4[] bindposes { get { return Dup(m_Bindposes); } set { m_Bindposes = Dup(value); } }
 		public Color[] colors
@@ -175,7 +161,6 @@ namespace UnityEngine
 			m_SubMeshes[submesh] = Dup(triangles);
 			RecalculateBounds();
 		}
-		public void SetTriangles(List<int> triangles, int submesh) { SetTriangles(triangles.ToArray(), submesh); }
 		bool CheckIndices(int[] t)
 		{
 			if (t == null) return true;
@@ -186,7 +171,7 @@ namespace UnityEngine
 
 		public void Clear()
 		{
-			m_Vertices = new Vector3[0]; m_Normals = new Vector3[0]; m_UV = new Vector2[0]; m_UV2 = new Vector2[0];
+			m_Vertices = new Vector3[0]; m_UV = new Vector2[0];
 			m_Colors = new Color[0]; m_Colors32 = null; m_BoneWeights = new BoneWeight[0];
 			for (int i = 0; i < m_SubMeshes.Count; i++) m_SubMeshes[i] = new int[0];
 			bounds = default(Bounds);
@@ -200,22 +185,7 @@ namespace UnityEngine
 			bounds = new Bounds((min + max) * 0.5f, max - min);
 		}
 
-		// Each vertex gets the normalized sum of the (area-weighted) face normals of the triangles using it.
-		public void RecalculateNormals()
-		{
-			Vector3[] n = new Vector3[m_Vertices.Length];
-			foreach (int[] s in m_SubMeshes)
-				for (int i = 0; i + 2 < s.Length; i += 3)
-				{
-					Vector3 a = m_Vertices[s[i]], b = m_Vertices[s[i + 1]], c = m_Vertices[s[i + 2]];
-					Vector3 f = Vector3.Cross(b - a, c - a);
-					n[s[i]] += f; n[s[i + 1]] += f; n[s[i + 2]] += f;
-				}
-			for (int i = 0; i < n.Length; i++) n[i] = n[i].normalized;
-			m_Normals = n;
-		}
-
+		public void RecalculateNormals() { } // no normals are kept: nothing reads them
 		public void Optimize() { }
-		public void MarkDynamic() { }
 	}
 }

@@ -3,7 +3,7 @@ using System;
 
 namespace UnityEngine.Rendering
 {
-	public enum ShadowCastingMode { Off = 0, On = 1, TwoSided = 2, ShadowsOnly = 3 }
+	public enum ShadowCastingMode { Off = 0, On = 1 }
 }
 
 namespace UnityEngine
@@ -13,7 +13,6 @@ namespace UnityEngine
 	public class Renderer : Component
 	{
 		internal Material[] m_Materials = new Material[0];
-		public bool enabled = true;
 		public ShadowCastingMode shadowCastingMode = ShadowCastingMode.On;
 		public bool receiveShadows = true;
 
@@ -92,7 +91,7 @@ namespace UnityEngine
 	}
 
 	[Flags]
-	public enum DepthTextureMode { None = 0, Depth = 1, DepthNormals = 2, MotionVectors = 4 }
+	public enum DepthTextureMode { None = 0, Depth = 1 }
 
 	public class Camera : Behaviour
 	{

@@ -17,7 +17,6 @@ namespace UnityEngine
 		public static float timeScale { get; set; } = 1f;
 		public static int frameCount { get; private set; }
 		public static float time { get { return (float)(s_InFixed ? s_FixedTime : s_Time); } }
-		public static float fixedTime { get { return (float)s_FixedTime; } }
 		public static float unscaledTime { get { return (float)s_Unscaled; } }
 
 		internal static void BeginFrame(float dt)
@@ -39,18 +38,11 @@ namespace UnityEngine
 		internal static string s_LoadedLevelName = "";
 		static string s_DataPath = Path.Combine(Path.GetTempPath(), "UnityEngineStandIn");
 		public static bool isEditor { get { return false; } }
-		public static bool isPlaying { get { return true; } }
 		public static string persistentDataPath { get { Directory.CreateDirectory(s_DataPath); return s_DataPath; } set { s_DataPath = value; } }
 		public static int loadedLevel { get { return s_LoadedLevel; } }
 		public static string loadedLevelName { get { return s_LoadedLevelName; } }
 		public static int levelCount { get { return EngineHost.SceneCount; } }
 		public static void LoadLevel(int index) { if (EngineHost.s_InFrame) EngineHost.s_PendingLevel = index; else EngineHost.LoadScene(index); }
-		public static void LoadLevel(string name)
-		{
-			int i = EngineHost.SceneIndex(name);
-			if (i < 0) Debug.LogError("Level '" + name + "' couldn't be loaded because it is not in the list of registered scenes.");
-			else LoadLevel(i);
-		}
 		public static void OpenURL(string url) { Debug.Log("OpenURL: " + url); }
 		public static void Quit() { EngineHost.QuitRequested = true; }
 		public static void CaptureScreenshot(string filename, int superSize = 0) { Debug.Log("CaptureScreenshot: " + filename + " (no renderer, nothing written)"); }
@@ -60,7 +52,6 @@ namespace UnityEngine
 	public static class Resources
 	{
 		public static Object Load(string path) { return Load(path, typeof(Object)); }
-		public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
 		public static Object Load(string path, Type systemTypeInstance)
 		{
 			Object o;
@@ -79,22 +70,17 @@ namespace UnityEngine
 	public class TextAsset : Object
 	{
 		readonly byte[] m_Bytes;
-		public TextAsset() : this("") { }
 		public TextAsset(string text) { m_Bytes = Encoding.UTF8.GetBytes(text); }
 		internal TextAsset(byte[] bytes) { m_Bytes = bytes; }
 		public string text { get { return new StreamReader(new MemoryStream(m_Bytes), Encoding.UTF8, true).ReadToEnd(); } }
-		public byte[] bytes { get { return m_Bytes; } }
 		public override string ToString() { return text; }
 	}
 
 	public static class Debug
 	{
 		public static void Log(object message) { EngineHost.Log(message == null ? "Null" : message.ToString()); }
-		public static void Log(object message, Object context) { Log(message); }
 		public static void LogWarning(object message) { EngineHost.Log("Warning: " + message); }
-		public static void LogWarning(object message, Object context) { LogWarning(message); }
 		public static void LogError(object message) { EngineHost.Log("Error: " + message); }
-		public static void LogError(object message, Object context) { LogError(message); }
 		public static void LogException(Exception exception) { EngineHost.Log("Exception: " + exception); }
 	}
 
@@ -104,14 +90,14 @@ namespace UnityEngine
 		public static int height { get; internal set; } = 1080;
 	}
 
-	public enum CursorLockMode { None = 0, Locked = 1, Confined = 2 }
+	public enum CursorLockMode { None = 0, Locked = 1 }
 	public static class Cursor
 	{
 		public static bool visible { get; set; } = true;
 		public static CursorLockMode lockState { get; set; }
 	}
 
-	public enum AnisotropicFiltering { Disable = 0, Enable = 1, ForceEnable = 2 }
+	public enum AnisotropicFiltering { Disable = 0, Enable = 1 }
 	public static class QualitySettings
 	{
 		public static int vSyncCount { get; set; } = 1;
@@ -131,14 +117,12 @@ namespace UnityEngine
 
 	[AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
 	[AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
-	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public class HeaderAttribute : Attribute { public readonly string header; public HeaderAttribute(string header) { this.header = header; } }
+	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
 	public sealed class RequireComponent : Attribute
 	{
 		public Type m_Type0, m_Type1, m_Type2;
 		public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-		public RequireComponent(Type requiredComponent, Type requiredComponent2) : this(requiredComponent) { m_Type1 = requiredComponent2; }
-		public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) : this(requiredComponent, requiredComponent2) { m_Type2 = requiredComponent3; }
 	}
 }
 

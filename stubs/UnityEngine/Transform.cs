@@ -20,7 +20,6 @@ namespace UnityEngine
 		public Vector3 localPosition { get { return m_LocalPosition; } set { m_LocalPosition = value; } }
 		public Quaternion localRotation { get { return m_LocalRotation; } set { m_LocalRotation = value; } }
 		public Vector3 localScale { get { return m_LocalScale; } set { m_LocalScale = value; } }
-		public Vector3 localEulerAngles { get { return m_LocalRotation.eulerAngles; } set { m_LocalRotation = Quaternion.Euler(value.x, value.y, value.z); } }
 
 		public Vector3 position
 		{
@@ -44,48 +43,23 @@ namespace UnityEngine
 			var v = m_LocalPosition + m_LocalRotation * Vector3.Scale(m_LocalScale, p);
 			return m_Parent == null ? v : m_Parent.TransformPoint(v);
 		}
-		public Vector3 TransformPoint(float x, float y, float z) { return TransformPoint(new Vector3(x, y, z)); }
 		public Vector3 InverseTransformPoint(Vector3 p)
 		{
 			if (m_Parent != null) p = m_Parent.InverseTransformPoint(p);
 			return Unscale(Quaternion.Inverse(m_LocalRotation) * (p - m_LocalPosition));
 		}
-		public Vector3 TransformVector(Vector3 v)
-		{
-			v = m_LocalRotation * Vector3.Scale(m_LocalScale, v);
-			return m_Parent == null ? v : m_Parent.TransformVector(v);
-		}
-		public Vector3 InverseTransformVector(Vector3 v)
-		{
-			if (m_Parent != null) v = m_Parent.InverseTransformVector(v);
-			return Unscale(Quaternion.Inverse(m_LocalRotation) * v);
-		}
-		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
 		Vector3 Unscale(Vector3 v)
 		{
 			var s = m_LocalScale;
 			return new Vector3(s.x == 0f ? 0f : v.x / s.x, s.y == 0f ? 0f : v.y / s.y, s.z == 0f ? 0f : v.z / s.z);
 		}
 
-		public void Translate(Vector3 t, Space relativeTo = Space.Self) { position += relativeTo == Space.Self ? TransformDirection(t) : t; }
-		public void Rotate(Vector3 eulers, Space relativeTo = Space.Self) { Rotate(Quaternion.Euler(eulers.x, eulers.y, eulers.z), relativeTo); }
-		public void Rotate(float x, float y, float z, Space relativeTo = Space.Self) { Rotate(Quaternion.Euler(x, y, z), relativeTo); }
 		public void Rotate(Vector3 axis, float angle, Space relativeTo = Space.Self) { Rotate(Quaternion.AngleAxis(angle, axis), relativeTo); }
 		void Rotate(Quaternion q, Space relativeTo)
 		{
 			if (relativeTo == Space.Self) m_LocalRotation = m_LocalRotation * q;
 			else rotation = q * rotation;
 		}
-		public void RotateAround(Vector3 point, Vector3 axis, float angle)
-		{
-			var q = Quaternion.AngleAxis(angle, axis);
-			position = point + q * (position - point);
-			rotation = q * rotation;
-		}
-		public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
-		public void LookAt(Transform target, Vector3 worldUp) { LookAt(target.position, worldUp); }
-		public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
 		public void LookAt(Vector3 worldPosition, Vector3 worldUp)
 		{
 			var d = worldPosition - position;
@@ -117,12 +91,10 @@ namespace UnityEngine
 			if (m_Parent != null) m_Parent.m_Children.RemoveAll(c => (object)c == this);
 			m_Parent = null;
 		}
-		public void DetachChildren() { foreach (var c in m_Children.ToArray()) c.parent = null; }
 
 		public Transform root { get { var t = this; while (t.m_Parent != null) t = t.m_Parent; return t; } }
 		public int childCount { get { return m_Children.Count; } }
 		public Transform GetChild(int index) { return m_Children[index]; }
-		public int GetSiblingIndex() { return m_Parent == null ? 0 : m_Parent.m_Children.IndexOf(this); }
 		public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t.m_Parent) if (t == p) return true; return false; }
 		public Transform FindChild(string n) { return Find(n); }
 		public Transform Find(string n)

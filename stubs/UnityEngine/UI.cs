@@ -10,8 +10,6 @@ namespace UnityEngine.Events
 	{
 		readonly List<UnityAction> m_Calls = new List<UnityAction>();
 		public void AddListener(UnityAction call) { m_Calls.Add(call); }
-		public void RemoveListener(UnityAction call) { m_Calls.Remove(call); }
-		public void RemoveAllListeners() { m_Calls.Clear(); }
 		public void Invoke() { foreach (UnityAction a in m_Calls.ToArray()) a(); }
 	}
 }
@@ -33,13 +31,11 @@ namespace UnityEngine.UI
 	public class Text : Behaviour
 	{
 		public string text = "";
-		public Color color = new Color(50f / 255f, 50f / 255f, 50f / 255f, 1f);
 	}
 
 	public class Button : Behaviour
 	{
 		public class ButtonClickedEvent : UnityEngine.Events.UnityEvent { }
 		public ButtonClickedEvent onClick = new ButtonClickedEvent();
-		public bool interactable = true;
 	}
 }
