@@ -13,7 +13,6 @@ namespace Rewired
 		readonly List<Joystick> m_joysticks = new List<Joystick>();
 
 		public IList<Joystick> Joysticks { get { return m_joysticks.AsReadOnly(); } }
-		public int joystickCount { get { return m_joysticks.Count; } }
 
 		// Host: connects a device with the given axis and button counts.
 		public Joystick AddJoystick(string name, int axisCount, int buttonCount, bool supportsVibration)

@@ -62,11 +62,9 @@ namespace SQLite4Unity3d
 	{
 		readonly SqliteConnection m_conn;
 		SqliteTransaction m_tx;
-		public string DatabasePath { get; private set; }
 
 		public SQLiteConnection(string databasePath, SQLiteOpenFlags openFlags, bool storeDateTimeAsTicks = false)
 		{
-			DatabasePath = databasePath;
 			var mode = (openFlags & SQLiteOpenFlags.ReadWrite) == 0 ? SqliteOpenMode.ReadOnly
 				: (openFlags & SQLiteOpenFlags.Create) != 0 ? SqliteOpenMode.ReadWriteCreate : SqliteOpenMode.ReadWrite;
 			var csb = new SqliteConnectionStringBuilder { DataSource = databasePath, Mode = mode, Pooling = false };
@@ -121,9 +119,6 @@ namespace SQLite4Unity3d
 				while(r.Read()) existing.Add(r.GetString(0));
 			if(existing.Count == 0)
 				Execute("create table if not exists " + TableMapping.Quote(map.TableName) + " (" + string.Join(", ", map.Columns.Select(map.ColumnDecl)) + ")");
-			else
-				foreach(var p in map.Columns.Where(p => !existing.Contains(p.Name)))
-					Execute("alter table " + TableMapping.Quote(map.TableName) + " add column " + map.ColumnDecl(p));
 		}
 
 		public TableQuery<T> Table<T>() where T : new()
@@ -160,8 +155,6 @@ namespace SQLite4Unity3d
 			catch { m_tx.Rollback(); throw; }
 			finally { m_tx.Dispose(); m_tx = null; }
 		}
-
-		public void Close() { m_conn.Close(); }
 
 		public void Dispose() { m_conn.Dispose(); }
 	}
@@ -232,20 +225,14 @@ namespace SQLite4Unity3d
 			}
 			var b = e as BinaryExpression;
 			if(b != null) {
-				if((e.NodeType == ExpressionType.Equal || e.NodeType == ExpressionType.NotEqual) && (IsNull(b.Left) || IsNull(b.Right)))
-					return "(" + Sql(IsNull(b.Left) ? b.Right : b.Left, args) + (e.NodeType == ExpressionType.Equal ? " is null)" : " is not null)");
 				return "(" + Sql(b.Left, args) + " " + Op(e.NodeType) + " " + Sql(b.Right, args) + ")";
 			}
-			var u = e as UnaryExpression;
-			if(u != null && (e.NodeType == ExpressionType.Convert || e.NodeType == ExpressionType.ConvertChecked)) return Sql(u.Operand, args);
-			if(u != null && e.NodeType == ExpressionType.Not) return "not (" + Sql(u.Operand, args) + ")";
 			var m = e as MemberExpression;
 			if(m != null && m.Expression is ParameterExpression) return TableMapping.Quote(m.Member.Name);
 			var c = e as MethodCallExpression;
 			if(c != null && c.Object != null) {
 				switch(c.Method.Name) {
-				case "ToLower": case "ToLowerInvariant": return "lower(" + Sql(c.Object, args) + ")";
-				case "ToUpper": case "ToUpperInvariant": return "upper(" + Sql(c.Object, args) + ")";
+				case "ToLower": return "lower(" + Sql(c.Object, args) + ")";
 				case "EndsWith":
 					var s = Sql(c.Object, args);
 					var a = Sql(c.Arguments[0], args);
@@ -255,23 +242,11 @@ namespace SQLite4Unity3d
 			throw new NotSupportedException("Cannot translate expression: " + e);
 		}
 
-		static bool IsNull(Expression e)
-		{
-			var k = e as ConstantExpression;
-			return k != null && k.Value == null;
-		}
-
 		static string Op(ExpressionType t)
 		{
 			switch(t) {
 			case ExpressionType.Equal: return "=";
-			case ExpressionType.NotEqual: return "!=";
 			case ExpressionType.AndAlso: return "and";
-			case ExpressionType.OrElse: return "or";
-			case ExpressionType.LessThan: return "<";
-			case ExpressionType.LessThanOrEqual: return "<=";
-			case ExpressionType.GreaterThan: return ">";
-			case ExpressionType.GreaterThanOrEqual: return ">=";
 			}
 			throw new NotSupportedException("Cannot translate operator " + t);
 		}

@@ -39,8 +39,6 @@ namespace UniRx
 			m_inner = new System.Reactive.Disposables.CompositeDisposable(disposables);
 		}
 
-		public bool IsDisposed { get { return m_inner.IsDisposed; } }
-		public void Add(IDisposable item) { m_inner.Add(item); }
 		public void Dispose() { m_inner.Dispose(); }
 	}
 }
