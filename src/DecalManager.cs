@@ -1,25 +1,12 @@
-using System.Collections.Generic;
-using UnityEngine;
-
 /// <summary>
-/// Keeps the decals placed in the current level.
+/// Decals of the current level: no code places any, so none are kept.
 /// </summary>
 public static class DecalManager
 {
-    static List<GameObject> m_decals = new List<GameObject>();
-
     /// <summary>
-    /// Per-level reset: decals left from an earlier level are destroyed and the list emptied.
+    /// Per-level reset, called at level start: no code places decals, so there is nothing to destroy.
     /// </summary>
     public static void Init()
     {
-        foreach (GameObject go in m_decals)
-        {
-            if (go != null)
-            {
-                Object.Destroy(go);
-            }
-        }
-        m_decals.Clear();
     }
 }
