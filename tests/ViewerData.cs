@@ -36,8 +36,9 @@ namespace Tests
 				AddTexture(db, hog.Id, 5, "hull", 0, new byte[12]);
 
 				db.Insert(new TableFileInfo { DescentVersion = 1, CompressedXmlData = Pack(XmlExt.Serialize(Table())) });
-				db.Insert(new LevelFileInfo { DescentVersion = 1, LevelName = "Second Level", Filename = "level02.rdl", CompressedXmlData = Pack(XmlExt.Serialize(Level())) });
-				db.Insert(new LevelFileInfo { DescentVersion = 1, LevelName = "First Level", Filename = "Level01.rdl", CompressedXmlData = Pack(XmlExt.Serialize(Level())) });
+				db.Insert(new LevelFileInfo { DescentVersion = 1, LevelName = "Second Level", Filename = "beta.rdl", CompressedXmlData = Pack(XmlExt.Serialize(Level())) });
+				db.Insert(new LevelFileInfo { DescentVersion = 1, LevelName = "Third Level", Filename = "Gamma.rdl", CompressedXmlData = Pack(XmlExt.Serialize(Level())) });
+				db.Insert(new LevelFileInfo { DescentVersion = 1, LevelName = "First Level", Filename = "alpha.RDL", CompressedXmlData = Pack(XmlExt.Serialize(Level())) });
 				db.Insert(new LevelFileInfo { DescentVersion = 2, LevelName = "Other Game", Filename = "d2level.rl2", CompressedXmlData = Pack(XmlExt.Serialize(Level())) });
 			}
 			return path;

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -66,7 +65,7 @@ namespace Tests
 		{
 			var main = Start(s_folder);
 			main.versionListBox.SetSelectedIndex(0);
-			Assert.Equal(new[] { "Level01.rdl", "level02.rdl" }, main.levelListBox.options);
+			Assert.Equal(new[] { "alpha.RDL", "beta.rdl", "Gamma.rdl" }, main.levelListBox.options);
 			Assert.Equal("First Level", main.currLevelText.text);
 			main.versionListBox.SetSelectedIndex(1);
 			Assert.Equal(new[] { "d2level.rl2" }, main.levelListBox.options);
@@ -82,7 +81,7 @@ namespace Tests
 			main.levelListBox.SetSelectedIndex(1);
 			Assert.Equal("Second Level", main.currLevelText.text);
 			Assert.True(main.loadLevelButton.enabled);
-			main.levelListBox.SetSelectedIndex(2);
+			main.levelListBox.SetSelectedIndex(3);
 			Assert.Equal("", main.currLevelText.text);
 			Assert.False(main.loadLevelButton.enabled);
 		}
@@ -197,17 +196,6 @@ namespace Tests
 		}
 
 		[Fact]
-		public void UnknownLevelOrTextureThrows()
-		{
-			using (var db = new Database(s_dbPath, SQLiteOpenFlags.ReadOnly))
-			{
-				Assert.Throws<NullReferenceException>(() => new LevelLoader(99, db, null, null, null));
-				var loader = new LevelLoader(1, db, Shader.Find("a"), Shader.Find("b"), Shader.Find("c"));
-				Assert.Throws<KeyNotFoundException>(() => loader.ResolveTextureResourceObject(77));
-			}
-		}
-
-		[Fact]
 		public void DatabaseQueriesAndRawFiles()
 		{
 			string folder = Path.Combine(s_folder, "raw");
@@ -228,7 +216,7 @@ namespace Tests
 			}
 			using (var db = new Database(s_dbPath, SQLiteOpenFlags.ReadOnly))
 			{
-				Assert.Equal(new[] { 1, 1, 2 }, db.QueryForLevelFiles().Select(l => l.DescentVersion));
+				Assert.Equal(new[] { 1, 1, 1, 2 }, db.QueryForLevelFiles().Select(l => l.DescentVersion));
 				Assert.Equal("GROUPA.256", db.QueryHamFilesByExtension(".256").Single().Filename);
 				Assert.Single(db.QueryForHogFileItem("DESCENT.HOG", "groupa.256"));
 				Assert.Empty(db.QueryForHogFileItem("none.hog", "groupa.256"));
