@@ -75,7 +75,7 @@ public static class Program
 	static int Game(string dataPath)
 	{
 		EngineHost.PersistentDataPath = Path.GetFullPath(dataPath);
-		var pad = ReInput.controllers.AddJoystick("Gamepad", 6, 16, true);
+		var pad = ReInput.controllers.AddJoystick(6, 16, true);
 		GameScenes.Register();
 		EngineHost.LoadScene(0);
 		GameFrame();

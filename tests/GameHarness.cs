@@ -60,7 +60,7 @@ namespace Tests
 			GameScenes.Register();
 			EngineHost.LoadScene(0);
 			// Before the first frame, where GameManager.Start lists the joysticks.
-			Pad = pad ? Rewired.ReInput.controllers.AddJoystick("Gamepad", 6, 16, true) : null;
+			Pad = pad ? Rewired.ReInput.controllers.AddJoystick(6, 16, true) : null;
 		}
 
 		static object Copy(object value)

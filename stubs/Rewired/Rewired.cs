@@ -15,9 +15,9 @@ namespace Rewired
 		public IList<Joystick> Joysticks { get { return m_joysticks.AsReadOnly(); } }
 
 		// Host: connects a device with the given axis and button counts.
-		public Joystick AddJoystick(string name, int axisCount, int buttonCount, bool supportsVibration)
+		public Joystick AddJoystick(int axisCount, int buttonCount, bool supportsVibration)
 		{
-			var j = new Joystick(m_joysticks.Count, name, axisCount, buttonCount, supportsVibration);
+			var j = new Joystick(axisCount, buttonCount, supportsVibration);
 			m_joysticks.Add(j);
 			return j;
 		}
@@ -37,14 +37,10 @@ namespace Rewired
 		readonly bool[] m_buttons, m_buttonsPrev;
 		float m_left, m_right;
 
-		public readonly int id;
-		public readonly string name;
 		public readonly bool supportsVibration;
 
-		internal Joystick(int id, string name, int axisCount, int buttonCount, bool supportsVibration)
+		internal Joystick(int axisCount, int buttonCount, bool supportsVibration)
 		{
-			this.id = id;
-			this.name = name;
 			this.supportsVibration = supportsVibration;
 			m_axes = new float[axisCount];
 			m_axesPrev = new float[axisCount];

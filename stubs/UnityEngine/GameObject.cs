@@ -17,7 +17,6 @@ namespace UnityEngine
 
 		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, true) { }
-		public GameObject(string name, params Type[] components) : this(name, true) { foreach (var t in components) AddComponent(t); }
 		internal GameObject(string name, bool register)
 		{
 			m_Name = name;
@@ -27,7 +26,6 @@ namespace UnityEngine
 		}
 
 		public Transform transform { get { return m_Transform; } }
-		public GameObject gameObject { get { return this; } }
 		public bool activeSelf { get { return m_ActiveSelf; } }
 		public bool activeInHierarchy { get { return m_ActiveSelf && !m_Destroyed && !m_IsAsset && (m_Transform.m_Parent == null || m_Transform.m_Parent.m_GameObject.activeInHierarchy); } }
 		public bool CompareTag(string t) { return tag == t; }
@@ -107,13 +105,6 @@ namespace UnityEngine
 			if (!activeInHierarchy) return;
 			if (!Deliver(methodName, value) && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
-		}
-		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
-		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			bool any = false;
-			foreach (var t in GetComponentsInChildren<Transform>(true)) if (t.m_GameObject.activeInHierarchy) any |= t.m_GameObject.Deliver(methodName, value);
-			if (!any && options == SendMessageOptions.RequireReceiver) Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
 		}
 
 		bool Deliver(string methodName, object value)
