@@ -59,8 +59,7 @@ public static class Program
 				EngineHost.SetKeys(Keys(words));
 				EngineHost.RunFrame();
 				EngineHost.SetKeys();
-				EngineHost.RunFrame();
-				return true;
+				break;
 			case "frames":
 				for (int i = int.Parse(words[1]); i > 1; i--) EngineHost.RunFrame();
 				break;

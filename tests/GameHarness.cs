@@ -146,6 +146,8 @@ namespace Tests
 			return element == null ? null : element.m_rows;
 		}
 
+		public static PlayerShip Ship { get { return GameManager.m_player_ship; } }
+
 		/// <summary>
 		/// The audio layer's sources now playing, of one clip or of any.
 		/// </summary>

@@ -11,7 +11,6 @@ namespace Tests
 	// Issue 5: the example's levels played from the start with the keys (and pad) a player uses.
 	public class GameplayTests
 	{
-		static PlayerShip Ship { get { return GameManager.m_player_ship; } }
 		static T Find<T>(string name) where T : Component { return EngineHost.AllGameObjects.First(g => g.name == name).GetComponent<T>(); }
 		static IEnumerable<Projectile> Alive(ProjType t) { return GameManager.m_proj_manager[(int)t].m_proj.Where(p => p.m_alive); }
 		static IEnumerable<GameObject> Effects(string prefix) { return EngineHost.AllGameObjects.Where(g => g.transform.parent == GameManager.m_container_effects.transform && g.name.StartsWith(prefix)); }

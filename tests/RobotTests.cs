@@ -25,7 +25,6 @@ namespace Tests
 		static AISubmodeType Sub(Robot r) { return Get<AISubmodeType>(r, "AI_submode"); }
 		static Robot[] Robots() { return UnityEngine.Object.FindObjectsOfType<Robot>(); }
 		static Robot R(string kind) { return Robots().First(r => r.name == "entity_enemy_" + kind || r.name.StartsWith("entity_enemy_" + kind + "(")); }
-		static PlayerShip Ship { get { return GameManager.m_player_ship; } }
 		static List<string> Hud { get { return Rows(UIElementType.HUD) ?? new List<string>(); } }
 
 		static bool Playing(string clip) { return GameHarness.Playing(clip).Length > 0; }
