@@ -142,6 +142,22 @@ namespace Tests
 			Mouse(102);
 			Frames(2);
 			Assert.Equal(new object[] { GameState.GAMEPLAY, 2 }, new object[] { State, Application.loadedLevel });
+
+			// The closing screen's challenge mode starts the first challenge, also once the second was chosen.
+			ToMainMenu();
+			Go(Down, Enter);
+			Mouse(3);   // challenge foundry
+			Frames(35);
+			Go(Esc);
+			Frames(35);
+			Go(Esc);
+			Mouse(10);   // exit
+			Frames(35);
+			Mouse(3);   // challenge mode
+			Frames(35);
+			Mouse(1);   // normal
+			Frames(35);
+			Assert.Equal(new object[] { GameState.GAMEPLAY, 4, "CAVERNS" }, new object[] { State, Application.loadedLevel, StateManager.GetChallengeLevel() });
 		}
 
 		[Fact]

@@ -127,6 +127,7 @@ namespace Overload
             m_random_wave = UnityEngine.Random.Range(0f, m_csp.m_wave_random);
 
             m_timer = 0;
+            m_prev_drift = UnityEngine.Vector3.zero;
             m_done_playing = false;
         }
 

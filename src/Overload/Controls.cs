@@ -489,6 +489,7 @@ public static class Controls
                 if (c.GetAxis(j) > AXIS_MIN && c.GetAxisPrev(j) < AXIS_MIN)
                 {
                     rwi.SetAxis(controller_idx, j, true);
+                    return rwi;
                 }
                 else if (c.GetAxis(j) < -AXIS_MIN && c.GetAxisPrev(j) > -AXIS_MIN)
                 {
@@ -508,7 +509,7 @@ public static class Controls
             controller_idx++;
         }
 
-        // No button or negative axis was found; holds a positive axis if one was moved
+        // Nothing was moved or pressed; the input stays clear
         return rwi;
     }
 

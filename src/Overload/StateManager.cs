@@ -209,8 +209,8 @@ namespace Overload
 						break;
 					case 3:
 						// Selection 3 jumps straight into the first challenge level.
-						// m_challenge_index is not changed here.
 						StateManager.m_level_to_load = (StateManager.m_level_last = StateManager.CHALLENGE_LEVEL);
+						StateManager.m_challenge_index = 0;
 						StateManager.ChangeMenuState(GameState.DIFFICULTY_SELECT);
 						StateManager.uim.DestroyAll();
 						StateManager.audio.PlayCue2D(81, 1f, 0f);
@@ -960,9 +960,11 @@ namespace Overload
 					case 7:
 						StateManager.opt_fov = (StateManager.opt_fov + 5 + StateManager.uim.m_select_dir) % 5;
 						StateManager.audio.PlayCue2D(83, 1f, 0f);
-						// The ship must exist here. Outside gameplay this line depends on
-						// GameManager.m_player_ship being set.
-						GameManager.m_player_ship.AdjustFOV();
+						// With no ship yet the field of view is applied when the ship starts.
+						if (GameManager.m_player_ship != null)
+						{
+							GameManager.m_player_ship.AdjustFOV();
+						}
 						break;
 					case 100:
 						StateManager.ChangeMenuState(GameState.OPTIONS);

@@ -538,7 +538,7 @@ public partial class UIManager
 		// vertex colours and alpha and not from the texture.
 		Vector2 uv_mid = (m_cur_atlas.m_right_bottom[tex_index] + m_cur_atlas.m_left_top[tex_index]) * 0.5f;
 
-		if (m_quad_index < m_num_total_quads)
+		if (m_quad_index < m_num_total_quads - 3)
 		{
 			int bi = m_quad_index * 4;
 			// Each corner quad has one vertex at position. Vertex 3 is zeroed in every branch, so

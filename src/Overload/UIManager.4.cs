@@ -377,9 +377,9 @@ namespace Overload
 			position.x-=middle_w*0.5f;
 			position.y-=middle_h*0.5f;
 
-			// Eight quads are written, and the check requires more than eight free slots.
-			// Otherwise the frame is dropped whole.
-			if(m_quad_index<m_num_total_quads-8)
+			// Eight quads are written, and the check requires eight free slots. Otherwise the
+			// frame is dropped whole.
+			if(m_quad_index<m_num_total_quads-7)
 			{
 				//left top
 
