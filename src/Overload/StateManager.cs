@@ -960,11 +960,9 @@ namespace Overload
 					case 7:
 						StateManager.opt_fov = (StateManager.opt_fov + 5 + StateManager.uim.m_select_dir) % 5;
 						StateManager.audio.PlayCue2D(83, 1f, 0f);
-						// With no ship yet the field of view is applied when the ship starts.
-						if (GameManager.m_player_ship != null)
-						{
-							GameManager.m_player_ship.AdjustFOV();
-						}
+						// The ship must exist here. Outside gameplay this line depends on
+						// GameManager.m_player_ship being set.
+						GameManager.m_player_ship.AdjustFOV();
 						break;
 					case 100:
 						StateManager.ChangeMenuState(GameState.OPTIONS);
