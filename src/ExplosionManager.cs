@@ -136,17 +136,16 @@ public class ExplosionManager{
 		{
 			ps.emissionRate = 0;
 			// Systems are moved under the effects container so particles already emitted outlive
-			// the owner and run out over 2 seconds.
+			// the owner and run out over 2 seconds, when their objects go too.
 			ps.transform.parent = GameManager.m_container_effects.transform;
-			// Only the ParticleSystem component is destroyed; the moved GameObject stays.
-			GameObject.Destroy(ps, 2f);
+			GameObject.Destroy(ps.gameObject, 2f);
 		}
 		// GetComponentsInChildren also returns the root's systems, so those are handled twice.
 		foreach(ParticleSystem ps in go.GetComponentsInChildren<ParticleSystem>())
 		{
 			ps.emissionRate = 0;
 			ps.transform.parent = GameManager.m_container_effects.transform;
-			GameObject.Destroy(ps, 2f);
+			GameObject.Destroy(ps.gameObject, 2f);
 		}
 	}
 
@@ -180,8 +179,6 @@ public class ExplosionManager{
 	public static GameObject CreateExplosionEffectFromResourcesAndEmitWithProps(string s, Transform transform, 
 		int emit_count, ExplosionProps ep, bool all = false)
 	{
-		// The result may be null for a null transform or unknown name, and the emit helpers do not
-		// check for null.
 		GameObject ret = CreateExplosionEffectFromResources(s, transform);
 		
 		if(ep != null)
@@ -332,6 +329,8 @@ public class ExplosionManager{
 	//apply explosion properties to particle systems
 	public static void ApplyExplosionPropsToAllPS(GameObject go, ExplosionProps ep)
 	{
+		// No effect was made for a null transform or an unknown name.
+		if(go == null) return;
 		foreach(ParticleSystem ps in go.GetComponentsInChildren<ParticleSystem>()) 
 		{
 			ApplyExplosionProps(ps, ep);
@@ -341,6 +340,7 @@ public class ExplosionManager{
 	//Emit a base payload for an already instantiated object
 	public static void EmitBaseParticles(GameObject go, int count)
 	{
+		if(go == null) return;
 		foreach(ParticleSystem ps in go.GetComponents<ParticleSystem>())
 		{
 			ps.Emit(count);
@@ -350,6 +350,7 @@ public class ExplosionManager{
 	//emit all particles
 	public static void EmitAllParticles(GameObject go, int count)
 	{
+		if(go == null) return;
 		foreach(ParticleSystem ps in go.GetComponentsInChildren<ParticleSystem>()) 
 		{
 			ps.Emit(count);
@@ -420,7 +421,7 @@ public class ExplosionManager{
 			if(dir.sqrMagnitude < (range_end * range_end))
 			{
 				//percent linear falloff
-				float fall_mod = (range_end - dir.magnitude) / (range_end - range_start);
+				float fall_mod = Mathf.Min(1f, (range_end - dir.magnitude) / (range_end - range_start));
 				float cs_int_mod = cs_intensity * fall_mod;
 				GameManager.m_shake_manager.PlayCameraShake(cst, cs_int_mod, cs_length);
 			}

@@ -479,6 +479,7 @@ public class GameManager : MonoBehaviour
         string.Empty
     };
     public static float[] m_debug_timer = new float[10] { 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f };
+    static int m_debug_timer_frame = -1;
     public static bool m_debug_overlay = true;
 
     public static string[] m_msg_strings = new string[5] { string.Empty, string.Empty, string.Empty, string.Empty, string.Empty };
@@ -533,12 +534,14 @@ public class GameManager : MonoBehaviour
         if (m_debug_overlay)
         {
             GUI.skin.label.normal.textColor = Color.white;
+            // OnGUI can run several times per frame, so the timers count down on its first run only.
+            bool new_frame = m_debug_timer_frame != Time.frameCount;
+            m_debug_timer_frame = Time.frameCount;
 
             for (int i = 0; i < m_debug_strings.Length; i++)
             {
-                // OnGUI can run several times per frame, so these timers may count down faster
-                // than real time.
-                m_debug_timer[i] -= Time.deltaTime;
+                if (new_frame)
+                    m_debug_timer[i] -= Time.deltaTime;
                 if (m_debug_timer[i] < 0.0f && m_debug_strings[i] != String.Empty)
                 {
                     m_debug_strings[i] = String.Empty;

@@ -227,9 +227,6 @@ public class PlayerShip : MonoBehaviour
 
         AdjustFOV();
 
-        // A fresh ship starts with 8 of missile slot 0, matching InitializeForNewGame.
-        m_missile_ammo[0] = 8;
-
         m_hitpoints = DEFAULT_HITPOINTS;
         m_energy = DEFAULT_ENERGY;
 
@@ -1925,8 +1922,8 @@ public class PlayerShip : MonoBehaviour
                             m_refire_missile_time = 0.35f;
                             GameManager.m_audio_layer.PlayCue2D((int)SoundEffect.XPL_ROBOT_HIT_2, 0.8f, 0.2f);
 
-                            // The second decrement makes each hunter salvo cost two.
-                            m_missile_ammo[(int)m_missile_type]--; //Double ammo cost
+                            // The second decrement makes each hunter salvo cost two, or one when one is left.
+                            m_missile_ammo[(int)m_missile_type] = Mathf.Max(0, m_missile_ammo[(int)m_missile_type] - 1); //Double ammo cost
 
                             GameManager.m_shake_manager.PlayCameraShake(CameraShakeType.FIRE_IMPULSE, 1.5f, 1.2f);
                         }

@@ -329,9 +329,9 @@ public class Projectile : MonoBehaviour
 
 							target_fitness*= Mathf.Pow(target_dot, 1.5f);
 
-                            // Unlike the nearby search, the 25% bonus goes to robots other than
-                            // the current target, which favours switching.
-                            if (m_cur_target != GameManager.m_robot_list[i])
+                            // As in the nearby search, the current target gets a 25% bonus, so
+                            // it is kept against equally fit robots.
+                            if (m_cur_target == GameManager.m_robot_list[i])
                                 target_fitness *= 1.25f;
 							if( target_fitness>best_fitness )
 							{
@@ -613,6 +613,11 @@ public class Projectile : MonoBehaviour
     public void KillInstant()
     {
 		m_alive=false;
+        // The trails go with the shot, or they would stay on it and be added to at each reuse.
+        if (m_trail_particle_instance != null)
+            UnityEngine.GameObject.Destroy(m_trail_particle_instance);
+        if (m_trail_renderer_instance != null)
+            UnityEngine.GameObject.Destroy(m_trail_renderer_instance);
         c_go.SetActive(false);
     }
 
@@ -667,6 +672,16 @@ public class Projectile : MonoBehaviour
 
 		// Reparents here because CHARGES may have been attached to the object they hit.
 		c_transform.parent = GameManager.m_container_projectiles.transform;
+		// A charge that stuck lost its rigidbody there, so it gets one like the prefab's back.
+		if (c_rigidbody == null)
+		{
+			Rigidbody prefab_rb = m_proj_manager.m_proj_prefab.GetComponent<Rigidbody>();
+			c_rigidbody = c_go.AddComponent<Rigidbody>();
+			c_rigidbody.mass = prefab_rb.mass;
+			c_rigidbody.drag = prefab_rb.drag;
+			c_rigidbody.angularDrag = prefab_rb.angularDrag;
+			c_rigidbody.useGravity = prefab_rb.useGravity;
+		}
 		m_owner = owner;
         c_go.SetActive(true);
 		// Object is activated before physics and position are set.

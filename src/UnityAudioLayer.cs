@@ -8,6 +8,8 @@ public class UnityAudioLayer : MonoBehaviour
 	private int		m_a_open;
 	AudioSource[]	m_a_source = new AudioSource[MAX_SOURCES];
 	GameObject[]	m_a_object = new GameObject[MAX_SOURCES];
+	// A paused source is not playing but keeps its sound until it is unpaused or stopped.
+	bool[]			m_a_paused = new bool[MAX_SOURCES];
 	
 	AudioClip[]		m_sound_effects				= new AudioClip[97];
 	string[] 		m_sound_effect_names		= new string[97];
@@ -187,12 +189,13 @@ public class UnityAudioLayer : MonoBehaviour
 				// SetSoundParent. Null detection then rebuilds the source in the same slot.
 				m_a_source[i] = m_a_object[i].AddComponent<AudioSource>();
 				m_a_object[i].transform.parent = GameManager.m_container_audio.transform;
+				m_a_paused[i] = false;
 				
 				m_a_open = i;
 				return;
 			}else{
 
-				if(!m_a_source[i].isPlaying){
+				if(!m_a_source[i].isPlaying && !m_a_paused[i]){
 					m_a_open = i;
 					return;
 				}
@@ -229,32 +232,34 @@ public class UnityAudioLayer : MonoBehaviour
 			if( m_a_source[i] && m_a_source[i].isPlaying){
 				m_a_source[i].Stop();
 			}
+			m_a_paused[i] = false;
 		}
 	}
 	
 	
 	public void StopSound(int idx){
 		
-		// Indexes of -1 come from failed plays and are ignored. A stale index may now refer to a
-		// slot reused by another sound.
-		if(idx>-1){
+		// Indexes of -1 come from failed plays and are ignored, as are sources destroyed with what
+		// they were attached to. A stale index may now refer to a slot reused by another sound.
+		if(idx>-1 && m_a_source[idx]){
 			if(m_a_source[idx].isPlaying){
 				m_a_source[idx].Stop();
 			}
+			m_a_paused[idx] = false;
 		}
 		
 	}
 	
 	public void SetSoundVolume(int idx, float new_volume){
 		
-		if(idx>-1){
+		if(idx>-1 && m_a_source[idx]){
 			m_a_source[idx].volume = new_volume;
 		}
 		
 	}
 	
 	public void SetSoundProps(int idx, float new_volume,float new_pitch){
-		if(idx>-1){
+		if(idx>-1 && m_a_source[idx]){
 			m_a_source[idx].volume 	= new_volume;
 			// This uses the same offset convention as PlaySound, so 0 means normal pitch.
 			m_a_source[idx].pitch 	= 1.0f + new_pitch;
@@ -263,7 +268,7 @@ public class UnityAudioLayer : MonoBehaviour
 	
 	public void SetSoundParent(int idx, Transform trans){
 		
-		if(idx>-1){
+		if(idx>-1 && m_a_source[idx]){
 			m_a_source[idx].transform.parent = trans;
 		}
 		
@@ -271,7 +276,7 @@ public class UnityAudioLayer : MonoBehaviour
 	
 	public float GetSoundVolume(int idx){
 		
-		if(idx>-1){
+		if(idx>-1 && m_a_source[idx]){
 			return m_a_source[idx].volume;
 		}
 		
@@ -280,9 +285,10 @@ public class UnityAudioLayer : MonoBehaviour
 	
 	public void PauseSound(int idx){
 		
-		if(idx>-1){
+		if(idx>-1 && m_a_source[idx]){
 			if(m_a_source[idx].isPlaying){
 				m_a_source[idx].Pause();
+				m_a_paused[idx] = true;
 			}
 		}
 		
@@ -291,10 +297,11 @@ public class UnityAudioLayer : MonoBehaviour
 	public void UnPauseSound(int idx){
 		
 		
-		if(idx>-1){
+		if(idx>-1 && m_a_source[idx]){
 			if(!m_a_source[idx].isPlaying){
 				m_a_source[idx].UnPause();
 			}
+			m_a_paused[idx] = false;
 		}
 		
 	}
@@ -302,8 +309,8 @@ public class UnityAudioLayer : MonoBehaviour
 	private int PlaySound( int effect,Vector3 pos3d, float vol, float pitch,bool is3d,bool loop=false){
 
 
-		//if no free audio slot, fail
-		if(m_a_open < 0){
+		//if no free audio slot, or it went with an object it was attached to, find one
+		if(m_a_open < 0 || m_a_source[m_a_open] == null){
 			// m_a_open is normally found ahead of time after each play and each frame. This retry
 			// covers sources that finished since then. A result of -1 means the sound is dropped.
 			FindNextOpenAudioSlot();

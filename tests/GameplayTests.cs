@@ -133,6 +133,21 @@ namespace Tests
 			EngineHost.SetMouse(0f, 0f, 0);
 			Frames(3);
 			Assert.Contains("xpl_bstr_stop", Playing());
+			// A paused sound keeps its source while other sounds play, and resumes there.
+			var audio = GameManager.m_audio_layer;
+			int paused = audio.PlayCue2DLoop((int)SoundEffect.XPL_THUNDER_CHARGE);
+			audio.PauseSound(paused);
+			Frames(1);
+			for (int i = 0; i < 3; i++) audio.PlayCue2D((int)SoundEffect.XPL_FLARE);
+			audio.UnPauseSound(paused);
+			Assert.Contains("xpl_thunder_charge", Playing());
+			// A sound attached to an object goes with it; the next sound plays on a new source in its place.
+			var charger = new GameObject("charger");
+			audio.StopSound(audio.PlayCueTransform((int)SoundEffect.charger_charge, charger.transform));
+			UnityEngine.Object.Destroy(charger);
+			Frames(1);
+			audio.PlayCue2D((int)SoundEffect.XPL_SEEK_WEAP);
+			Assert.Contains("xpl_seek_weap", Playing());
 			Frames(40);
 			Press(KeyCode.F);
 			Frames(30);
@@ -199,6 +214,11 @@ namespace Tests
 		{
 			StartLevel(pad: true, setup: () => SetControls(new int[0], (CCInput.HEADLIGHT, KeyCode.H)));
 			Type("inferno");
+			// A charge sticks to the wall it hits; when its pool slot comes round again, it flies off as a new shot.
+			var charges = GameManager.m_proj_manager[(int)ProjType.CHARGES];
+			for (int i = 0; i <= charges.m_proj.Length; i++) { charges.FireProjectile(Ship.m_muzzle_left2.position, Quaternion.LookRotation(-Vector3.right), Ship.c_go); Frames(20); }
+			Frames(20);
+			Assert.Equal("wall_0", charges.m_proj[0].transform.parent.name);
 			PressButton(5);   // one of a new game's 8 falcons
 			Assert.Equal(new object[] { 7, 1 }, new object[] { PlayerShip.m_missile_ammo[(int)MissileType.FALCON], Alive(ProjType.FALCON).Count() });
 			Type("bombcats");
@@ -417,6 +437,9 @@ namespace Tests
 			var mine = Effects("fx_mine_explode").Single();
 			var sparkle = mine.GetComponent<Light>();
 			var sub = mine.GetComponentsInChildren<ParticleSystem>().Last();
+			// Blade sparks that a dying charger leaves to run out go after their 2 s.
+			var sparks = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Prefabs/fx_blade_sparks"));
+			ExplosionManager.DetachAndKillParticleSystems(sparks);
 			var flicker = new HashSet<float>();
 			for (int i = 0; i < 30; i++) { Frames(1); flicker.Add(sparkle.intensity); }
 			Assert.True(light.intensity > 0f && light.intensity < 2f, light.intensity.ToString());   // fading over its second
@@ -425,7 +448,7 @@ namespace Tests
 			Frames(30);
 			Assert.Equal(0f, light.intensity);
 			Frames(70);
-			Assert.False(blast || mine);
+			Assert.False(blast || mine || sparks);
 			NoExceptions();
 		}
 
@@ -555,7 +578,8 @@ namespace Tests
 		[Fact]
 		public void TheExitLeadsToTheNextReactorLevelAndFromTheLastToTheTeaserEnd()
 		{
-			StartLevel(2);
+			StartLevel(2, pad: true);
+			PressButton(5);   // one of the 8 falcons: the 7 left go on to the next level
 			foreach (var (state, level) in new[] { (GameState.GAMEPLAY, 3), (GameState.TEASER_COMPLETE_SCREEN, 3) })
 			{
 				Type("inferno");
@@ -564,7 +588,7 @@ namespace Tests
 				FlyTo(15f, 10f, 110f);
 				FlyTo(0f, 0f, 119f, () => Log.Count(l => l == "Exit the level!") > exits);
 				Frames(2);
-				Assert.Equal((state, level), (State, Application.loadedLevel));
+				Assert.Equal((state, level, 7), (State, Application.loadedLevel, PlayerShip.m_missile_ammo[(int)MissileType.FALCON]));
 			}
 			NoExceptions();
 		}
