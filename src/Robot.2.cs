@@ -242,9 +242,8 @@ public partial class Robot : MonoBehaviour
                     end_pos_D = -end_pos_D;
                 }
 
-                // Only an end point that reaches or passes behind the plane counts as a crossing;
-                // the start side is not checked.
-                if (end_pos_D > 0)
+                // Only a move from the plane's inner side to or behind it counts as a crossing.
+                if (end_pos_D > 0 || sniffed_D < 0)
                 {
                     // We are still in the portal, so no need to check.
                     continue;

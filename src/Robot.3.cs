@@ -536,10 +536,11 @@ public partial class Robot : MonoBehaviour
 			{
 				// Scaling Random.value by the length and subtracting 0.01 keeps the index below
 				// Length even when value returns exactly 1. For example, 4 spawn segs gives at
-				// most (int)3.99 = 3. If m_spawn_segs is empty, this gives -1 and the index
+				// most (int)3.99 = 3. If segs is empty, this gives -1 and the index
 				// throws.
-				int spawnseg = (int)(m_spawn_segs.Length * UnityEngine.Random.value - 0.01f);
-				seg = m_spawn_segs[spawnseg];
+				int[] segs = (StateManager.m_challenge_index == 0) ? m_spawn_segs : m_spawn_segs2;
+				int spawnseg = (int)(segs.Length * UnityEngine.Random.value - 0.01f);
+				seg = segs[spawnseg];
 			}
 			else
 			{
@@ -558,8 +559,9 @@ public partial class Robot : MonoBehaviour
 				int seg;
 				if (StateManager.m_challenge_mode)
 				{
-					int spawnseg = (int)(m_spawn_segs.Length * UnityEngine.Random.value - 0.01f);
-					seg = m_spawn_segs[spawnseg];
+					int[] segs = (StateManager.m_challenge_index == 0) ? m_spawn_segs : m_spawn_segs2;
+					int spawnseg = (int)(segs.Length * UnityEngine.Random.value - 0.01f);
+					seg = segs[spawnseg];
 				}
 				else
 				{

@@ -863,9 +863,6 @@ public partial class Robot : MonoBehaviour
             charger_dir = -charger_dir;
         }
         c_rigidbody.drag = 3f;
-        // The count is cleared every call, right after the increment above, so the check
-        // charger_collided_count >= 2 below cannot pass from this path.
-        charger_collided_count = 0;
         if (target_visible)
         {
             if ((target_dist < AI_charger_zigzag_dist && target_angle_diff < AI_fire_angle) || target_dist < AI_charger_attack_dist)

@@ -70,9 +70,9 @@ public partial class Robot : MonoBehaviour {
 	private static void SpawnRobot() {
 		int seg = SpawnRobot2(-1);
 		int n = GetTotalRobotCount();
-		// The challenge maximum is overwritten with the current live count after the first spawn,
-		// before any second spawn.
-		StateManager.m_challenge_max_robots = n;
+		// The challenge maximum keeps the highest live count seen after a first spawn, before any
+		// second spawn.
+		StateManager.m_challenge_max_robots = Mathf.Max(StateManager.m_challenge_max_robots, n);
 		
 		// Half the time a second robot is added while the count is below the cap. It is passed the
 		// first segment so it lands elsewhere.
@@ -158,8 +158,9 @@ public partial class Robot : MonoBehaviour {
 				
 				ro.AI_always_runaway = true;
 				
+				int[] segs = (StateManager.m_challenge_index == 0) ? m_spawn_segs : m_spawn_segs2;
 				ro.AI_robot_runaway_segment = 
-					m_spawn_segs [(int)(m_spawn_segs.Length * UnityEngine.Random.value - 0.01f)];
+					segs [(int)(segs.Length * UnityEngine.Random.value - 0.01f)];
 			}
 		}
 		else if(p < 0.4f){

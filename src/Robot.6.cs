@@ -320,7 +320,7 @@ public partial class Robot : MonoBehaviour
 		m_headlight_glow = 0f;
 		m_under_glow = 0.1f;
 		m_damage_flicker = UnityEngine.Random.Range(0.25f,0.35f);
-		UpdateMaterialGlows(false);
+		UpdateMaterialGlows(true);
 
 		GameManager.m_audio_layer.PlayCuePos((int)SoundEffect.robot_explode, c_transform.position, 1f, UnityEngine.Random.Range(-0.1f,0.1f));
 		GameManager.m_audio_layer.PlayCuePos((int)SoundEffect.robot_die, c_transform.position, 0.8f, UnityEngine.Random.Range(-0.1f,0.1f));

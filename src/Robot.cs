@@ -224,9 +224,8 @@ public partial class Robot : MonoBehaviour {
 		int num3;
 		bool flag;
 		actual_path_length = -1;
-		// The inner loop keeps drawing random segments until one can be reached. It never ends if
-		// none can. The outer loop keeps trying for a path of at least desired_path_length, for 10
-		// draws at most.
+		// The inner loop keeps drawing random segments until one can be reached. The outer loop
+		// keeps trying for a path of at least desired_path_length. Both stop after 10 draws.
 		do {
 			do {
 				num++;
@@ -235,7 +234,7 @@ public partial class Robot : MonoBehaviour {
 				num3 = (int)UnityEngine.Random.Range(0f, LevelData.Segments.Length - 0.1f);
 				flag = this.FindShortestPath(num2, num3, avoid_seg, out actual_path_length);
 			}
-			while(!flag);
+			while(!flag && num < 10);
 		}
 		while(actual_path_length < desired_path_length && num < 10);
 		// The value passed back is the requested length, not the length that was measured.
@@ -322,9 +321,9 @@ public partial class Robot : MonoBehaviour {
 		bool found = false;
 		int i;
 		i = 0;
-		// The queue is the region of m_PathNodes from 0 to num2. num is where the next free slot
-		// starts. A slot whose segnum is -1 is skipped.
-		while(i < num2 + 1) {
+		// The queue is the region of m_PathNodes from 0 to num2 - 1. num is where the next free
+		// slot starts. A slot whose segnum is -1 is skipped.
+		while(i < num2) {
 			if(this.m_PathNodes[i].segnum != -1) {
 				center = LevelData.Segments[this.m_PathNodes[i].segnum].Center;
 				num3 = this.m_PathNodes[i].segnum;
@@ -364,7 +363,7 @@ public partial class Robot : MonoBehaviour {
 		}
 		// The loop ran past every queued node without meeting start_seg, so the two segments are
 		// not connected, with the avoided segment counted as a wall.
-		if(i > num2) {
+		if(i >= num2) {
 			MonoBehaviour.print("Could not create path from " + start_seg + " to " + end_seg);
 			path_length = -1;
 			return false;
@@ -477,7 +476,7 @@ public partial class Robot : MonoBehaviour {
 			// A point that lies within 0.0001 of a splitting plane is tested down both subtrees,
 			// so that points right on a plane are not lost.
 			if(num2 >= -0.0001f && num2 <= 0.0001f) {
-				bool flag = this.TraverseSegmentBSPFromNode(pos, levelData.PerSegmentBSPData[num].FrontNodeIndex);
+				bool flag = levelData.PerSegmentBSPData[num].FrontNodeIndex == -1 || this.TraverseSegmentBSPFromNode(pos, levelData.PerSegmentBSPData[num].FrontNodeIndex);
 				if(flag) {
 					return true;
 				}

@@ -192,6 +192,20 @@ namespace Tests
 			var steps = Steps(0);
 			Assert.True(route.Count > 5);
 			for (int i = 1; i < route.Count; i++) Assert.Equal(steps[route[i - 1]] - 1, steps[route[i]]);
+
+			// In a level without the box tree a sniper outside every segment gives up its search for a goal after ten draws.
+			Assert.True(Fly(spot, 1800, () => Sub(sniper) == AISubmodeType.ATTACK));
+			Robot.LevelData.SegmentAABBTree = null;
+			Assert.True(Fly(spot, 900, () => Sub(sniper) == AISubmodeType.BACKUP, () => sniper.transform.position = new Vector3(-100f, 0f, 0f)));
+			// Where the ship's segment cuts the level in two (the practice level is a row of segments), no search for a goal
+			// runs on into the cut-off part.
+			StartLevel(1);
+			Ship.m_invulnerable = true;
+			foreach (var r in Robots()) r.gameObject.SetActive(false);
+			UnityEngine.Random.InitState(3);
+			sniper = GameManager.SpawnNewRobotNoParent(LevelScenes.Cell(0, 0, 5), (int)EnemyType.RECOIL).GetComponent<Robot>();
+			Assert.True(Fly(LevelScenes.Cell(0, 0, 6), 900, () => Sub(sniper) == AISubmodeType.BACKUP, () => sniper.transform.position = LevelScenes.Cell(0, 0, 5)));
+			Assert.DoesNotContain("Bogus path in StorePath.", Log);
 		}
 
 		// A robot's volleys at the held ship: when, its distance, aim and fire positions then, the shots and where they start.
@@ -424,27 +438,35 @@ namespace Tests
 			watch(60 * 7);
 			Assert.Equal(3, children().Length);
 
-			// Challenge mode: each kill brings one or two new Blades, Recoil or red Recoil robots at the level's spawn segments.
+			// Challenge mode: each kill brings one or two new Blades, Recoil or red Recoil robots at the level's spawn segments;
+			// a few of them run away, to spawn segments of the same level. The most robots counted at a spawn is kept.
+			Func<int[], int, int> challenge = (segs, kills) =>
+			{
+				int runaways = 0, most = StateManager.m_challenge_max_robots;
+				for (int kill = 0; kill < kills; kill++)
+				{
+					var before = Robots();
+					Hit(before.First(r => r.alive && Mode(r) != AIModeType.DYING), 1000f, Vector3.forward);
+					most = Math.Max(most, GameManager.m_robot_list.Count(r => r != null));
+					Assert.Equal(most, StateManager.m_challenge_max_robots);
+					var fresh = Robots().Except(before).ToArray();
+					Assert.InRange(fresh.Length, 1, 2);
+					Assert.All(fresh, r => Assert.Contains(r.FindSegmentContainingWorldPositionRobot(r.transform.position), segs));
+					Assert.All(fresh, r => Assert.Contains(r.type, new[] { EnemyType.BLADES, EnemyType.RECOIL, EnemyType.RECOIL_RED }));
+					Fly(new Vector3(0f, 0f, 10f), 40, null, () =>
+					{
+						var away = Robots().Where(r => r.alive && Mode(r) == AIModeType.RUNAWAY).ToArray();
+						Assert.All(away, r => Assert.True(Get<bool>(r, "AI_always_runaway")));   // only those
+						Assert.All(away, r => Assert.Contains(Get<int>(r, "AI_robot_runaway_segment"), segs));
+						runaways = Math.Max(runaways, away.Length);
+					});
+				}
+				return runaways;
+			};
 			StartLevel(4);
 			Ship.m_invulnerable = true;
-			var segs = new[] { 152, 158, 142, 136, 126, 206, 201, 187, 160, 104, 168, 120, 124, 181, 94 };   // Caverns' list
-			int runaways = 0;
-			for (int kill = 0; kill < 20; kill++)
-			{
-				var before = Robots();
-				Hit(before.First(r => r.alive && Mode(r) != AIModeType.DYING), 1000f, Vector3.forward);
-				var fresh = Robots().Except(before).ToArray();
-				Assert.InRange(fresh.Length, 1, 2);
-				Assert.All(fresh, r => Assert.Contains(r.FindSegmentContainingWorldPositionRobot(r.transform.position), segs));
-				Assert.All(fresh, r => Assert.Contains(r.type, new[] { EnemyType.BLADES, EnemyType.RECOIL, EnemyType.RECOIL_RED }));
-				Fly(new Vector3(0f, 0f, 10f), 40, null, () =>
-				{
-					var away = Robots().Where(r => r.alive && Mode(r) == AIModeType.RUNAWAY).ToArray();
-					Assert.All(away, r => Assert.True(Get<bool>(r, "AI_always_runaway")));   // only those
-					runaways = Math.Max(runaways, away.Length);
-				});
-			}
-			Assert.InRange(runaways, 1, 2);
+			UnityEngine.Random.InitState(1);
+			Assert.InRange(challenge(new[] { 152, 158, 142, 136, 126, 206, 201, 187, 160, 104, 168, 120, 124, 181, 94 }, 20), 1, 2);   // Caverns' list
 			Assert.Contains("ROBOTS DESTROYED: 20", Hud);
 			// Twenty kills on normal unlock the vortex.
 			Assert.True(StateManager.m_bonus_vortex && PlayerShip.m_weapon_level[(int)WeaponType.VORTEX] == Unlock.UNLOCKED);
@@ -459,6 +481,9 @@ namespace Tests
 			Frames(65);
 			foreach (var key in new[] { KeyCode.Escape, KeyCode.DownArrow, KeyCode.Return }) { Press(key); Frames(key == KeyCode.DownArrow ? 0 : 35); }
 			Assert.Contains("  CHALLENGE CAVERNS: BEST 20 NORMAL, 0 HARD", Rows(UIElementType.LEVEL_SELECT_MENU));
+			StartLevel(5);
+			Ship.m_invulnerable = true;
+			Assert.InRange(challenge(new[] { 210, 203, 62, 63, 191, 193, 218, 227, 123, 118, 57, 155, 158, 235, 108, 175, 57, 98, 181, 180, 42, 52, 21, 11 }, 20), 1, 2);   // Foundry's
 		}
 
 		[Fact]
