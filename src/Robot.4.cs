@@ -993,7 +993,8 @@ public partial class Robot : MonoBehaviour
                         {
                             float dist = (proj_transform.position - base.transform.position).magnitude;
                             float time_to_impact;
-                            float speed = proj_rigidbody.velocity.magnitude;
+                            // A charge that stuck to something has lost its rigidbody and counts as still.
+                            float speed = proj_rigidbody ? proj_rigidbody.velocity.magnitude : 0f;
                             // Time to impact assumes the projectile reaches the robot 2 units
                             // before its centre. Speed at or below 0.01 gives 100 seconds; within
                             // 2 units gives 0. Example: dist 22 at speed 40 gives (22-2)/40 = 0.5

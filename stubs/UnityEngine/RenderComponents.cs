@@ -76,12 +76,14 @@ namespace UnityEngine
 	public class MeshFilter : Component
 	{
 		public Mesh sharedMesh;
-		// As in the engine, reading `mesh` gives this filter its own copy of the shared mesh (once), named "<name> Instance".
+		// As in the engine, reading `mesh` gives this filter its own copy of the shared mesh (once), named "<name> Instance",
+		// or a new empty mesh when it has none.
 		public Mesh mesh
 		{
 			get
 			{
-				if (sharedMesh == null || ReferenceEquals(sharedMesh.m_Owner, this)) return sharedMesh;
+				if (sharedMesh == null) sharedMesh = new Mesh { m_Owner = this };
+				if (ReferenceEquals(sharedMesh.m_Owner, this)) return sharedMesh;
 				sharedMesh = sharedMesh.Copy(sharedMesh.name + " Instance");
 				sharedMesh.m_Owner = this;
 				return sharedMesh;
