@@ -80,11 +80,11 @@ public class LevelObjectInitializer : MonoBehaviour
             // every valid index has a target.
             for (int i_category = 0, i_category_Count = m_entity_category_names.Length; i_category < i_category_Count; ++i_category)
             {
-                string cateory_name = m_entity_category_names[i_category];
-                GameObject category_instances = Instances.GetChildByName(cateory_name);
+                string category_name = m_entity_category_names[i_category];
+                GameObject category_instances = Instances.GetChildByName(category_name);
                 if (!category_instances)
                 {
-                    category_instances = new GameObject(cateory_name);
+                    category_instances = new GameObject(category_name);
                     category_instances.transform.parent = Instances.transform;
                 }
                 CategoryContainers[i_category] = category_instances;
