@@ -153,13 +153,13 @@ public class ExplosionManager{
 	public static GameObject AddMeshOverlay(string s, Mesh m)
 	{
 		GameObject ret = null;
-		GameObject gir = (GameObject)Resources.Load(s);
+		GameObject prefab = (GameObject)Resources.Load(s);
 		
-		if(gir != null)
+		if(prefab != null)
 		{
 			// Returns null when the prefab is not found; the mesh is set only if the instance has
 			// a MeshFilter.
-			ret = (GameObject)GameObject.Instantiate(gir);
+			ret = (GameObject)GameObject.Instantiate(prefab);
 			
 			if(ret != null)
 			{
@@ -235,11 +235,11 @@ public class ExplosionManager{
 		
 		if(transform != null)
 		{
-			GameObject gir = (GameObject)Resources.Load(s);
+			GameObject prefab = (GameObject)Resources.Load(s);
 			
-			if(gir != null)
+			if(prefab != null)
 			{
-				ret = (GameObject)GameObject.Instantiate(gir);
+				ret = (GameObject)GameObject.Instantiate(prefab);
 			
 				ret.transform.position = transform.position;
 				ret.transform.rotation = transform.rotation;
