@@ -8,7 +8,7 @@ public class Debug3DText : MonoBehaviour {
     private TextMesh c_text_mesh;
     private MeshRenderer c_mesh_renderer;
     private Material c_material;
-    private Color c;
+    private Color m_color;
 
     public void Start() {
         c_text_mesh = gameObject.GetComponent<TextMesh>();
@@ -19,7 +19,7 @@ public class Debug3DText : MonoBehaviour {
             // not change the others.
             c_material = c_mesh_renderer.material;
         }
-        c = c_material.color;
+        m_color = c_material.color;
     }
 
     public void UpdateText(string s)
@@ -41,12 +41,12 @@ public class Debug3DText : MonoBehaviour {
     {
         if (a_override > -1f)
         {
-            c.a = a_override;
+            m_color.a = a_override;
         }
         else
         {
-            c.a = Mathf.Clamp((m_fade_end - dist) / (m_fade_end - m_fade_start), 0f, 1f);
+            m_color.a = Mathf.Clamp((m_fade_end - dist) / (m_fade_end - m_fade_start), 0f, 1f);
         }
-        c_material.color = c;
+        c_material.color = m_color;
     }
 }
