@@ -454,7 +454,7 @@ public class GameManager : MonoBehaviour
         }
 
         // Effects
-        Transform[] ch = (Transform[])m_container_effects.GetComponentsInChildren<Transform>();
+        Transform[] ch = m_container_effects.GetComponentsInChildren<Transform>();
         foreach (var c in ch)
         {
             // GetComponentsInChildren includes the container, which is skipped so only the effects

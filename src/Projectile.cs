@@ -358,8 +358,8 @@ public class Projectile : MonoBehaviour
 	{
 		bool targeting_ok;
 		int mask = 1;
-		mask |= 1 << (target_layer & 31);
-		mask |= 1 << (14 & 31);
+		mask |= 1 << target_layer;
+		mask |= 1 << 14;
 		RaycastHit hitInfo;
 		Vector3 dir_norm = target_diff.normalized;
 		targeting_ok = Physics.Raycast(c_transform.position, dir_norm, out hitInfo, 999, mask);
