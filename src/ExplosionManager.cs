@@ -82,7 +82,7 @@ public class ExplosionManager{
 	{
 		// One shared exploder object is moved to each target and reused for every explosion.
 		m_exploder_go = new GameObject("_exploder");
-		m_exploder_go.layer = 8;
+		m_exploder_go.layer = (int)UnityObjectLayers.DEBRIS;
 		m_exploder_object = m_exploder_go.AddComponent<Exploder.ExploderObject>();
 		m_exploder_object.FrameBudget = 15f;
 		m_exploder_object.Force = 2f;

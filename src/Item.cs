@@ -191,7 +191,7 @@ public class Item : MonoBehaviour
 			_collider.transform.position = pos;
 			_collider.transform.parent = item.transform;
 			_collider.tag = "IgEx";
-			_collider.layer = 10;
+			_collider.layer = (int)Overload.UnityObjectLayers.ITEMS;
 			SphereCollider sc = _collider.AddComponent<SphereCollider>();
 			// The trigger is 0.25 larger than the item's own sphere collider so pickup fires
 			// before solid contact; this fails if no sphere collider was found in Awake.

@@ -261,8 +261,7 @@ public class Projectile : MonoBehaviour
                 target_diff = GameManager.m_robot_list[i].c_transform.position - c_transform.position;
                 if (target_diff.sqrMagnitude < m_homing_max_dist*m_homing_max_dist)
                 {
-                    // 11 is the robot layer.
-                    if (CanSeeTarget(target_diff, 11, GameManager.m_robot_list[i].c_go))
+                    if (CanSeeTarget(target_diff, (int)UnityObjectLayers.ENEMIES, GameManager.m_robot_list[i].c_go))
                     {
                         // measure the fitness of this target - close ones are better
                         target_mag = target_diff.magnitude;
@@ -318,7 +317,7 @@ public class Projectile : MonoBehaviour
                     target_dot = Vector3.Dot(c_rigidbody.velocity.normalized, target_diff.normalized);
                     if (target_dot > m_homing_min_dot || (m_cur_target == GameManager.m_robot_list[i] && target_dot>0.1f))
 					{
-                        if (CanSeeTarget(target_diff, 11, GameManager.m_robot_list[i].c_go))
+                        if (CanSeeTarget(target_diff, (int)UnityObjectLayers.ENEMIES, GameManager.m_robot_list[i].c_go))
 						{
 							// measure the fitness of this target - close ones are better
 							target_mag = target_diff.magnitude;
@@ -359,7 +358,7 @@ public class Projectile : MonoBehaviour
 		bool targeting_ok;
 		int mask = 1;
 		mask |= 1 << target_layer;
-		mask |= 1 << 14;
+		mask |= 1 << (int)UnityObjectLayers.LEVEL;
 		RaycastHit hitInfo;
 		Vector3 dir_norm = target_diff.normalized;
 		targeting_ok = Physics.Raycast(c_transform.position, dir_norm, out hitInfo, 999, mask);
@@ -426,7 +425,7 @@ public class Projectile : MonoBehaviour
                 // explode immediately
                 default:
                     // Hitting a robot selects the damage death particle.
-                    Explode(collision.gameObject.layer == 11);  // 11 == ROBOTS
+                    Explode(collision.gameObject.layer == (int)UnityObjectLayers.ENEMIES);
                     break;
                 // flares are entirely handled by timer
                 case ProjType.FLARE:
@@ -439,7 +438,7 @@ public class Projectile : MonoBehaviour
                     UnityEngine.GameObject.Destroy(c_rigidbody);
                     break;
                 case ProjType.REFLEX:
-                    if (collision.gameObject.layer == 11)   // 11 == ROBOTS
+                    if (collision.gameObject.layer == (int)UnityObjectLayers.ENEMIES)
                     {
 						Explode(true);
                     }
@@ -455,13 +454,13 @@ public class Projectile : MonoBehaviour
                     }
                     break;
 				case ProjType.FLAK_MINI:
-					if( collision.gameObject.layer==11 ) // 11 == ROBOTS
+					if( collision.gameObject.layer==(int)UnityObjectLayers.ENEMIES )
 					{
 						Explode(true);
 					}
 					break;
                 case ProjType.CREEPER:
-                    if (collision.gameObject.layer == 11) // 11 == ROBOTS
+                    if (collision.gameObject.layer == (int)UnityObjectLayers.ENEMIES)
                         Explode(true);
                     else if (m_bounce_allow)
                     {
