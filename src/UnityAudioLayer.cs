@@ -11,14 +11,14 @@ public class UnityAudioLayer : MonoBehaviour
 	// A paused source is not playing but keeps its sound until it is unpaused or stopped.
 	bool[]			m_a_paused = new bool[MAX_SOURCES];
 	
-	AudioClip[]		m_sound_effects				= new AudioClip[97];
-	string[] 		m_sound_effect_names		= new string[97];
-	float[]			m_sound_effects_volume		= new float[97];
-	float[]			m_sound_effects_pitch_amt	= new float[97];
-	float[]			m_sound_effects_cooldown	= new float[97];
+	AudioClip[]		m_sound_effects				= new AudioClip[(int)SoundEffect.NUM_SOUNDEFFECTS];
+	string[] 		m_sound_effect_names		= new string[(int)SoundEffect.NUM_SOUNDEFFECTS];
+	float[]			m_sound_effects_volume		= new float[(int)SoundEffect.NUM_SOUNDEFFECTS];
+	float[]			m_sound_effects_pitch_amt	= new float[(int)SoundEffect.NUM_SOUNDEFFECTS];
+	float[]			m_sound_effects_cooldown	= new float[(int)SoundEffect.NUM_SOUNDEFFECTS];
 	
 	//sound effects variety
-	int[]		m_sound_effects_variants	= new int[97];
+	int[]		m_sound_effects_variants	= new int[(int)SoundEffect.NUM_SOUNDEFFECTS];
 
 
 	public float m_volume_fx = 1.0f;
@@ -125,7 +125,7 @@ public class UnityAudioLayer : MonoBehaviour
 		SOUND_VOLUME_MODIFIER = Overload.StateManager.opt_volume_sfx*0.1f;
 		
 		//initialize all sound effects
-		for( int i = 1; i < 97; ++i ){
+		for( int i = 1; i < (int)SoundEffect.NUM_SOUNDEFFECTS; ++i ){
 			//get the sound effect name
 			m_sound_effect_names[i] 	= ((SoundEffect)i).ToString().ToLower();
 			
@@ -145,7 +145,7 @@ public class UnityAudioLayer : MonoBehaviour
 		InitSoundFX();
 		// This loop starts at 0 while the load loop starts at 1. Slot 0 holds no clip, and its
 		// volume is still its default of zero, so scaling it has no effect.
-		for( int i = 0; i < 97; ++i ){
+		for( int i = 0; i < (int)SoundEffect.NUM_SOUNDEFFECTS; ++i ){
 			//adjust volume
 			m_sound_effects_volume[i]	*= SOUND_VOLUME_MODIFIER;
 		}
@@ -161,7 +161,7 @@ public class UnityAudioLayer : MonoBehaviour
 	public void UpdateAudio(){
 
 		//update audio playback
-		for( int i = 0; i < 97; ++i ){
+		for( int i = 0; i < (int)SoundEffect.NUM_SOUNDEFFECTS; ++i ){
 			//check cooldown
 			if( m_sound_effects_cooldown[i] > 0 ){
 				m_sound_effects_cooldown[i] -= Time.deltaTime;
