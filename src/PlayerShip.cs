@@ -255,16 +255,16 @@ public class PlayerShip : MonoBehaviour
         for (int i = 0; i < m_upgrade_level.Length; i++)
             m_upgrade_level[i] = Unlock.LOCKED;
 
-        m_weapon_level[0] = Unlock.UNLOCKED;
+        m_weapon_level[(int)WeaponType.IMPULSE] = Unlock.UNLOCKED;
         if (StateManager.m_bonus_vortex)
-            m_weapon_level[4] = Unlock.UNLOCKED;
+            m_weapon_level[(int)WeaponType.VORTEX] = Unlock.UNLOCKED;
 
-        m_missile_level[0] = Unlock.UNLOCKED;
+        m_missile_level[(int)MissileType.FALCON] = Unlock.UNLOCKED;
 
         m_ammo = 0;
         for (int i = 0; i < m_missile_ammo.Length; i++)
             m_missile_ammo[i] = 0;
-        m_missile_ammo[0] = 8;
+        m_missile_ammo[(int)MissileType.FALCON] = 8;
     }
 
 
@@ -390,10 +390,10 @@ public class PlayerShip : MonoBehaviour
         m_weapon_level[(int)WeaponType.DRILLER] = Unlock.UNLOCKED;
         m_weapon_level[(int)WeaponType.THUNDERBOLT] = Unlock.UNLOCKED;
 
-        m_missile_level[0] = Unlock.UNLOCKED;
-        m_missile_level[2] = Unlock.UNLOCKED;
-        m_missile_level[3] = Unlock.UNLOCKED;
-        m_missile_level[5] = Unlock.UNLOCKED;
+        m_missile_level[(int)MissileType.FALCON] = Unlock.UNLOCKED;
+        m_missile_level[(int)MissileType.HUNTER] = Unlock.UNLOCKED;
+        m_missile_level[(int)MissileType.CREEPER] = Unlock.UNLOCKED;
+        m_missile_level[(int)MissileType.DEVASTATOR] = Unlock.UNLOCKED;
 
         m_energy = MAX_ENERGY;
         m_ammo = MAX_AMMO;
