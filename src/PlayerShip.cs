@@ -142,10 +142,10 @@ public class PlayerShip : MonoBehaviour
     //Variables to control mouse inputs
     float m_mouse_y_multiplier = 0.8f; //Having this on with hard limits on mouse movement effectively gives us per-axis mouse sens for y/x
     float m_moving_or_aiming = 0f;
-    float[] m_mouse_smoothing = { (0.0f), (0.6f), (0.75f), (0.85f) };
-    float[] m_mouse_rolling = { (0.0f), (0.15f), (0.3f), (0.5f) };
-    float[] m_mouse_limit_soft = { (1.5f), (3f), (20f) };
-    float[] m_mouse_limit_hard = { (3f), (7f), (100f) };
+    float[] m_mouse_smoothing = { 0.0f, 0.6f, 0.75f, 0.85f };
+    float[] m_mouse_rolling = { 0.0f, 0.15f, 0.3f, 0.5f };
+    float[] m_mouse_limit_soft = { 1.5f, 3f, 20f };
+    float[] m_mouse_limit_hard = { 3f, 7f, 100f };
     Vector2 m_prev_mouse_aim = Vector2.zero; //We do very little smoothing here, only remove single-frame jitters
 
     //Vars used for bobbing the ship up and down and adding banks
@@ -165,7 +165,7 @@ public class PlayerShip : MonoBehaviour
     float m_aim_assist_fade;
     Transform m_aim_assist_transform;
 
-    public static float[] DEFAULT_FOV = { (68f), (70f), (72f), (74f), (76f) };
+    public static float[] DEFAULT_FOV = { 68f, 70f, 72f, 74f, 76f };
     public static float SCREEN_FOV = DEFAULT_FOV[2];
     public float m_dead_timer;
     public bool m_dead;
