@@ -92,7 +92,7 @@ public class GameManager : MonoBehaviour
 
     #endregion
 
-    #region Difficutly mulipliers
+    #region Difficulty multipliers
 
     // Player/Entity Attributes
     public static float[] dl_projectile_initial_speed_scale = new float[NUM_DIFFICULTY_LEVELS]{ 0.8f, 1.05f, 1.3f };
