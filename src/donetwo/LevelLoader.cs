@@ -507,7 +507,7 @@ foreach( var wallIndex in wallIndicesWithAnims)
         {
             tIndex = tIndex % m_tableData.TexturesIndices.Length;
         }
-        int tmap1ResourceIndex = (int)m_tableData.TexturesIndices[tIndex];
+        int tmap1ResourceIndex = m_tableData.TexturesIndices[tIndex];
 
         ResolveTextureResourceObject(tmap1ResourceIndex);
     }
@@ -1440,7 +1440,7 @@ foreach(var objIdx in uniqueObjectTextureIndices)
                     {
                         tIndex = tIndex % m_tableData.TexturesIndices.Length;
                     }
-                    int textureResourceIndex = (int)m_tableData.TexturesIndices[tIndex];
+                    int textureResourceIndex = m_tableData.TexturesIndices[tIndex];
 
                     var texResPair = ResolveTextureResourceObject(textureResourceIndex);
                     var wallRenderer = wallKvp.Value.GetComponent<MeshRenderer>();
@@ -1907,7 +1907,7 @@ foreach(var objIdx in uniqueObjectTextureIndices)
                     var parent = polymodel.SubmodelParents[i];
                     // The root must be submodel 0 and the only one with no parent. Any other
                     // layout is rejected.
-                    if(parent == (sbyte)-1)
+                    if(parent == -1)
                     {
                         if(root != -1)
                         {
