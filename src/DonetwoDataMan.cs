@@ -19,18 +19,16 @@ public static class DonetwoDataMan
 			Debug.Log("Database written");
 		}
 
-		string filepathFinal = filepath;
-		
 		// Returns null when the file is missing, so callers must handle a null database.
-		if (!File.Exists(filepathFinal))
+		if (!File.Exists(filepath))
 		{
 			return null;
 		}
 
-        Debug.Log("Final PATH: " + filepathFinal);
+        Debug.Log("Final PATH: " + filepath);
 		
 		// Opened read-only.
-		return new Database( filepathFinal, SQLiteOpenFlags.ReadOnly );
+		return new Database( filepath, SQLiteOpenFlags.ReadOnly );
 	}
 	
 }

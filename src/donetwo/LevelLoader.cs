@@ -507,9 +507,8 @@ foreach( var wallIndex in wallIndicesWithAnims)
         {
             tIndex = tIndex % m_tableData.TexturesIndices.Length;
         }
-        int tmap1ResourceIndex = m_tableData.TexturesIndices[tIndex];
 
-        ResolveTextureResourceObject(tmap1ResourceIndex);
+        ResolveTextureResourceObject(m_tableData.TexturesIndices[tIndex]);
     }
 }
 
@@ -550,8 +549,7 @@ foreach(var objIdx in uniqueObjectTextureIndices)
                     mf.mesh = m_billboardMesh;
 
 
-                    var originalMaterial = new Material(shaderSingleTMap);
-                    mr.material = originalMaterial;
+                    mr.material = new Material(shaderSingleTMap);
                     mr.shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
                     mr.receiveShadows = false;
 
@@ -690,8 +688,7 @@ foreach(var objIdx in uniqueObjectTextureIndices)
             }
             else
             {
-                var dataHash = textureResourceData.PixelDataHash;
-                pixDataBlob = m_db.GetResourceBlob(dataHash);
+                pixDataBlob = m_db.GetResourceBlob(textureResourceData.PixelDataHash);
             }
 
             // Flag bit 1 means the texture uses transparency, and flag bit 2 means it has a
