@@ -10,8 +10,8 @@ namespace donetwo
 		/// <summary>
 		/// Both arrays start with 10 slots each.
 		/// </summary>
-		public int[] ControlCenterTriggerSegnum = new int[10];
-		public int[] ControlCenterTriggerSide = new int[10];
+		public int[] ControlCenterTriggerSegnum = new int[Constants.MAX_CONTROLCEN_LINKS];
+		public int[] ControlCenterTriggerSide = new int[Constants.MAX_CONTROLCEN_LINKS];
 		
 		public ObjectInfo[] Objects;
 		public WallInfo[] Walls;

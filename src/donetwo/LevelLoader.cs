@@ -118,7 +118,7 @@ namespace donetwo
                 var seg = levelData.Mine.Segments[i];
                 // Each segment is a cube with exactly six sides, indexed 0..5 to match
                 // vertSelector below.
-                for(int j=0; j!=6; ++j)
+                for(int j=0; j!=Constants.MAX_SIDES_PER_SEGMENT; ++j)
                 {
                     if(seg.Sides[j].WallIndex != -1)
                     {
@@ -301,7 +301,7 @@ namespace donetwo
             for(int segnum=0; segnum < m_levelData.Mine.Segments.Length; ++segnum)
             {
                 var seg = m_levelData.Mine.Segments[segnum];
-                for(int side=0; side!=6; ++side)
+                for(int side=0; side!=Constants.MAX_SIDES_PER_SEGMENT; ++side)
                 {
                     // Only solid faces are drawn: no neighbouring segment and no wall. Sides with
                     // walls are built as separate objects further down.
@@ -693,8 +693,8 @@ foreach(var objIdx in uniqueObjectTextureIndices)
 
             // Flag bit 1 means the texture uses transparency, and flag bit 2 means it has a
             // super-transparency mask.
-            bool isTmap1 = (textureResourceData.Flags & 1)==1;
-            bool hasSuperTMap = (textureResourceData.Flags & 2)==2;
+            bool isTmap1 = (textureResourceData.Flags & Constants.BM_FLAG_TRANSPARENT)==Constants.BM_FLAG_TRANSPARENT;
+            bool hasSuperTMap = (textureResourceData.Flags & Constants.BM_FLAG_SUPER_TRANSPARENT)==Constants.BM_FLAG_SUPER_TRANSPARENT;
 
             var decompressedPix = CLZF2.Decompress(pixDataBlob.CompressedData);
             int numPixels = textureResourceData.Width * textureResourceData.Height;
@@ -1320,7 +1320,7 @@ foreach(var objIdx in uniqueObjectTextureIndices)
             // numGuns+1 times, so for 2 guns it reads groups 0, 5 and 10 plus animState.
             for(int gun=0; gun <= numGuns; ++gun)
             {
-                var realAnimState = gun*5 + animState;
+                var realAnimState = gun*N_ANIM_STATES + animState;
                 var numJoints = m_tableData.RobotInfos[objId].AnimStates[realAnimState].NumJoints;
                 var firstJoint = m_tableData.RobotInfos[objId].AnimStates[realAnimState].Offset;
 

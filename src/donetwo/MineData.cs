@@ -36,7 +36,7 @@ namespace donetwo
 			StaticLight = 0.0f;
 			
 			// Sides always gets six slots here.
-			Sides = new SegmentSide[6];
+			Sides = new SegmentSide[Constants.MAX_SIDES_PER_SEGMENT];
 			
 			S2Flags = 0;
 		}
