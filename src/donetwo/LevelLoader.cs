@@ -39,7 +39,7 @@ namespace donetwo
         private Dictionary<int, TextureResourcePair> m_mapObjectTextureIndexToCurrentTextureResource;
 
         private Dictionary<TmapPair, ManagedMaterialData> m_registeredMineTexturePairToMaterial;
-        private Dictionary<int, ManagedMaterialData> m_registeredObjectTexturePairToMaterial;
+        private Dictionary<int, ManagedMaterialData> m_registeredObjectTextureToMaterial;
 
         private Dictionary<int, GameObject> m_liveRobots;
 
@@ -61,7 +61,7 @@ namespace donetwo
             m_mapObjectTextureIndexToCurrentTextureResource = new Dictionary<int, TextureResourcePair>();
 
             m_registeredMineTexturePairToMaterial = new Dictionary<TmapPair, ManagedMaterialData>();
-            m_registeredObjectTexturePairToMaterial = new Dictionary<int, ManagedMaterialData>();
+            m_registeredObjectTextureToMaterial = new Dictionary<int, ManagedMaterialData>();
 
             m_liveRobots = new Dictionary<int, GameObject>();
 
@@ -283,7 +283,7 @@ namespace donetwo
 
             // Each distinct (TmapNum, TmapNum2) pair gets one triangle list, so every list becomes
             // one submesh with one material.
-            Func<int,int,List<int>> mineMeshCreoleForTmapPair = (int tmap, int tmap2) =>
+            Func<int,int,List<int>> mineTriangleListForTmapPair = (int tmap, int tmap2) =>
             {
                 // TmapPair compares by value, so every side with this pair shares one list.
                 var tmapPair = new TmapPair(tmap, tmap2);
@@ -308,7 +308,7 @@ namespace donetwo
                     if(seg.Children[side] == -1 && seg.Sides[side].WallIndex == -1)
                     {
                         // Determine the appropriate triangle list to populate...
-                        var triList = mineMeshCreoleForTmapPair( seg.Sides[side].TmapNum, seg.Sides[side].TmapNum2 );
+                        var triList = mineTriangleListForTmapPair( seg.Sides[side].TmapNum, seg.Sides[side].TmapNum2 );
 
                         // The quad is fanned from corner 0: triangle 0 uses corners 0,1,2 and
                         // triangle 1 uses corners 0,2,3.
@@ -356,11 +356,11 @@ namespace donetwo
             // Submesh i and material i must come from the same dictionary entry. Both loops
             // enumerate mineSubmeshTrianglesByTmaps unchanged, so their orders agree.
             mineMesh.subMeshCount = mineSubmeshTrianglesByTmaps.Count;
-            var i3 = 0;
+            var submeshIndex = 0;
             foreach(var kvp in mineSubmeshTrianglesByTmaps)
             {
-                mineMesh.SetTriangles(kvp.Value.ToArray(), i3);
-                i3 += 1;
+                mineMesh.SetTriangles(kvp.Value.ToArray(), submeshIndex);
+                submeshIndex += 1;
             }
 
             // Assign the mesh to our MeshCollider
@@ -487,7 +487,7 @@ foreach( var wallIndex in wallIndicesWithAnims)
 
     // Clips without the Background flag animate the overlay texture. For those, the top two
     // rotation bits are stripped before the lookup.
-    bool isTmap1 = (tableData.WallAnims[animClipNum].Flags & (int)tmapInfoClFlags.Background)==0;
+    bool isTmap2 = (tableData.WallAnims[animClipNum].Flags & (int)tmapInfoClFlags.Background)==0;
 
     var frameTmapIndices = Enumerable.Range(0, numFrames).Select( (frameIndex) =>
     {
@@ -497,7 +497,7 @@ foreach( var wallIndex in wallIndicesWithAnims)
     foreach(var kTexIndex in frameTmapIndices)
     {
         var tIndex = kTexIndex;
-        if(isTmap1)
+        if(isTmap2)
         {
             tIndex &= 0x3FFF;
         }
@@ -693,7 +693,7 @@ foreach(var objIdx in uniqueObjectTextureIndices)
 
             // Flag bit 1 means the texture uses transparency, and flag bit 2 means it has a
             // super-transparency mask.
-            bool isTmap1 = (textureResourceData.Flags & Constants.BM_FLAG_TRANSPARENT)==Constants.BM_FLAG_TRANSPARENT;
+            bool isTransparent = (textureResourceData.Flags & Constants.BM_FLAG_TRANSPARENT)==Constants.BM_FLAG_TRANSPARENT;
             bool hasSuperTMap = (textureResourceData.Flags & Constants.BM_FLAG_SUPER_TRANSPARENT)==Constants.BM_FLAG_SUPER_TRANSPARENT;
 
             var decompressedPix = CLZF2.Decompress(pixDataBlob.CompressedData);
@@ -707,7 +707,7 @@ foreach(var objIdx in uniqueObjectTextureIndices)
 
             // Textures with either flag are stored 4 bytes per pixel, with the palette index first
             // and RGB after it; plain textures are stored as 3-byte RGB.
-            if(isTmap1 || hasSuperTMap)
+            if(isTransparent || hasSuperTMap)
             {
                 resultTmapRGBA = new Texture2D((int)textureResourceData.Width, (int)textureResourceData.Height, TextureFormat.ARGB32, false);
                 resultTmapRGBA.filterMode = FilterMode.Point;
@@ -725,13 +725,13 @@ foreach(var objIdx in uniqueObjectTextureIndices)
                     var px = i*4;
 
                     var firstByte = decompressedPix[px];
-                    var g = decompressedPix[px+1];
-                    var b = decompressedPix[px+2];
-                    var a = decompressedPix[px+3];
+                    var r = decompressedPix[px+1];
+                    var g = decompressedPix[px+2];
+                    var b = decompressedPix[px+3];
 
                     // Palette index 255 is transparent only on textures with the transparency
                     // flag; elsewhere it stays opaque.
-                    if(firstByte == 255 && isTmap1)
+                    if(firstByte == 255 && isTransparent)
                     {
                         colors[i].a = 0.0f;
                     }
@@ -759,9 +759,9 @@ foreach(var objIdx in uniqueObjectTextureIndices)
 
                     // The first byte is the palette index, so colour comes from the next three
                     // bytes. 0.003921569 is 1/255, so for example 128 becomes about 0.502.
-                    colors[i].r = g * 0.003921569f;
-                    colors[i].g = b * 0.003921569f;
-                    colors[i].b = a * 0.003921569f;
+                    colors[i].r = r * 0.003921569f;
+                    colors[i].g = g * 0.003921569f;
+                    colors[i].b = b * 0.003921569f;
                 }
             }
             else
@@ -797,15 +797,15 @@ foreach(var objIdx in uniqueObjectTextureIndices)
                 resultTmapSuperTmap.name = textureResourceData.Name + " (ST)";
             }
 
-            TextureResourcePair resultAry = new TextureResourcePair();
-            resultAry.m_rgbaTexture = resultTmapRGBA;
-            resultAry.m_superTransparencyMask = resultTmapSuperTmap;
+            TextureResourcePair resultPair = new TextureResourcePair();
+            resultPair.m_rgbaTexture = resultTmapRGBA;
+            resultPair.m_superTransparencyMask = resultTmapSuperTmap;
 
             // Add throws if the index is already cached; the early return at the top rules that
             // out.
-            m_textureResourceIndexToTexture.Add(tmapResourceIndex, resultAry);
+            m_textureResourceIndexToTexture.Add(tmapResourceIndex, resultPair);
 
-            return resultAry;
+            return resultPair;
         }
 
         /// <summary>
@@ -1130,7 +1130,7 @@ foreach(var objIdx in uniqueObjectTextureIndices)
 
         private class ManagedMaterialData
         {
-            public IDisposable disposeObserveration;
+            public IDisposable disposeObservation;
             public Material material;
         }
 
@@ -1142,17 +1142,17 @@ foreach(var objIdx in uniqueObjectTextureIndices)
         {
             foreach(var kvp in m_registeredMineTexturePairToMaterial)
             {
-                kvp.Value.disposeObserveration.Dispose();
-                kvp.Value.disposeObserveration = null;
+                kvp.Value.disposeObservation.Dispose();
+                kvp.Value.disposeObservation = null;
             }
             m_registeredMineTexturePairToMaterial.Clear();
 
-            foreach(var kvp in m_registeredObjectTexturePairToMaterial)
+            foreach(var kvp in m_registeredObjectTextureToMaterial)
             {
-                kvp.Value.disposeObserveration.Dispose();
-                kvp.Value.disposeObserveration = null;
+                kvp.Value.disposeObservation.Dispose();
+                kvp.Value.disposeObservation = null;
             }
-            m_registeredObjectTexturePairToMaterial.Clear();
+            m_registeredObjectTextureToMaterial.Clear();
         }
 
         /// <summary>
@@ -1265,7 +1265,7 @@ foreach(var objIdx in uniqueObjectTextureIndices)
             }
 
             managedMaterialData = new ManagedMaterialData();
-            managedMaterialData.disposeObserveration = producedObservation;
+            managedMaterialData.disposeObservation = producedObservation;
             managedMaterialData.material = resultMaterial;
 
             m_registeredMineTexturePairToMaterial.Add(key, managedMaterialData);
@@ -1276,7 +1276,7 @@ foreach(var objIdx in uniqueObjectTextureIndices)
         {
             ManagedMaterialData managedMaterialData;
 
-            if(m_registeredObjectTexturePairToMaterial.TryGetValue(tmapIndex, out managedMaterialData))
+            if(m_registeredObjectTextureToMaterial.TryGetValue(tmapIndex, out managedMaterialData))
             {
                 return managedMaterialData.material;
             }
@@ -1303,10 +1303,10 @@ foreach(var objIdx in uniqueObjectTextureIndices)
             );
 
             managedMaterialData = new ManagedMaterialData();
-            managedMaterialData.disposeObserveration = producedObservation;
+            managedMaterialData.disposeObservation = producedObservation;
             managedMaterialData.material = resultMaterial;
 
-            m_registeredObjectTexturePairToMaterial.Add(tmapIndex, managedMaterialData);
+            m_registeredObjectTextureToMaterial.Add(tmapIndex, managedMaterialData);
             return managedMaterialData.material;
         }
 
@@ -2111,7 +2111,7 @@ foreach(var objIdx in uniqueObjectTextureIndices)
             {
                 // Each texture builder becomes one submesh, so the submesh count equals the number
                 // of textures.
-                int numSubmodels = m_textureToSubmeshBuilder.Count;
+                int numSubmeshes = m_textureToSubmeshBuilder.Count;
                 localTmaps.Clear();
 
                 // Builders are flattened in dictionary order. Vertex offsets, localTmaps and
@@ -2186,7 +2186,7 @@ foreach(var objIdx in uniqueObjectTextureIndices)
                 treeMesh.boneWeights = treeBoneWeights;
                 treeMesh.bindposes = BindPoses;
 
-                treeMesh.subMeshCount = numSubmodels;
+                treeMesh.subMeshCount = numSubmeshes;
 
                 for(int i=0; i!=orderedVertBuilders.Length; ++i)
                 {
