@@ -534,7 +534,7 @@ foreach(var objIdx in uniqueObjectTextureIndices)
                 // skipped by the null check below.
                 if(m_levelData.Data.Objects[i].RenderType == (int)ObjectInfo.RenderTypes.Polyobj)
                 {
-                    go = CreateTestPolymodel(shaderSingleTMap, shaderVertColorNoTMap, levelDbFile.DescentVersion, ref m_levelData.Data.Objects[i] );
+                    go = CreatePolymodel(shaderSingleTMap, shaderVertColorNoTMap, levelDbFile.DescentVersion, ref m_levelData.Data.Objects[i] );
                 }
                 else if(m_levelData.Data.Objects[i].RenderType == (int)ObjectInfo.RenderTypes.RT_VCLIP)
                 {
@@ -1206,11 +1206,11 @@ foreach(var objIdx in uniqueObjectTextureIndices)
                 resultMaterial = new Material(shaderSingleTMap);
                 resultMaterial.name = string.Format("SingleTmap[{0}]", tmap1);
 
-                var tmapTextureIndexObserver = ObserveMineTextureIndex(tmap1);
+                var tmapTextureIndexObservable = ObserveMineTextureIndex(tmap1);
 
                 // Subscribing triggers the replay or the initial push, so the material has its
                 // texture before this method returns.
-                producedObservation = tmapTextureIndexObserver.Subscribe(
+                producedObservation = tmapTextureIndexObservable.Subscribe(
                     textureResourceData =>
                     {
                         UpdateTextureOnMaterial(resultMaterial, textureResourceData, false);
@@ -1245,15 +1245,15 @@ foreach(var objIdx in uniqueObjectTextureIndices)
 
                 resultMaterial.SetFloat("_Angle", orient);
 
-                IObservable<TextureResourcePair> tmap1TextureIndexObserver = ObserveMineTextureIndex(tmap1);
-                var tmap1Disposable = tmap1TextureIndexObserver.Subscribe(
+                IObservable<TextureResourcePair> tmap1TextureIndexObservable = ObserveMineTextureIndex(tmap1);
+                var tmap1Disposable = tmap1TextureIndexObservable.Subscribe(
                     textureResourceData =>
                     {
                         UpdateTextureOnMaterial(resultMaterial, textureResourceData, false);
                     }
                 );
-                IObservable<TextureResourcePair> tmap2TextureIndexObserver = ObserveMineTextureIndex(tmap2);
-                var tmap2Disposable = tmap2TextureIndexObserver.Subscribe(
+                IObservable<TextureResourcePair> tmap2TextureIndexObservable = ObserveMineTextureIndex(tmap2);
+                var tmap2Disposable = tmap2TextureIndexObservable.Subscribe(
                     textureResourceData =>
                     {
                         UpdateTextureOnMaterial(resultMaterial, textureResourceData, true);
@@ -1293,9 +1293,9 @@ foreach(var objIdx in uniqueObjectTextureIndices)
             Material resultMaterial = new Material(shaderSingleTMap);
             resultMaterial.name = string.Format("SingleTmap[{0}]", tmap1);
 
-            var tmapTextureIndexObserver = ObserveObjectTextureIndex(tmap1);
+            var tmapTextureIndexObservable = ObserveObjectTextureIndex(tmap1);
 
-            IDisposable producedObservation = tmapTextureIndexObserver.Subscribe(
+            IDisposable producedObservation = tmapTextureIndexObservable.Subscribe(
                 textureResourceData =>
                 {
                     UpdateTextureOnMaterial(resultMaterial, textureResourceData, false);
@@ -1508,7 +1508,7 @@ foreach(var objIdx in uniqueObjectTextureIndices)
             }
         }
 
-        private GameObject CreateTestPolymodel(Shader shaderSingleTMap, Shader shaderVertColorNoTMap, int descentVersion, ref ObjectInfo objInfo)
+        private GameObject CreatePolymodel(Shader shaderSingleTMap, Shader shaderVertColorNoTMap, int descentVersion, ref ObjectInfo objInfo)
         {
             if(objInfo.RenderType != (int)ObjectInfo.RenderTypes.Polyobj)
             {
@@ -1520,10 +1520,10 @@ foreach(var objIdx in uniqueObjectTextureIndices)
             int modelNum = polymodelInfo.ModelNum;
 
             // The shared polymodel entry is passed by ref; only the per-object angles differ.
-            return CreateTestPolymodel(shaderSingleTMap, shaderVertColorNoTMap, descentVersion, ref m_tableData.PolymodelInfos[modelNum], animAngles);
+            return CreatePolymodel(shaderSingleTMap, shaderVertColorNoTMap, descentVersion, ref m_tableData.PolymodelInfos[modelNum], animAngles);
         }
 
-        private GameObject CreateTestPolymodel(Shader shaderSingleTMap, Shader shaderVertColorNoTMap, int descentVersion, ref PolymodelInfo polymodel, ObjectInfo.RenderTypePolymodelInfo.AngleVec[] animAngles)
+        private GameObject CreatePolymodel(Shader shaderSingleTMap, Shader shaderVertColorNoTMap, int descentVersion, ref PolymodelInfo polymodel, ObjectInfo.RenderTypePolymodelInfo.AngleVec[] animAngles)
         {
             var interpreter = new PolymodelInterpreter(ref polymodel);
             var localTmaps = new List<int>();
