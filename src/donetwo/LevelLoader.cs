@@ -39,7 +39,7 @@ namespace donetwo
         private Dictionary<int, TextureResourcePair> m_mapObjectTextureIndexToCurrentTextureResource;
 
         private Dictionary<TmapPair, ManagedMaterialData> m_registeredMineTexturePairToMaterial;
-        private Dictionary<int, ManagedMaterialData> m_registeredObjectTexturePairToMaterial;
+        private Dictionary<int, ManagedMaterialData> m_registeredObjectTextureToMaterial;
 
         private Dictionary<int, GameObject> m_liveRobots;
 
@@ -61,7 +61,7 @@ namespace donetwo
             m_mapObjectTextureIndexToCurrentTextureResource = new Dictionary<int, TextureResourcePair>();
 
             m_registeredMineTexturePairToMaterial = new Dictionary<TmapPair, ManagedMaterialData>();
-            m_registeredObjectTexturePairToMaterial = new Dictionary<int, ManagedMaterialData>();
+            m_registeredObjectTextureToMaterial = new Dictionary<int, ManagedMaterialData>();
 
             m_liveRobots = new Dictionary<int, GameObject>();
 
@@ -118,7 +118,7 @@ namespace donetwo
                 var seg = levelData.Mine.Segments[i];
                 // Each segment is a cube with exactly six sides, indexed 0..5 to match
                 // vertSelector below.
-                for(int j=0; j!=6; ++j)
+                for(int j=0; j!=Constants.MAX_SIDES_PER_SEGMENT; ++j)
                 {
                     if(seg.Sides[j].WallIndex != -1)
                     {
@@ -283,7 +283,7 @@ namespace donetwo
 
             // Each distinct (TmapNum, TmapNum2) pair gets one triangle list, so every list becomes
             // one submesh with one material.
-            Func<int,int,List<int>> mineMeshCreoleForTmapPair = (int tmap, int tmap2) =>
+            Func<int,int,List<int>> mineTriangleListForTmapPair = (int tmap, int tmap2) =>
             {
                 // TmapPair compares by value, so every side with this pair shares one list.
                 var tmapPair = new TmapPair(tmap, tmap2);
@@ -301,14 +301,14 @@ namespace donetwo
             for(int segnum=0; segnum < m_levelData.Mine.Segments.Length; ++segnum)
             {
                 var seg = m_levelData.Mine.Segments[segnum];
-                for(int side=0; side!=6; ++side)
+                for(int side=0; side!=Constants.MAX_SIDES_PER_SEGMENT; ++side)
                 {
                     // Only solid faces are drawn: no neighbouring segment and no wall. Sides with
                     // walls are built as separate objects further down.
                     if(seg.Children[side] == -1 && seg.Sides[side].WallIndex == -1)
                     {
                         // Determine the appropriate triangle list to populate...
-                        var triList = mineMeshCreoleForTmapPair( seg.Sides[side].TmapNum, seg.Sides[side].TmapNum2 );
+                        var triList = mineTriangleListForTmapPair( seg.Sides[side].TmapNum, seg.Sides[side].TmapNum2 );
 
                         // The quad is fanned from corner 0: triangle 0 uses corners 0,1,2 and
                         // triangle 1 uses corners 0,2,3.
@@ -356,11 +356,11 @@ namespace donetwo
             // Submesh i and material i must come from the same dictionary entry. Both loops
             // enumerate mineSubmeshTrianglesByTmaps unchanged, so their orders agree.
             mineMesh.subMeshCount = mineSubmeshTrianglesByTmaps.Count;
-            var i3 = 0;
+            var submeshIndex = 0;
             foreach(var kvp in mineSubmeshTrianglesByTmaps)
             {
-                mineMesh.SetTriangles(kvp.Value.ToArray(), i3);
-                i3 += 1;
+                mineMesh.SetTriangles(kvp.Value.ToArray(), submeshIndex);
+                submeshIndex += 1;
             }
 
             // Assign the mesh to our MeshCollider
@@ -487,7 +487,7 @@ foreach( var wallIndex in wallIndicesWithAnims)
 
     // Clips without the Background flag animate the overlay texture. For those, the top two
     // rotation bits are stripped before the lookup.
-    bool isTmap1 = (tableData.WallAnims[animClipNum].Flags & (int)tmapInfoClFlags.Background)==0;
+    bool isTmap2 = (tableData.WallAnims[animClipNum].Flags & (int)tmapInfoClFlags.Background)==0;
 
     var frameTmapIndices = Enumerable.Range(0, numFrames).Select( (frameIndex) =>
     {
@@ -497,7 +497,7 @@ foreach( var wallIndex in wallIndicesWithAnims)
     foreach(var kTexIndex in frameTmapIndices)
     {
         var tIndex = kTexIndex;
-        if(isTmap1)
+        if(isTmap2)
         {
             tIndex &= 0x3FFF;
         }
@@ -507,9 +507,8 @@ foreach( var wallIndex in wallIndicesWithAnims)
         {
             tIndex = tIndex % m_tableData.TexturesIndices.Length;
         }
-        int tmap1ResourceIndex = (int)m_tableData.TexturesIndices[tIndex];
 
-        ResolveTextureResourceObject(tmap1ResourceIndex);
+        ResolveTextureResourceObject(m_tableData.TexturesIndices[tIndex]);
     }
 }
 
@@ -535,7 +534,7 @@ foreach(var objIdx in uniqueObjectTextureIndices)
                 // skipped by the null check below.
                 if(m_levelData.Data.Objects[i].RenderType == (int)ObjectInfo.RenderTypes.Polyobj)
                 {
-                    go = CreateTestPolymodel(shaderSingleTMap, shaderVertColorNoTMap, levelDbFile.DescentVersion, ref m_levelData.Data.Objects[i] );
+                    go = CreatePolymodel(shaderSingleTMap, shaderVertColorNoTMap, levelDbFile.DescentVersion, ref m_levelData.Data.Objects[i] );
                 }
                 else if(m_levelData.Data.Objects[i].RenderType == (int)ObjectInfo.RenderTypes.RT_VCLIP)
                 {
@@ -550,8 +549,7 @@ foreach(var objIdx in uniqueObjectTextureIndices)
                     mf.mesh = m_billboardMesh;
 
 
-                    var originalMaterial = new Material(shaderSingleTMap);
-                    mr.material = originalMaterial;
+                    mr.material = new Material(shaderSingleTMap);
                     mr.shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
                     mr.receiveShadows = false;
 
@@ -690,14 +688,13 @@ foreach(var objIdx in uniqueObjectTextureIndices)
             }
             else
             {
-                var dataHash = textureResourceData.PixelDataHash;
-                pixDataBlob = m_db.GetResourceBlob(dataHash);
+                pixDataBlob = m_db.GetResourceBlob(textureResourceData.PixelDataHash);
             }
 
             // Flag bit 1 means the texture uses transparency, and flag bit 2 means it has a
             // super-transparency mask.
-            bool isTmap1 = (textureResourceData.Flags & 1)==1;
-            bool hasSuperTMap = (textureResourceData.Flags & 2)==2;
+            bool isTransparent = (textureResourceData.Flags & Constants.BM_FLAG_TRANSPARENT)==Constants.BM_FLAG_TRANSPARENT;
+            bool hasSuperTMap = (textureResourceData.Flags & Constants.BM_FLAG_SUPER_TRANSPARENT)==Constants.BM_FLAG_SUPER_TRANSPARENT;
 
             var decompressedPix = CLZF2.Decompress(pixDataBlob.CompressedData);
             int numPixels = textureResourceData.Width * textureResourceData.Height;
@@ -710,7 +707,7 @@ foreach(var objIdx in uniqueObjectTextureIndices)
 
             // Textures with either flag are stored 4 bytes per pixel, with the palette index first
             // and RGB after it; plain textures are stored as 3-byte RGB.
-            if(isTmap1 || hasSuperTMap)
+            if(isTransparent || hasSuperTMap)
             {
                 resultTmapRGBA = new Texture2D((int)textureResourceData.Width, (int)textureResourceData.Height, TextureFormat.ARGB32, false);
                 resultTmapRGBA.filterMode = FilterMode.Point;
@@ -728,13 +725,13 @@ foreach(var objIdx in uniqueObjectTextureIndices)
                     var px = i*4;
 
                     var firstByte = decompressedPix[px];
-                    var g = decompressedPix[px+1];
-                    var b = decompressedPix[px+2];
-                    var a = decompressedPix[px+3];
+                    var r = decompressedPix[px+1];
+                    var g = decompressedPix[px+2];
+                    var b = decompressedPix[px+3];
 
                     // Palette index 255 is transparent only on textures with the transparency
                     // flag; elsewhere it stays opaque.
-                    if(firstByte == 255 && isTmap1)
+                    if(firstByte == 255 && isTransparent)
                     {
                         colors[i].a = 0.0f;
                     }
@@ -762,9 +759,9 @@ foreach(var objIdx in uniqueObjectTextureIndices)
 
                     // The first byte is the palette index, so colour comes from the next three
                     // bytes. 0.003921569 is 1/255, so for example 128 becomes about 0.502.
-                    colors[i].r = g * 0.003921569f;
-                    colors[i].g = b * 0.003921569f;
-                    colors[i].b = a * 0.003921569f;
+                    colors[i].r = r * 0.003921569f;
+                    colors[i].g = g * 0.003921569f;
+                    colors[i].b = b * 0.003921569f;
                 }
             }
             else
@@ -800,15 +797,15 @@ foreach(var objIdx in uniqueObjectTextureIndices)
                 resultTmapSuperTmap.name = textureResourceData.Name + " (ST)";
             }
 
-            TextureResourcePair resultAry = new TextureResourcePair();
-            resultAry.m_rgbaTexture = resultTmapRGBA;
-            resultAry.m_superTransparencyMask = resultTmapSuperTmap;
+            TextureResourcePair resultPair = new TextureResourcePair();
+            resultPair.m_rgbaTexture = resultTmapRGBA;
+            resultPair.m_superTransparencyMask = resultTmapSuperTmap;
 
             // Add throws if the index is already cached; the early return at the top rules that
             // out.
-            m_textureResourceIndexToTexture.Add(tmapResourceIndex, resultAry);
+            m_textureResourceIndexToTexture.Add(tmapResourceIndex, resultPair);
 
-            return resultAry;
+            return resultPair;
         }
 
         /// <summary>
@@ -1133,7 +1130,7 @@ foreach(var objIdx in uniqueObjectTextureIndices)
 
         private class ManagedMaterialData
         {
-            public IDisposable disposeObserveration;
+            public IDisposable disposeObservation;
             public Material material;
         }
 
@@ -1145,17 +1142,17 @@ foreach(var objIdx in uniqueObjectTextureIndices)
         {
             foreach(var kvp in m_registeredMineTexturePairToMaterial)
             {
-                kvp.Value.disposeObserveration.Dispose();
-                kvp.Value.disposeObserveration = null;
+                kvp.Value.disposeObservation.Dispose();
+                kvp.Value.disposeObservation = null;
             }
             m_registeredMineTexturePairToMaterial.Clear();
 
-            foreach(var kvp in m_registeredObjectTexturePairToMaterial)
+            foreach(var kvp in m_registeredObjectTextureToMaterial)
             {
-                kvp.Value.disposeObserveration.Dispose();
-                kvp.Value.disposeObserveration = null;
+                kvp.Value.disposeObservation.Dispose();
+                kvp.Value.disposeObservation = null;
             }
-            m_registeredObjectTexturePairToMaterial.Clear();
+            m_registeredObjectTextureToMaterial.Clear();
         }
 
         /// <summary>
@@ -1209,11 +1206,11 @@ foreach(var objIdx in uniqueObjectTextureIndices)
                 resultMaterial = new Material(shaderSingleTMap);
                 resultMaterial.name = string.Format("SingleTmap[{0}]", tmap1);
 
-                var tmapTextureIndexObserver = ObserveMineTextureIndex(tmap1);
+                var tmapTextureIndexObservable = ObserveMineTextureIndex(tmap1);
 
                 // Subscribing triggers the replay or the initial push, so the material has its
                 // texture before this method returns.
-                producedObservation = tmapTextureIndexObserver.Subscribe(
+                producedObservation = tmapTextureIndexObservable.Subscribe(
                     textureResourceData =>
                     {
                         UpdateTextureOnMaterial(resultMaterial, textureResourceData, false);
@@ -1248,15 +1245,15 @@ foreach(var objIdx in uniqueObjectTextureIndices)
 
                 resultMaterial.SetFloat("_Angle", orient);
 
-                IObservable<TextureResourcePair> tmap1TextureIndexObserver = ObserveMineTextureIndex(tmap1);
-                var tmap1Disposable = tmap1TextureIndexObserver.Subscribe(
+                IObservable<TextureResourcePair> tmap1TextureIndexObservable = ObserveMineTextureIndex(tmap1);
+                var tmap1Disposable = tmap1TextureIndexObservable.Subscribe(
                     textureResourceData =>
                     {
                         UpdateTextureOnMaterial(resultMaterial, textureResourceData, false);
                     }
                 );
-                IObservable<TextureResourcePair> tmap2TextureIndexObserver = ObserveMineTextureIndex(tmap2);
-                var tmap2Disposable = tmap2TextureIndexObserver.Subscribe(
+                IObservable<TextureResourcePair> tmap2TextureIndexObservable = ObserveMineTextureIndex(tmap2);
+                var tmap2Disposable = tmap2TextureIndexObservable.Subscribe(
                     textureResourceData =>
                     {
                         UpdateTextureOnMaterial(resultMaterial, textureResourceData, true);
@@ -1268,7 +1265,7 @@ foreach(var objIdx in uniqueObjectTextureIndices)
             }
 
             managedMaterialData = new ManagedMaterialData();
-            managedMaterialData.disposeObserveration = producedObservation;
+            managedMaterialData.disposeObservation = producedObservation;
             managedMaterialData.material = resultMaterial;
 
             m_registeredMineTexturePairToMaterial.Add(key, managedMaterialData);
@@ -1279,7 +1276,7 @@ foreach(var objIdx in uniqueObjectTextureIndices)
         {
             ManagedMaterialData managedMaterialData;
 
-            if(m_registeredObjectTexturePairToMaterial.TryGetValue(tmapIndex, out managedMaterialData))
+            if(m_registeredObjectTextureToMaterial.TryGetValue(tmapIndex, out managedMaterialData))
             {
                 return managedMaterialData.material;
             }
@@ -1296,9 +1293,9 @@ foreach(var objIdx in uniqueObjectTextureIndices)
             Material resultMaterial = new Material(shaderSingleTMap);
             resultMaterial.name = string.Format("SingleTmap[{0}]", tmap1);
 
-            var tmapTextureIndexObserver = ObserveObjectTextureIndex(tmap1);
+            var tmapTextureIndexObservable = ObserveObjectTextureIndex(tmap1);
 
-            IDisposable producedObservation = tmapTextureIndexObserver.Subscribe(
+            IDisposable producedObservation = tmapTextureIndexObservable.Subscribe(
                 textureResourceData =>
                 {
                     UpdateTextureOnMaterial(resultMaterial, textureResourceData, false);
@@ -1306,10 +1303,10 @@ foreach(var objIdx in uniqueObjectTextureIndices)
             );
 
             managedMaterialData = new ManagedMaterialData();
-            managedMaterialData.disposeObserveration = producedObservation;
+            managedMaterialData.disposeObservation = producedObservation;
             managedMaterialData.material = resultMaterial;
 
-            m_registeredObjectTexturePairToMaterial.Add(tmapIndex, managedMaterialData);
+            m_registeredObjectTextureToMaterial.Add(tmapIndex, managedMaterialData);
             return managedMaterialData.material;
         }
 
@@ -1323,7 +1320,7 @@ foreach(var objIdx in uniqueObjectTextureIndices)
             // numGuns+1 times, so for 2 guns it reads groups 0, 5 and 10 plus animState.
             for(int gun=0; gun <= numGuns; ++gun)
             {
-                var realAnimState = gun*5 + animState;
+                var realAnimState = gun*N_ANIM_STATES + animState;
                 var numJoints = m_tableData.RobotInfos[objId].AnimStates[realAnimState].NumJoints;
                 var firstJoint = m_tableData.RobotInfos[objId].AnimStates[realAnimState].Offset;
 
@@ -1440,7 +1437,7 @@ foreach(var objIdx in uniqueObjectTextureIndices)
                     {
                         tIndex = tIndex % m_tableData.TexturesIndices.Length;
                     }
-                    int textureResourceIndex = (int)m_tableData.TexturesIndices[tIndex];
+                    int textureResourceIndex = m_tableData.TexturesIndices[tIndex];
 
                     var texResPair = ResolveTextureResourceObject(textureResourceIndex);
                     var wallRenderer = wallKvp.Value.GetComponent<MeshRenderer>();
@@ -1511,7 +1508,7 @@ foreach(var objIdx in uniqueObjectTextureIndices)
             }
         }
 
-        private GameObject CreateTestPolymodel(Shader shaderSingleTMap, Shader shaderVertColorNoTMap, int descentVersion, ref ObjectInfo objInfo)
+        private GameObject CreatePolymodel(Shader shaderSingleTMap, Shader shaderVertColorNoTMap, int descentVersion, ref ObjectInfo objInfo)
         {
             if(objInfo.RenderType != (int)ObjectInfo.RenderTypes.Polyobj)
             {
@@ -1523,10 +1520,10 @@ foreach(var objIdx in uniqueObjectTextureIndices)
             int modelNum = polymodelInfo.ModelNum;
 
             // The shared polymodel entry is passed by ref; only the per-object angles differ.
-            return CreateTestPolymodel(shaderSingleTMap, shaderVertColorNoTMap, descentVersion, ref m_tableData.PolymodelInfos[modelNum], animAngles);
+            return CreatePolymodel(shaderSingleTMap, shaderVertColorNoTMap, descentVersion, ref m_tableData.PolymodelInfos[modelNum], animAngles);
         }
 
-        private GameObject CreateTestPolymodel(Shader shaderSingleTMap, Shader shaderVertColorNoTMap, int descentVersion, ref PolymodelInfo polymodel, ObjectInfo.RenderTypePolymodelInfo.AngleVec[] animAngles)
+        private GameObject CreatePolymodel(Shader shaderSingleTMap, Shader shaderVertColorNoTMap, int descentVersion, ref PolymodelInfo polymodel, ObjectInfo.RenderTypePolymodelInfo.AngleVec[] animAngles)
         {
             var interpreter = new PolymodelInterpreter(ref polymodel);
             var localTmaps = new List<int>();
@@ -1907,7 +1904,7 @@ foreach(var objIdx in uniqueObjectTextureIndices)
                     var parent = polymodel.SubmodelParents[i];
                     // The root must be submodel 0 and the only one with no parent. Any other
                     // layout is rejected.
-                    if(parent == (sbyte)-1)
+                    if(parent == -1)
                     {
                         if(root != -1)
                         {
@@ -2114,7 +2111,7 @@ foreach(var objIdx in uniqueObjectTextureIndices)
             {
                 // Each texture builder becomes one submesh, so the submesh count equals the number
                 // of textures.
-                int numSubmodels = m_textureToSubmeshBuilder.Count;
+                int numSubmeshes = m_textureToSubmeshBuilder.Count;
                 localTmaps.Clear();
 
                 // Builders are flattened in dictionary order. Vertex offsets, localTmaps and
@@ -2189,7 +2186,7 @@ foreach(var objIdx in uniqueObjectTextureIndices)
                 treeMesh.boneWeights = treeBoneWeights;
                 treeMesh.bindposes = BindPoses;
 
-                treeMesh.subMeshCount = numSubmodels;
+                treeMesh.subMeshCount = numSubmeshes;
 
                 for(int i=0; i!=orderedVertBuilders.Length; ++i)
                 {
