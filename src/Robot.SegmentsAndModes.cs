@@ -824,7 +824,7 @@ public partial class Robot : MonoBehaviour
 
         PrepareForDamage();
 
-        Start2();
+        InitSegmentTracking();
     }
 
     void SetInitialPlayerSegment()
@@ -917,7 +917,7 @@ public partial class Robot : MonoBehaviour
 
         if (AI_debug_paused == false)
         {
-            LateUpdate2();
+            UpdateSegmentTracking();
         }
     }
 

@@ -19,7 +19,7 @@ public partial class Robot : MonoBehaviour {
 			return this.m_currSegmentIndex;
 		}
 	}
-	private void Start2() {
+	private void InitSegmentTracking() {
 		this.m_levelObject = GameObject.FindGameObjectWithTag("Level");
 		LevelMetaDataComponent component =  null;
 		// If there is no Level object or it has no metadata, LevelData is null. It is static, so
@@ -34,7 +34,7 @@ public partial class Robot : MonoBehaviour {
 		}
 		this.HandleWarp();
 	}
-	private void LateUpdate2() {
+	private void UpdateSegmentTracking() {
 		// Segment tracking only runs in the modes that steer by path.
 		if(this.AI_mode == AIModeType.PATHFIND || this.AI_mode == AIModeType.STATION || this.AI_mode == AIModeType.RUNAWAY || (this.AI_mode == AIModeType.SNIPER && this.AI_submode == AISubmodeType.PATHFIND) || (this.AI_mode == AIModeType.SNIPER && this.AI_submode == AISubmodeType.BACKUP)) {
 			this.ProcessMovement();
