@@ -118,7 +118,7 @@ public partial class Robot : MonoBehaviour
         }
 
         // Fallback for levels that have no AABB tree or BSP data.
-        return FindSegmentContainingWorldPositionOLD(world_pos);
+        return FindSegmentContainingWorldPositionByScan(world_pos);
     }
 
     public int FindSegmentContainingWorldPositionPlayer(Vector3 world_pos)
@@ -163,7 +163,7 @@ public partial class Robot : MonoBehaviour
             return result_index;
         }
 
-        return FindSegmentContainingWorldPositionOLD(world_pos);
+        return FindSegmentContainingWorldPositionByScan(world_pos);
     }
 
     /// <summary>

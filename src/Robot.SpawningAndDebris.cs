@@ -68,7 +68,7 @@ public partial class Robot : MonoBehaviour {
 	}
 
 	private static void SpawnRobot() {
-		int seg = SpawnRobot2(-1);
+		int seg = SpawnSingleRobot(-1);
 		int n = GetTotalRobotCount();
 		// The challenge maximum keeps the highest live count seen after a first spawn, before any
 		// second spawn.
@@ -78,7 +78,7 @@ public partial class Robot : MonoBehaviour {
 		// first segment so it lands elsewhere.
 		if(n < MaxRobotCount() && UnityEngine.Random.value > 0.5f) {
 			print ("Spawning second robot, MaxRobotCount() returns " + MaxRobotCount());
-			SpawnRobot2(seg);
+			SpawnSingleRobot(seg);
 		}
 	}
 
@@ -92,7 +92,7 @@ public partial class Robot : MonoBehaviour {
 		else return 7;
 	}
 
-	private static int SpawnRobot2(int prev_seg) {
+	private static int SpawnSingleRobot(int prev_seg) {
 		
 		int index;
 		
@@ -612,7 +612,7 @@ public partial class Robot : MonoBehaviour {
 
 	public void AssignDebrisProps(DebrisType dt, GameObject go, float apprx_size, float rel_size, Rigidbody rb){
 		RobotDebris rd = go.AddComponent<RobotDebris>() as RobotDebris;
-		rd.m_part_scale = ParticelScale(apprx_size);
+		rd.m_part_scale = ParticleScale(apprx_size);
 		rd.m_part_emit = (rd.m_part_scale + 1)*0.5f;
 		rd.m_part_speed = (rd.m_part_scale + rd.m_part_emit)*0.5f;
 		switch(dt){
@@ -755,7 +755,7 @@ public partial class Robot : MonoBehaviour {
 		}
 	}
 
-	public float ParticelScale(float sz){
+	public float ParticleScale(float sz){
 		// The squared term adds at most 0.25. With sz 1 the scale is 1.5, emit is 1.25 and speed
 		// is 1.375.
 		return sz*0.75f + 0.5f + Mathf.Clamp(sz*sz, 0f, 0.25f);

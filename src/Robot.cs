@@ -210,10 +210,10 @@ public partial class Robot : MonoBehaviour {
 		int num = this.FindSegmentContainingWorldPositionRobot(this.target_transform.position);
 		int desired_path_length = 10;
 		int result;
-		int num2 = this.SFBSWorker(desired_path_length, num, out result);
+		int num2 = this.SniperFindBackupSegmentWorker(desired_path_length, num, out result);
 		return num2;
 	}
-	private int SFBSWorker(int desired_path_length, int avoid_seg, out int actual_path_length) {
+	private int SniperFindBackupSegmentWorker(int desired_path_length, int avoid_seg, out int actual_path_length) {
 		int num = 0;
 		int num2 = this.FindSegmentContainingWorldPositionRobot(this.transform.position);
 		// If the robot already stands in the segment to avoid, nothing is avoided. Otherwise no
@@ -436,7 +436,7 @@ public partial class Robot : MonoBehaviour {
 	public Vector3 ConvertWorldVectorToLevelVector(Vector3 worldVec) {
 		return worldVec;
 	}
-	public int FindSegmentContainingWorldPositionOLD(Vector3 worldPos) {
+	public int FindSegmentContainingWorldPositionByScan(Vector3 worldPos) {
 		LevelMetaData levelData = LevelData;
 		if(levelData == null) {
 			return -1;
