@@ -46,7 +46,7 @@ public class ProjectileManager
 	{
 		if (owner == GameManager.m_player_ship.c_go) {
 			// Player shots are reported with their slot index before the slot is refired.
-			Robot.TrackPojectile ((int)m_type, m_next_proj);
+			Robot.TrackProjectile ((int)m_type, m_next_proj);
 		}
 		m_proj[m_next_proj].Fire (pos, rot, owner, strength);
 		m_next_proj = (m_next_proj + 1) % MAX_PROJECTILES;

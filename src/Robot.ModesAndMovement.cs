@@ -1017,7 +1017,7 @@ public partial class Robot : MonoBehaviour
         }
     }
 
-    public static void TrackPojectile(int m_type, int slot)
+    public static void TrackProjectile(int m_type, int slot)
     {
         ProjectileList[m_next_proj].type = m_type;
         ProjectileList[m_next_proj].slot = slot;
