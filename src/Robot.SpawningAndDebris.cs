@@ -49,10 +49,10 @@ public partial class Robot : MonoBehaviour {
 			Spawn_robot = false;
 
 			// spawn enemy
-			Vector3 pos = new Vector3(8f, 0f, 6f + 2.5f*t);
-			GameManager.SpawnNewRobotNoParent(pos, t);
-			++t;
-			if(t >= GameManager.m_enemy_prefab_static.Length) t = 0;
+			Vector3 pos = new Vector3(8f, 0f, 6f + 2.5f*m_test_spawn_type);
+			GameManager.SpawnNewRobotNoParent(pos, m_test_spawn_type);
+			++m_test_spawn_type;
+			if(m_test_spawn_type >= GameManager.m_enemy_prefab_static.Length) m_test_spawn_type = 0;
 		}
 	}
 

@@ -764,7 +764,7 @@ public partial class Robot : MonoBehaviour {
 	private float m_blade_spin_sound;
 	private float m_blade_grind_sound;
 	private float m_blade_hit_sound;
-	private static int t;
+	private static int m_test_spawn_type;
 	private static int[] m_spawn_segs;
 	private static int[] m_spawn_segs2;
 	private static int m_spawn_count;
@@ -789,7 +789,7 @@ public partial class Robot : MonoBehaviour {
 		Robot.m_playerSegUpdated = false;
 		Robot.MAX_PROJECTILE_LIST = 50;
 		Robot.m_next_proj = 0;
-		Robot.t = 0;
+		Robot.m_test_spawn_type = 0;
 		Robot.m_spawn_segs = new int[]
 {
 152,
