@@ -390,7 +390,7 @@ public partial class Robot : MonoBehaviour
 			{ t.parent = GameManager.m_container_debris.transform; }
 		children_to_detach = null;
 
-		ExplosionManager.ExploderActivate(c_go.transform, shatter_count, MAX_YAW_DIFF, 5f);
+		ExplosionManager.ExploderActivate(c_go.transform, shatter_count, 10f, 5f);
 
 
 		Vector3 force;
@@ -471,7 +471,7 @@ public partial class Robot : MonoBehaviour
 
       // Pulse speed follows under-glow, and the phase wraps at 2π so it does not lose float
       // precision; the sine is mapped into 0 to 1.
-      m_glow_pulse1 = (m_glow_pulse1 + RUtility.FRAMETIME_GAME*m_under_glow*MAX_YAW_DIFF)%(Mathf.PI*2f);
+      m_glow_pulse1 = (m_glow_pulse1 + RUtility.FRAMETIME_GAME*m_under_glow*10f)%(Mathf.PI*2f);
       m_glow_out1 = 0.5f*Mathf.Sin(m_glow_pulse1)+0.5f;
 
 		m_damage_flicker = Mathf.Clamp(m_damage_flicker-RUtility.FRAMETIME_GAME*3f,0f,3f);

@@ -731,13 +731,12 @@ public partial class Robot : MonoBehaviour
 			{
 				if (target_visible == false || target_dist >= AI_awaken_dist)
 				{
-					// MAX_YAW_DIFF is used here as a duration in seconds for both the sleep and
-					// the re-check timer.
-					set_AI_mode (AIModeType.ASLEEP, MAX_YAW_DIFF);
+					// The same 10 seconds serve for both the sleep and the re-check timer.
+					set_AI_mode (AIModeType.ASLEEP, 10f);
 				}
 				else
 				{
-					move_timer = MAX_YAW_DIFF;
+					move_timer = 10f;
 				}
 			}
 		}

@@ -24,7 +24,7 @@ public partial class Robot : MonoBehaviour {
 				
 				// Only robots within this distance of the impact are considered. They wake only if
 				// the line from the impact is not blocked by the masked layers.
-				if(dist < MAX_YAW_DIFF){
+				if(dist < 10f){
 					
 					bool blocked;
 					
