@@ -32,7 +32,7 @@ public partial class Robot : MonoBehaviour
                 AI_collided_stay_count = 0;
                 AI_next_mode = Overload.AIModeType.APPROACH;
             }
-            if ((int)type == 0)
+            if (type == Overload.EnemyType.CHARGER)
             {
                 // Speed halves with distance, capped at the approach maximum, then scaled by
                 // difficulty. Example: at 10 units with a max of 8, min(5, 8) = 5 before scaling.
@@ -206,8 +206,8 @@ public partial class Robot : MonoBehaviour
         else if ((target_dist < AI_awaken_dist && target_visible) || recently_hit)
         {
             recently_hit = false;
-            // Type 0 gets a 2 second approach; other types get 10.
-            set_AI_mode(Overload.AIModeType.APPROACH, ((int)type == 0) ? 2f : 10f);
+            // Chargers get a 2 second approach; other types get 10.
+            set_AI_mode(Overload.AIModeType.APPROACH, (type == Overload.EnemyType.CHARGER) ? 2f : 10f);
             charger_collided_count = 0;
             PrepareToFight();
         }
@@ -942,8 +942,8 @@ public partial class Robot : MonoBehaviour
     {
         if (!(angry_sound_timer > 0f))
         {
-            // Type 0 growls every 3 to 4 seconds; other types every 8 to 12.
-            angry_sound_timer = (((int)type == 0) ? UnityEngine.Random.Range(3f, 4f) : UnityEngine.Random.Range(8f, 12f));
+            // Chargers growl every 3 to 4 seconds; other types every 8 to 12.
+            angry_sound_timer = ((type == Overload.EnemyType.CHARGER) ? UnityEngine.Random.Range(3f, 4f) : UnityEngine.Random.Range(8f, 12f));
             GameManager.m_audio_layer.PlayCuePos((int)m_sound_angry, c_transform.position, 1.5f, UnityEngine.Random.Range(0f, 0.1f));
         }
     }
@@ -971,9 +971,8 @@ public partial class Robot : MonoBehaviour
 
     private void MaybeDodge()
     {
-        // No dodging in GRIND, in CHARGE, or in the mode with enum value 0, or while dodge_timer
-        // is positive.
-        if (AI_dodge_enabled && AI_mode != Overload.AIModeType.GRIND && AI_mode != Overload.AIModeType.CHARGE && AI_mode != 0 && !(dodge_timer > 0f) && GameManager.m_proj_manager != null)
+        // No dodging in GRIND, CHARGE or ASLEEP, or while dodge_timer is positive.
+        if (AI_dodge_enabled && AI_mode != Overload.AIModeType.GRIND && AI_mode != Overload.AIModeType.CHARGE && AI_mode != Overload.AIModeType.ASLEEP && !(dodge_timer > 0f) && GameManager.m_proj_manager != null)
         {
             int manager_count = GameManager.m_proj_manager.Length;
             for (int i = 0; i < manager_count; i++)

@@ -89,7 +89,7 @@ public partial class Robot : MonoBehaviour {
 		else if(m_spawn_count < 30) return 4;
 		else if(m_spawn_count < 50) return 5;
 		else if(m_spawn_count < 100) return 6;
-		else return 7;
+		else return m_robot_count_max;
 	}
 
 	private static int SpawnSingleRobot(int prev_seg) {
@@ -132,8 +132,8 @@ public partial class Robot : MonoBehaviour {
 		GameObject go = GameManager.SpawnNewRobotNoParent(pos, (int)(enemy == spawn_blades ? Overload.EnemyType.BLADES : (enemy == spawn_recoil ? Overload.EnemyType.RECOIL : Overload.EnemyType.RECOIL_RED)));
 
 		Robot ro = go.GetComponent<Robot>();
-		// Type 0 keeps its default AI, and only the other types get random behaviour tweaks.
-		if(enemy != 0){
+		// Blades keep their default AI, and only the other types get random behaviour tweaks.
+		if(enemy != spawn_blades){
 			SpawnRobotTweakAI(ro);
 		}
 		
@@ -172,28 +172,28 @@ public partial class Robot : MonoBehaviour {
 	private static int ChooseSpawnType() {
 		
 		// The red band widens by 0.1 for every 4 spawns, capped at 3 steps. At 8 spawns n is 2, so
-		// p in 0.25 to 0.45 picks type 2.
+		// p in 0.25 to 0.45 picks red recoil.
 		int n = Mathf.Min (3, m_spawn_count/4);
 		
 		int enemy;
 		
 		float p = UnityEngine.Random.value;
-		// The first quarter of rolls picks type 0 only while at most one Blades robot exists,
-		// otherwise type 1.
+		// The first quarter of rolls picks blades only while at most one Blades robot exists,
+		// otherwise recoil.
 		if(p < 0.25f){
 			if(GetBladesCount() <= 1)
-				enemy = 0;
+				enemy = spawn_blades;
 			else 
-				enemy = 1;
+				enemy = spawn_recoil;
 		}
 		else if(p < 0.25f + n*0.1f){
 			if(GetRedCount() < 2)
-				enemy = 2;
+				enemy = spawn_recoil_red;
 			else 
-				enemy = 1;
+				enemy = spawn_recoil;
 		}
 		else{
-			enemy = 1;
+			enemy = spawn_recoil;
 		}
 		return enemy;
 	}
