@@ -155,7 +155,7 @@ public partial class Robot : MonoBehaviour
 			t = DislodgeRandomPiece(with_sparks);
 			if (t!=null)
 			{
-      		flame = ExplosionManager.CreateExplosionEffectFromResources("debris_trail_fire_smoke1", t, (ExplosionProps)null);
+      		flame = ExplosionManager.CreateExplosionEffectFromResources("debris_trail_fire_smoke1", t, null);
 				// Flames are parented to the robot body so they follow the wreck rather than the
 				// loose piece.
 				flame.transform.parent = c_transform;

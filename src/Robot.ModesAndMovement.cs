@@ -488,11 +488,11 @@ public partial class Robot : MonoBehaviour
         bool hit_something = Physics.Raycast(c_transform.position, normalized, out hitInfo, 999f, layerMask);
         float view_angle = FOVToObject(base.transform.forward, normalized);
         Global_debug_angle = view_angle;
-        if (hit_something && (UnityEngine.Object)hitInfo.collider != (UnityEngine.Object)null && (UnityEngine.Object)hitInfo.collider.gameObject != (UnityEngine.Object)null)
+        if (hit_something && hitInfo.collider != null && hitInfo.collider.gameObject != null)
         {
             // Visible only if the first thing the ray hits is the target object itself and the
             // view angle is within AI_fov; any other hit, or no hit, counts as not visible.
-            if ((UnityEngine.Object)hitInfo.collider.gameObject == (UnityEngine.Object)target_go)
+            if (hitInfo.collider.gameObject == target_go)
             {
                 // This compares the full angle against AI_fov, whereas DoModeSearching and
                 // MaybeDodge compare against AI_fov / 2.
@@ -636,7 +636,7 @@ public partial class Robot : MonoBehaviour
 
     private void MoveForwardAltered(float move_str, int direction)
     {
-        Vector3 normalized = (c_transform.forward / 3f + (float)direction * 1f * c_transform.right).normalized;
+        Vector3 normalized = (c_transform.forward / 3f + direction * 1f * c_transform.right).normalized;
         c_rigidbody.AddForce(normalized * move_str * c_rigidbody.mass);
     }
 
@@ -708,7 +708,7 @@ public partial class Robot : MonoBehaviour
 
     public void MoveAwayParent()
     {
-        if ((UnityEngine.Object)gen_parent != (UnityEngine.Object)null)
+        if (gen_parent != null)
         {
             Vector3 away = c_transform.position - gen_parent.c_transform.position;
             // This force is not scaled by mass, unlike the other movement forces.
@@ -981,7 +981,7 @@ public partial class Robot : MonoBehaviour
                 for (int j = 0; j < proj_count; j++)
                 {
                     // Only live projectiles whose owner is the target are considered.
-                    if (GameManager.m_proj_manager[i].m_proj[j].m_alive && !((UnityEngine.Object)GameManager.m_proj_manager[i].m_proj[j].m_owner != (UnityEngine.Object)target_go))
+                    if (GameManager.m_proj_manager[i].m_proj[j].m_alive && !(GameManager.m_proj_manager[i].m_proj[j].m_owner != target_go))
                     {
                         Transform proj_transform = GameManager.m_proj_manager[i].m_proj[j].c_transform;
                         Rigidbody proj_rigidbody = GameManager.m_proj_manager[i].m_proj[j].c_rigidbody;

@@ -391,14 +391,14 @@ public partial class Robot : MonoBehaviour {
                 if (m_spark_effect_go == null)
                 {
                     // Emitters
-                    m_spark_effect_go = (GameObject)GameObject.Instantiate(m_spark_effect_prefab);
+                    m_spark_effect_go = GameObject.Instantiate(m_spark_effect_prefab);
                     m_spark_effect_go.transform.position = m_left_blade_transform.position +
                         m_left_blade_transform.right * 0.05f;
                     m_spark_effect_go.transform.rotation = m_left_blade_transform.rotation;
                     m_spark_effect_go.transform.parent = m_left_blade_transform;
                     m_spark_script = m_spark_effect_go.GetComponent<RotateEffect2>();
 
-                    m_spark_effect_go2 = (GameObject)GameObject.Instantiate(m_spark_effect_prefab);
+                    m_spark_effect_go2 = GameObject.Instantiate(m_spark_effect_prefab);
                     m_spark_effect_go2.transform.position = m_right_blade_transform.position +
                         m_right_blade_transform.right * -0.05f;
                     m_spark_effect_go2.transform.rotation = m_right_blade_transform.rotation;

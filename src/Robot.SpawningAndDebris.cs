@@ -330,7 +330,7 @@ public partial class Robot : MonoBehaviour {
 	public void InitThrustersAndLights(){
 		foreach(Transform ch in c_go.GetComponentsInChildren<Transform>()){
 			if(ch.name.StartsWith("fx_thruster")){
-				GameObject thr = GameObject.Instantiate(thruster_prefab) as GameObject;
+				GameObject thr = GameObject.Instantiate(thruster_prefab);
 				thr.transform.position = ch.position;
 				thr.transform.rotation = ch.rotation;
 				thr.transform.localScale = ch.localScale;
@@ -404,14 +404,14 @@ public partial class Robot : MonoBehaviour {
 					// mesh collider
 					MeshCollider mc = go.GetComponent<MeshCollider>();
 					if(mc == null){
-						mc = go.AddComponent<MeshCollider>() as MeshCollider;
+						mc = go.AddComponent<MeshCollider>();
 						mc.sharedMesh = m;
 						mc.convex = true;
 					}
 					mc.material = m_phys_material;
 
 					// physics
-					Rigidbody rb = go.AddComponent<Rigidbody>() as Rigidbody;
+					Rigidbody rb = go.AddComponent<Rigidbody>();
 					rb.useGravity = false;
 					// Mass never drops below 10% of the robot's mass. With rel_size 0.354 and
 					// robot mass 10, the piece mass is about 4.54.
@@ -611,7 +611,7 @@ public partial class Robot : MonoBehaviour {
 	}
 
 	public void AssignDebrisProps(DebrisType dt, GameObject go, float apprx_size, float rel_size, Rigidbody rb){
-		RobotDebris rd = go.AddComponent<RobotDebris>() as RobotDebris;
+		RobotDebris rd = go.AddComponent<RobotDebris>();
 		rd.m_part_scale = ParticleScale(apprx_size);
 		rd.m_part_emit = (rd.m_part_scale + 1)*0.5f;
 		rd.m_part_speed = (rd.m_part_scale + rd.m_part_emit)*0.5f;
