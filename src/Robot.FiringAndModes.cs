@@ -603,7 +603,7 @@ public partial class Robot : MonoBehaviour
 		{
 			if (target_dist > 0f)
 			{
-				bool success = CreateZoomGoal ();
+				CreateZoomGoal ();
 
 				refire_time = 0f;
 			}

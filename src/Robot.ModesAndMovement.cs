@@ -509,8 +509,7 @@ public partial class Robot : MonoBehaviour
 
     private float FOVToObject(Vector3 look_vec, Vector3 target_vec)
     {
-        float angle = Vector3.Angle(look_vec, target_vec);
-        return angle;
+        return Vector3.Angle(look_vec, target_vec);
     }
 
     private float FOVPlayerToRobot()

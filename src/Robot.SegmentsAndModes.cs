@@ -93,8 +93,6 @@ public partial class Robot : MonoBehaviour
             // last known segment, and to segment 0 if none has been recorded yet.
             if (result_index == -1)
             {
-                string oldpos = "(" + transform.position.x.ToString() + ", " + transform.position.y.ToString() + ", " + transform.position.z.ToString() + ")";
-
                 // We can't return -1 because (mostly) if we can't find the segment then it means we have nowhere to follow.
                 // so let's just return the last known segment and hope for the best.
                 if (m_lastKnownSegmentIndex != -1)
@@ -145,8 +143,6 @@ public partial class Robot : MonoBehaviour
             // last known segment.
             if (result_index == -1)
             {
-                string oldpos = "(" + transform.position.x.ToString() + ", " + transform.position.y.ToString() + ", " + transform.position.z.ToString() + ")";
-
                 // If the position is in no segment, then use the last known one
                 if (m_playerLastKnownSegment != -1)
                 {
@@ -596,7 +592,6 @@ public partial class Robot : MonoBehaviour
 
             Overload.AIModeType orig_mode = mode;
             int debug_count = 0;
-            int print_debug_guy = 0;
             while ((AI_mode_mask & mode_to_bit(mode)) == 0)
             {
                 debug_count++;
@@ -687,8 +682,6 @@ public partial class Robot : MonoBehaviour
 
     void SetRobotLevel()
     {
-        Overload.EnemyType bot_type = type;
-
         AI_robot_level = 3;
     }
 
@@ -949,8 +942,7 @@ public partial class Robot : MonoBehaviour
             Robot bot = GameManager.m_robot_list[i];
             if (bot != null)
             {
-                int j = (int)bot.AI_mode;
-                RobotModeCounts[j]++;
+                RobotModeCounts[(int)bot.AI_mode]++;
                 bot.robot_id = i;
             }
         }

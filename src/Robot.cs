@@ -210,8 +210,7 @@ public partial class Robot : MonoBehaviour {
 		int num = this.FindSegmentContainingWorldPositionRobot(this.target_transform.position);
 		int desired_path_length = 10;
 		int result;
-		int num2 = this.SniperFindBackupSegmentWorker(desired_path_length, num, out result);
-		return num2;
+		return this.SniperFindBackupSegmentWorker(desired_path_length, num, out result);
 	}
 	private int SniperFindBackupSegmentWorker(int desired_path_length, int avoid_seg, out int actual_path_length) {
 		int num = 0;
@@ -476,12 +475,10 @@ public partial class Robot : MonoBehaviour {
 			// A point that lies within 0.0001 of a splitting plane is tested down both subtrees,
 			// so that points right on a plane are not lost.
 			if(num2 >= -0.0001f && num2 <= 0.0001f) {
-				bool flag = levelData.PerSegmentBSPData[num].FrontNodeIndex == -1 || this.TraverseSegmentBSPFromNode(pos, levelData.PerSegmentBSPData[num].FrontNodeIndex);
-				if(flag) {
+				if(levelData.PerSegmentBSPData[num].FrontNodeIndex == -1 || this.TraverseSegmentBSPFromNode(pos, levelData.PerSegmentBSPData[num].FrontNodeIndex)) {
 					return true;
 				}
-				bool result = this.TraverseSegmentBSPFromNode(pos, levelData.PerSegmentBSPData[num].BackNodeIndex);
-				return result;
+				return this.TraverseSegmentBSPFromNode(pos, levelData.PerSegmentBSPData[num].BackNodeIndex);
 			} else if(num2 > 0f) {
 				int frontNodeIndex = levelData.PerSegmentBSPData[num].FrontNodeIndex;
 				// Running off the front side counts as inside, and running off the back side
