@@ -132,14 +132,14 @@ public partial class Robot : MonoBehaviour {
 	}
 	private void DoPathFollowCompute(bool visible) {
 		if(this.m_currSegmentIndex == -1) {
-			int num = this.FindSegmentContainingWorldPositionRobot(this.transform.position);
-			if(num == -1) {
+			int seg = this.FindSegmentContainingWorldPositionRobot(this.transform.position);
+			if(seg == -1) {
 				if(this.m_lastKnownSegmentIndex == -1) {
 					this.m_lastKnownSegmentIndex = 0;
 				}
 				this.m_currSegmentIndex = this.m_lastKnownSegmentIndex;
 			} else {
-				this.m_currSegmentIndex = num;
+				this.m_currSegmentIndex = seg;
 			}
 		}
 		this.SetPathSegmentInfo(visible);
@@ -147,14 +147,14 @@ public partial class Robot : MonoBehaviour {
 			this.destinationPos = this.m_target_position;
 		} else {
 			LevelMetaData levelData = LevelData;
-			int num2 = levelData.Segments.Length;
+			int seg_count = levelData.Segments.Length;
 			// The lookup table is flattened as [destination * segmentCount + current]. With 200
 			// segments, destination 3 and current 7 give index 607. Each entry is the side of the
 			// current segment to leave by.
-			int num3 = this.m_destinationSegmentIdx * num2 + this.m_currSegmentIndex;
+			int lookup_index = this.m_destinationSegmentIdx * seg_count + this.m_currSegmentIndex;
 			// A destination or current index outside 0..count-1 would read past the table, so the
 			// step is dropped for this frame and destinationPos keeps its old value.
-			if(num3 < 0 || num3 > num2 * num2 - 1) {
+			if(lookup_index < 0 || lookup_index > seg_count * seg_count - 1) {
 				MonoBehaviour.print(string.Concat(new object[]
 				{
 					"Array exception: ",
@@ -162,14 +162,14 @@ public partial class Robot : MonoBehaviour {
 					"  ",
 					this.m_currSegmentIndex,
 					"  ",
-					num2,
+					seg_count,
 					this.m_target_position.ToString()
 				}));
 				return;
 			}
-			int num4 = levelData.SegmentToSegmentSideLookup[num3];
+			int exit_side = levelData.SegmentToSegmentSideLookup[lookup_index];
 			// A value of -1 means the table has no route between these two segments.
-			if(num4 == -1) {
+			if(exit_side == -1) {
 				MonoBehaviour.print(string.Concat(new object[]
 				{
 					"Line #169.  I can't get to my destination.  curseg = ",
@@ -185,13 +185,13 @@ public partial class Robot : MonoBehaviour {
 				return;
 			}
 			SegmentData segmentData = levelData.Segments[this.m_currSegmentIndex];
-			int num5 = segmentData.Portals[num4];
+			int portal_index = segmentData.Portals[exit_side];
 			// The table can name a side that has no portal. The robot does not move this frame.
-			if(num5 == -1) {
-				MonoBehaviour.print("Hey! I can't move in this direction, there is a wall here.  curseg = " + this.m_currSegmentIndex + " side = " + num4);
+			if(portal_index == -1) {
+				MonoBehaviour.print("Hey! I can't move in this direction, there is a wall here.  curseg = " + this.m_currSegmentIndex + " side = " + exit_side);
 				return;
 			}
-			PortalData portalData = levelData.Portals[num5];
+			PortalData portalData = levelData.Portals[portal_index];
 			// A portal joins two segments. The one that is not the current segment is the next
 			// room, whichever end of the portal the current one is.
 			int index = (portalData.MasterSegmentIndex != this.m_currSegmentIndex) ? portalData.MasterSegmentIndex : portalData.SlaveSegmentIndex;
@@ -199,46 +199,46 @@ public partial class Robot : MonoBehaviour {
 		}
 	}
 	private void CreatePathToPlayer() {
-		int num = this.FindSegmentContainingWorldPositionRobot(this.transform.position);
-		int num2 = this.FindSegmentContainingWorldPositionRobot(this.target_transform.position);
-		if(num == -1 || num2 == -1) {
+		int start_seg = this.FindSegmentContainingWorldPositionRobot(this.transform.position);
+		int end_seg = this.FindSegmentContainingWorldPositionRobot(this.target_transform.position);
+		if(start_seg == -1 || end_seg == -1) {
 			return;
 		}
-		this.CreatePath(num, num2);
+		this.CreatePath(start_seg, end_seg);
 	}
 	private int SniperFindBackupSegment() {
-		int num = this.FindSegmentContainingWorldPositionRobot(this.target_transform.position);
+		int player_seg = this.FindSegmentContainingWorldPositionRobot(this.target_transform.position);
 		int desired_path_length = 10;
 		int result;
-		return this.SniperFindBackupSegmentWorker(desired_path_length, num, out result);
+		return this.SniperFindBackupSegmentWorker(desired_path_length, player_seg, out result);
 	}
 	private int SniperFindBackupSegmentWorker(int desired_path_length, int avoid_seg, out int actual_path_length) {
-		int num = 0;
-		int num2 = this.FindSegmentContainingWorldPositionRobot(this.transform.position);
+		int tries = 0;
+		int start_seg = this.FindSegmentContainingWorldPositionRobot(this.transform.position);
 		// If the robot already stands in the segment to avoid, nothing is avoided. Otherwise no
 		// path could leave the start.
-		if(num2 == avoid_seg) {
+		if(start_seg == avoid_seg) {
 			avoid_seg = -1;
 		}
-		int num3;
-		bool flag;
+		int seg;
+		bool found;
 		actual_path_length = -1;
 		// The inner loop keeps drawing random segments until one can be reached. The outer loop
 		// keeps trying for a path of at least desired_path_length. Both stop after 10 draws.
 		do {
 			do {
-				num++;
+				tries++;
 				// Subtracting 0.1 before the cast keeps the result from reaching Segments.Length.
 				// The pick covers 0..Length-1.
-				num3 = (int)UnityEngine.Random.Range(0f, LevelData.Segments.Length - 0.1f);
-				flag = this.FindShortestPath(num2, num3, avoid_seg, out actual_path_length);
+				seg = (int)UnityEngine.Random.Range(0f, LevelData.Segments.Length - 0.1f);
+				found = this.FindShortestPath(start_seg, seg, avoid_seg, out actual_path_length);
 			}
-			while(!flag && num < 10);
+			while(!found && tries < 10);
 		}
-		while(actual_path_length < desired_path_length && num < 10);
+		while(actual_path_length < desired_path_length && tries < 10);
 		// The value passed back is the requested length, not the length that was measured.
 		actual_path_length = desired_path_length;
-		return num3;
+		return seg;
 	}
 	/// <summary>
 	/// Follows the next-step table from start_seg to end_seg and fills Global_seg_list. The list
@@ -247,14 +247,14 @@ public partial class Robot : MonoBehaviour {
 	private void CreatePath(int start_seg, int end_seg) {
 		LevelMetaData levelData = LevelData;
 		int length = levelData.Segments.Length;
-		int num = start_seg;
-		int num2 = 0;
-		this.Global_seg_list[num2++] = num;
+		int seg = start_seg;
+		int count = 0;
+		this.Global_seg_list[count++] = seg;
 		// MAX_GLOBAL_SEGS puts a limit on the walk, so a table loop cannot overflow the list.
-		while(num2 < this.MAX_GLOBAL_SEGS && num != end_seg) {
-			int num3 = end_seg * length + num;
-			int num4 = levelData.SegmentToSegmentSideLookup[num3];
-			if(num4 == -1) {
+		while(count < this.MAX_GLOBAL_SEGS && seg != end_seg) {
+			int lookup_index = end_seg * length + seg;
+			int exit_side = levelData.SegmentToSegmentSideLookup[lookup_index];
+			if(exit_side == -1) {
 				MonoBehaviour.print(string.Concat(new object[]
 				{
 					"Line #276.  I can't get to my destination.  curseg = ",
@@ -264,18 +264,18 @@ public partial class Robot : MonoBehaviour {
 				}));
 				return;
 			}
-			SegmentData segmentData = levelData.Segments[num];
-			int num5 = segmentData.Portals[num4];
-			if(num5 == -1) {
-				MonoBehaviour.print("Hey! I can't move in this direction, there is a wall here.  curseg = " + this.m_currSegmentIndex + " side = " + num4);
+			SegmentData segmentData = levelData.Segments[seg];
+			int portal_index = segmentData.Portals[exit_side];
+			if(portal_index == -1) {
+				MonoBehaviour.print("Hey! I can't move in this direction, there is a wall here.  curseg = " + this.m_currSegmentIndex + " side = " + exit_side);
 				return;
 			}
-			PortalData portalData = levelData.Portals[num5];
-			num = ((portalData.MasterSegmentIndex != num) ? portalData.MasterSegmentIndex : portalData.SlaveSegmentIndex);
-			this.Global_seg_list[num2++] = num;
+			PortalData portalData = levelData.Portals[portal_index];
+			seg = ((portalData.MasterSegmentIndex != seg) ? portalData.MasterSegmentIndex : portalData.SlaveSegmentIndex);
+			this.Global_seg_list[count++] = seg;
 		}
-		if(num2 < this.MAX_GLOBAL_SEGS) {
-			this.Global_seg_list[num2] = -1;
+		if(count < this.MAX_GLOBAL_SEGS) {
+			this.Global_seg_list[count] = -1;
 		}
 	}
 	private void MarkAllSegments() {
@@ -289,8 +289,8 @@ public partial class Robot : MonoBehaviour {
 		if(start_seg == -1 || end_seg == -1) {
 			return false;
 		}
-		int num;
-		return this.FindShortestPath(start_seg, end_seg, -1, out num);
+		int path_length;
+		return this.FindShortestPath(start_seg, end_seg, -1, out path_length);
 	}
 	/// <summary>
 	/// Breadth-first search that starts at end_seg and spreads out toward start_seg. Each node's
@@ -299,11 +299,11 @@ public partial class Robot : MonoBehaviour {
 	/// and does not change the visiting order.
 	/// </summary>
 	private bool FindShortestPath(int start_seg, int end_seg, int avoid_seg, out int path_length) {
-		int num = 0;
-		int num2 = 1;
-		int num3 = end_seg;
+		int free_slot = 0;
+		int queue_end = 1;
+		int seg = end_seg;
 		int end_index = -1;
-		Vector3 center = LevelData.Segments[num3].Center;
+		Vector3 center = LevelData.Segments[seg].Center;
 		float distance = 0f;
 		this.MarkAllSegments();
 		// An avoided segment is marked as already visited before the search starts, so no path can
@@ -311,43 +311,43 @@ public partial class Robot : MonoBehaviour {
 		if(avoid_seg != -1) {
 			this.m_SegmentBuffer[avoid_seg] = true;
 		}
-		this.m_PathNodes[0].segnum = num3;
+		this.m_PathNodes[0].segnum = seg;
 		this.m_PathNodes[0].distance = 0f;
 		this.m_PathNodes[0].parent = -1;
 		// The root is marked visited so that no neighbour can queue it a second time.
-		this.m_SegmentBuffer[num3] = true;
-		num = 1;
+		this.m_SegmentBuffer[seg] = true;
+		free_slot = 1;
 		bool found = false;
 		int i;
 		i = 0;
-		// The queue is the region of m_PathNodes from 0 to num2 - 1. num is where the next free
-		// slot starts. A slot whose segnum is -1 is skipped.
-		while(i < num2) {
+		// The queue is the region of m_PathNodes from 0 to queue_end - 1, and free_slot is the next
+		// free slot. A slot whose segnum is -1 is skipped.
+		while(i < queue_end) {
 			if(this.m_PathNodes[i].segnum != -1) {
 				center = LevelData.Segments[this.m_PathNodes[i].segnum].Center;
-				num3 = this.m_PathNodes[i].segnum;
+				seg = this.m_PathNodes[i].segnum;
 				distance = this.m_PathNodes[i].distance;
-				int num4 = 0;
+				int child_count = 0;
 				// Each segment has six sides, and a side with portal -1 is a wall.
 				for(int j = 0; j < 6; j++) {
-					SegmentData segmentData = LevelData.Segments[num3];
-					int num5 = segmentData.Portals[j];
-					if(num5 != -1) {
-						PortalData portalData = LevelData.Portals[num5];
-						int num6 = (portalData.MasterSegmentIndex != num3) ? portalData.MasterSegmentIndex : portalData.SlaveSegmentIndex;
-						if(!this.m_SegmentBuffer[num6]) {
-							this.m_PathNodes[num + num4].segnum = num6;
-							this.m_PathNodes[num + num4].distance = this.m_PathNodes[i].distance + (LevelData.Segments[num6].Center - center).magnitude;
-							this.m_PathNodes[num + num4].parent = i;
-							this.m_SegmentBuffer[num6] = true;
-							num4++;
-							num2 = num + num4;
+					SegmentData segmentData = LevelData.Segments[seg];
+					int portal_index = segmentData.Portals[j];
+					if(portal_index != -1) {
+						PortalData portalData = LevelData.Portals[portal_index];
+						int neighbour = (portalData.MasterSegmentIndex != seg) ? portalData.MasterSegmentIndex : portalData.SlaveSegmentIndex;
+						if(!this.m_SegmentBuffer[neighbour]) {
+							this.m_PathNodes[free_slot + child_count].segnum = neighbour;
+							this.m_PathNodes[free_slot + child_count].distance = this.m_PathNodes[i].distance + (LevelData.Segments[neighbour].Center - center).magnitude;
+							this.m_PathNodes[free_slot + child_count].parent = i;
+							this.m_SegmentBuffer[neighbour] = true;
+							child_count++;
+							queue_end = free_slot + child_count;
 						}
 						// The match is tested even on a neighbour that is already marked. Then
 						// end_index points at the last node queued, which need not be start_seg
 						// itself.
-						if(num6 == start_seg) {
-							end_index = num + num4 - 1;
+						if(neighbour == start_seg) {
+							end_index = free_slot + child_count - 1;
 							found = true;
 							break;
 						}
@@ -356,13 +356,13 @@ public partial class Robot : MonoBehaviour {
 				if(found) {
 					break;
 				}
-				num += num4;
+				free_slot += child_count;
 			}
 			i++;
 		}
 		// The loop ran past every queued node without meeting start_seg, so the two segments are
 		// not connected, with the avoided segment counted as a wall.
-		if(i >= num2) {
+		if(i >= queue_end) {
 			MonoBehaviour.print("Could not create path from " + start_seg + " to " + end_seg);
 			path_length = -1;
 			return false;
@@ -375,29 +375,29 @@ public partial class Robot : MonoBehaviour {
 	/// Global_path in travel order. end_seg goes last. The length counts both ends.
 	/// </summary>
 	private int StorePath(int end_index, int end_seg) {
-		int num = 0;
-		int num2 = end_index;
+		int length = 0;
+		int node = end_index;
 		if(end_index == -1) {
 			return -1;
 		}
 		string text = "Path: ";
-		while(num2 != 0) {
-			int num3 = this.m_PathNodes[num2].segnum;
-			text = text + num3 + " ";
-			this.Global_path[num++] = num3;
-			num2 = this.m_PathNodes[num2].parent;
+		while(node != 0) {
+			int seg = this.m_PathNodes[node].segnum;
+			text = text + seg + " ";
+			this.Global_path[length++] = seg;
+			node = this.m_PathNodes[node].parent;
 			// Stops after 1000 steps, which is the size of Global_path, so that a cycle in the
 			// parent links cannot run forever.
-			if(num >= 1000) {
+			if(length >= 1000) {
 				MonoBehaviour.print("Bogus path in StorePath.");
 				return -1;
 			}
 		}
 		text += end_seg;
 		MonoBehaviour.print(text);
-		this.Global_path[num++] = end_seg;
-		this.Global_path_length = num;
-		return num;
+		this.Global_path[length++] = end_seg;
+		this.Global_path_length = length;
+		return length;
 	}
 	public void ProcessMovement() {
 		Vector3 position = base.transform.position;
@@ -407,9 +407,9 @@ public partial class Robot : MonoBehaviour {
 		if(vector.sqrMagnitude == 0.0) {
 			return;
 		}
-		int num = this.FindSegmentContainingWorldPositionRobot(base.transform.position);
+		int seg = this.FindSegmentContainingWorldPositionRobot(base.transform.position);
 		// A position outside every segment keeps the last known segment rather than using -1.
-		if(num == -1) {
+		if(seg == -1) {
 			if(this.m_lastKnownSegmentIndex != -1) {
 				this.m_currSegmentIndex = this.m_lastKnownSegmentIndex;
 			} else {
@@ -417,8 +417,8 @@ public partial class Robot : MonoBehaviour {
 				this.m_currSegmentIndex = 0;
 			}
 		} else {
-			this.m_currSegmentIndex = num;
-			this.m_lastKnownSegmentIndex = num;
+			this.m_currSegmentIndex = seg;
+			this.m_lastKnownSegmentIndex = seg;
 		}
 		this.m_lastWorldPos = base.transform.position;
 	}
@@ -443,22 +443,22 @@ public partial class Robot : MonoBehaviour {
 		Vector3 vector = this.ConvertWorldPositionToLevelPosition(worldPos);
 		Vector4 v = new Vector4(vector.x, vector.y, vector.z, 1f);
 		int i = 0;
-		int num = levelData.Segments.Length;
-		while(i < num) {
+		int seg_count = levelData.Segments.Length;
+		while(i < seg_count) {
 			SegmentData segmentData = levelData.Segments[i];
 			if(vector.x >= segmentData.MinCornerPos.x && vector.x <= segmentData.MaxCornerPos.x && vector.y >= segmentData.MinCornerPos.y && vector.y <= segmentData.MaxCornerPos.y && vector.z >= segmentData.MinCornerPos.z && vector.z <= segmentData.MaxCornerPos.z) {
-				bool flag = true;
+				bool inside = true;
 				for(int j = 0; j < 6; j++) {
 					// A point lies inside only if every approximate side plane gives it a
 					// non-negative value. The bounding box test first saves work on segments that
 					// are far away.
-					float num2 = Vector4.Dot(segmentData.ApproxSidePlaneEquations[j], v);
-					if(num2 < 0f) {
-						flag = false;
+					float dist = Vector4.Dot(segmentData.ApproxSidePlaneEquations[j], v);
+					if(dist < 0f) {
+						inside = false;
 						break;
 					}
 				}
-				if(flag) {
+				if(inside) {
 					return i;
 				}
 			}
@@ -469,30 +469,30 @@ public partial class Robot : MonoBehaviour {
 	}
 	public bool TraverseSegmentBSPFromNode(Vector4 pos, int root_node) {
 		LevelMetaData levelData = LevelData;
-		int num = root_node;
-		while(num != -1) {
-			float num2 = Vector4.Dot(pos,levelData.PerSegmentBSPData[num].PlaneEq);
+		int node = root_node;
+		while(node != -1) {
+			float dist = Vector4.Dot(pos,levelData.PerSegmentBSPData[node].PlaneEq);
 			// A point that lies within 0.0001 of a splitting plane is tested down both subtrees,
 			// so that points right on a plane are not lost.
-			if(num2 >= -0.0001f && num2 <= 0.0001f) {
-				if(levelData.PerSegmentBSPData[num].FrontNodeIndex == -1 || this.TraverseSegmentBSPFromNode(pos, levelData.PerSegmentBSPData[num].FrontNodeIndex)) {
+			if(dist >= -0.0001f && dist <= 0.0001f) {
+				if(levelData.PerSegmentBSPData[node].FrontNodeIndex == -1 || this.TraverseSegmentBSPFromNode(pos, levelData.PerSegmentBSPData[node].FrontNodeIndex)) {
 					return true;
 				}
-				return this.TraverseSegmentBSPFromNode(pos, levelData.PerSegmentBSPData[num].BackNodeIndex);
-			} else if(num2 > 0f) {
-				int frontNodeIndex = levelData.PerSegmentBSPData[num].FrontNodeIndex;
+				return this.TraverseSegmentBSPFromNode(pos, levelData.PerSegmentBSPData[node].BackNodeIndex);
+			} else if(dist > 0f) {
+				int frontNodeIndex = levelData.PerSegmentBSPData[node].FrontNodeIndex;
 				// Running off the front side counts as inside, and running off the back side
 				// counts as outside.
 				if(frontNodeIndex == -1) {
 					return true;
 				}
-				num = frontNodeIndex;
+				node = frontNodeIndex;
 			} else {
-				int backNodeIndex = levelData.PerSegmentBSPData[num].BackNodeIndex;
+				int backNodeIndex = levelData.PerSegmentBSPData[node].BackNodeIndex;
 				if(backNodeIndex == -1) {
 					return false;
 				}
-				num = backNodeIndex;
+				node = backNodeIndex;
 			}
 		}
 		return false;
