@@ -18,12 +18,12 @@ public partial class Robot : MonoBehaviour
 
         FSCWP_count++;
 
-        int iLeaf0 = level_data.SegmentAABBTree[curr_aabb_node].MinChildIndex;
-        int iLeaf1 = level_data.SegmentAABBTree[curr_aabb_node].MaxChildIndex;
+        int iMinChild = level_data.SegmentAABBTree[curr_aabb_node].MinChildIndex;
+        int iMaxChild = level_data.SegmentAABBTree[curr_aabb_node].MaxChildIndex;
 
         // A node with both child indices -1 is a leaf; a node with only one child is still walked
         // on that one side.
-        if (iLeaf0 == -1 && iLeaf1 == -1)
+        if (iMinChild == -1 && iMaxChild == -1)
         {
             // We're at a leaf
             int segment_index = level_data.SegmentAABBTree[curr_aabb_node].SegmentIndex;
@@ -46,18 +46,18 @@ public partial class Robot : MonoBehaviour
             }
         }
 
-        if (iLeaf0 != -1)
+        if (iMinChild != -1)
         {
-            int SegChild = FindSegmentContainingWorldPositionWorker(level_data, pos, iLeaf0);
+            int SegChild = FindSegmentContainingWorldPositionWorker(level_data, pos, iMinChild);
             if (SegChild != -1)
             {
                 return SegChild;
             }
         }
 
-        if (iLeaf1 != -1)
+        if (iMaxChild != -1)
         {
-            int SegChild = FindSegmentContainingWorldPositionWorker(level_data, pos, iLeaf1);
+            int SegChild = FindSegmentContainingWorldPositionWorker(level_data, pos, iMaxChild);
             if (SegChild != -1)
             {
                 return SegChild;
@@ -223,23 +223,23 @@ public partial class Robot : MonoBehaviour
 
             // Portal planes face the master segment, so from the slave side the signed distances
             // are negated to keep "inside" as positive.
-            bool sniffed_flip = (portalData.SlaveSegmentIndex == startSegmentIndex);
+            bool from_slave_side = (portalData.SlaveSegmentIndex == startSegmentIndex);
 
             int polyCount = portalData.Polygons.Length;
             for (int j = 0; j < polyCount; j++)
             {
-                float sniffed = (Vector3.Dot(portalData.Polygons[j].Normal, starting_pos)); // This is same value calculated below
-                float sniffed_D = sniffed + portalData.Polygons[j].PlaneEqD;   // This is same value calculated below
+                float start_dot = (Vector3.Dot(portalData.Polygons[j].Normal, starting_pos)); // This is same value calculated below
+                float start_pos_D = start_dot + portalData.Polygons[j].PlaneEqD;   // This is same value calculated below
                 float end_pos_D = Vector3.Dot(portalData.Polygons[j].Normal, ending_pos) + portalData.Polygons[j].PlaneEqD;
 
-                if (sniffed_flip)
+                if (from_slave_side)
                 {
-                    sniffed_D = -sniffed_D;
+                    start_pos_D = -start_pos_D;
                     end_pos_D = -end_pos_D;
                 }
 
                 // Only a move from the plane's inner side to or behind it counts as a crossing.
-                if (end_pos_D > 0 || sniffed_D < 0)
+                if (end_pos_D > 0 || start_pos_D < 0)
                 {
                     // We are still in the portal, so no need to check.
                     continue;
@@ -256,7 +256,7 @@ public partial class Robot : MonoBehaviour
 
                 // We actually crossed the portal quad's plane, and started in the right direction
                 // --> Now check if we passed through the triangle.
-                float t = (-portalData.Polygons[j].PlaneEqD - sniffed) / vel_Dot;
+                float t = (-portalData.Polygons[j].PlaneEqD - start_dot) / vel_Dot;
 
                 Vector3 collision_point = starting_pos + (t * movementVector);
 
@@ -267,19 +267,19 @@ public partial class Robot : MonoBehaviour
                 int triCount = portalData.Polygons[j].VertIndices.Length - 2;
                 for (int k = 0; k < triCount; k++)
                 {
-                    Vector3 sniffed2 = CalculateBarycentric(level_data.SegmentVerts[portalData.Polygons[j].VertIndices[0]],
+                    Vector3 bary = CalculateBarycentric(level_data.SegmentVerts[portalData.Polygons[j].VertIndices[0]],
                                                                     level_data.SegmentVerts[portalData.Polygons[j].VertIndices[k + 1]],
                                                                     level_data.SegmentVerts[portalData.Polygons[j].VertIndices[k + 2]], collision_point);
 
-                    if (sniffed2.x < 0)
+                    if (bary.x < 0)
                     {
                         continue;
                     }
-                    if (sniffed2.y < 0)
+                    if (bary.y < 0)
                     {
                         continue;
                     }
-                    if (sniffed2.z < 0)
+                    if (bary.z < 0)
                     {
                         continue;
                     }
