@@ -717,11 +717,11 @@ public partial class Robot : MonoBehaviour
 
     private void OnCollisionStay(Collision collision)
     {
-        if (collision.gameObject.layer == 0 || collision.gameObject.layer == 14)
+        if (collision.gameObject.layer == 0 || collision.gameObject.layer == (int)Overload.UnityObjectLayers.LEVEL)
         {
             AI_collided_stay_count++;
         }
-        else if (collision.gameObject.layer == 11)
+        else if (collision.gameObject.layer == (int)Overload.UnityObjectLayers.ENEMIES)
         {
             AI_collided_robot_stay_count++;
         }
@@ -754,7 +754,7 @@ public partial class Robot : MonoBehaviour
             return;
         }
         last_contact_pos = collision.contacts[0].point;
-        if (collision.gameObject.layer == 0 || collision.gameObject.layer == 14)
+        if (collision.gameObject.layer == 0 || collision.gameObject.layer == (int)Overload.UnityObjectLayers.LEVEL)
         {
             Vector3 to_contact = last_contact_pos - c_transform.position;
             Collided_with_wall = true;
@@ -765,11 +765,11 @@ public partial class Robot : MonoBehaviour
             // the contact is from the centre.
             c_rigidbody.AddForce(to_contact * (c_rigidbody.mass * UnityEngine.Random.Range(0.9f, 1.2f)), ForceMode.Impulse);
         }
-        else if (collision.gameObject.layer == 9)
+        else if (collision.gameObject.layer == (int)Overload.UnityObjectLayers.PLAYER)
         {
             Collided_with_player = true;
         }
-        else if (collision.gameObject.layer == 11)
+        else if (collision.gameObject.layer == (int)Overload.UnityObjectLayers.ENEMIES)
         {
             AI_collided_robot_stay_count++;
         }

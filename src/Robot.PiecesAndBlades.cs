@@ -191,7 +191,7 @@ public partial class Robot : MonoBehaviour {
     		            go_rigidbody.velocity += this.c_rigidbody.velocity * Random.Range(0.6f, 0.8f);
     		        }
 
-    		        go.layer = 8; // Exploder layer, no interaction with player
+    		        go.layer = (int)UnityObjectLayers.DEBRIS; // Debris layer, no interaction with player
     		        go.tag = "Exploder";	// Explodey
     		        // Detaching from the hierarchy lets physics move the piece on its own and
     		        // stops robot animation from driving it.
@@ -286,7 +286,7 @@ public partial class Robot : MonoBehaviour {
                             + local_position_avg.normalized)
                     * Random.Range(1.0f, 2.0f);
                 go_rigidbody.velocity += this.c_rigidbody.velocity * Random.Range(0.2f, 0.4f);
-                go.layer = 8; // Exploder layer, no interaction with player
+                go.layer = (int)UnityObjectLayers.DEBRIS; // Debris layer, no interaction with player
                 go.tag = "Exploder";	// Explodey
                 result.parent = null;
                 ExplosionManager.ExploderActivate(result, Random.Range(5, 10), Random.Range(2.0f, 4.0f), 5.0f);

@@ -437,7 +437,7 @@ public partial class Robot : MonoBehaviour {
 					rb.angularVelocity = ang_vel/Mathf.Sqrt(rel_size);
 
 					
-					go.layer = 8;
+					go.layer = (int)UnityObjectLayers.DEBRIS;
 
 					switch(m_explosion_type){
 					default:
