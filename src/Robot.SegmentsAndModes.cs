@@ -723,7 +723,7 @@ public partial class Robot : MonoBehaviour
         AI_fov = 90f;
     }
 
-    private void InitDebugSegmentStuff()
+    private void InitPathBuffers()
     {
         Global_seg_list = new int[MAX_GLOBAL_SEGS];
         m_SegmentBuffer = new bool[MAX_GLOBAL_SEGS];
@@ -750,7 +750,7 @@ public partial class Robot : MonoBehaviour
 
         SetRobotLevel();
         SetDodgeCollider();
-        InitDebugSegmentStuff();
+        InitPathBuffers();
 
         AI_path_rotation_speed = 4f;
 
