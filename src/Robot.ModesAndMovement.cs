@@ -32,7 +32,7 @@ public partial class Robot : MonoBehaviour
                 AI_collided_stay_count = 0;
                 AI_next_mode = Overload.AIModeType.APPROACH;
             }
-            if ((int)type == 0)
+            if (type == Overload.EnemyType.CHARGER)
             {
                 // Speed halves with distance, capped at the approach maximum, then scaled by
                 // difficulty. Example: at 10 units with a max of 8, min(5, 8) = 5 before scaling.
@@ -206,8 +206,8 @@ public partial class Robot : MonoBehaviour
         else if ((target_dist < AI_awaken_dist && target_visible) || recently_hit)
         {
             recently_hit = false;
-            // Type 0 gets a 2 second approach; other types get 10.
-            set_AI_mode(Overload.AIModeType.APPROACH, ((int)type == 0) ? 2f : 10f);
+            // Chargers get a 2 second approach; other types get 10.
+            set_AI_mode(Overload.AIModeType.APPROACH, (type == Overload.EnemyType.CHARGER) ? 2f : 10f);
             charger_collided_count = 0;
             PrepareToFight();
         }
@@ -488,11 +488,11 @@ public partial class Robot : MonoBehaviour
         bool hit_something = Physics.Raycast(c_transform.position, normalized, out hitInfo, 999f, layerMask);
         float view_angle = FOVToObject(base.transform.forward, normalized);
         Global_debug_angle = view_angle;
-        if (hit_something && (UnityEngine.Object)hitInfo.collider != (UnityEngine.Object)null && (UnityEngine.Object)hitInfo.collider.gameObject != (UnityEngine.Object)null)
+        if (hit_something && hitInfo.collider != null && hitInfo.collider.gameObject != null)
         {
             // Visible only if the first thing the ray hits is the target object itself and the
             // view angle is within AI_fov; any other hit, or no hit, counts as not visible.
-            if ((UnityEngine.Object)hitInfo.collider.gameObject == (UnityEngine.Object)target_go)
+            if (hitInfo.collider.gameObject == target_go)
             {
                 // This compares the full angle against AI_fov, whereas DoModeSearching and
                 // MaybeDodge compare against AI_fov / 2.
@@ -509,8 +509,7 @@ public partial class Robot : MonoBehaviour
 
     private float FOVToObject(Vector3 look_vec, Vector3 target_vec)
     {
-        float angle = Vector3.Angle(look_vec, target_vec);
-        return angle;
+        return Vector3.Angle(look_vec, target_vec);
     }
 
     private float FOVPlayerToRobot()
@@ -636,7 +635,7 @@ public partial class Robot : MonoBehaviour
 
     private void MoveForwardAltered(float move_str, int direction)
     {
-        Vector3 normalized = (c_transform.forward / 3f + (float)direction * 1f * c_transform.right).normalized;
+        Vector3 normalized = (c_transform.forward / 3f + direction * 1f * c_transform.right).normalized;
         c_rigidbody.AddForce(normalized * move_str * c_rigidbody.mass);
     }
 
@@ -708,7 +707,7 @@ public partial class Robot : MonoBehaviour
 
     public void MoveAwayParent()
     {
-        if ((UnityEngine.Object)gen_parent != (UnityEngine.Object)null)
+        if (gen_parent != null)
         {
             Vector3 away = c_transform.position - gen_parent.c_transform.position;
             // This force is not scaled by mass, unlike the other movement forces.
@@ -718,11 +717,11 @@ public partial class Robot : MonoBehaviour
 
     private void OnCollisionStay(Collision collision)
     {
-        if (collision.gameObject.layer == 0 || collision.gameObject.layer == 14)
+        if (collision.gameObject.layer == 0 || collision.gameObject.layer == (int)Overload.UnityObjectLayers.LEVEL)
         {
             AI_collided_stay_count++;
         }
-        else if (collision.gameObject.layer == 11)
+        else if (collision.gameObject.layer == (int)Overload.UnityObjectLayers.ENEMIES)
         {
             AI_collided_robot_stay_count++;
         }
@@ -755,7 +754,7 @@ public partial class Robot : MonoBehaviour
             return;
         }
         last_contact_pos = collision.contacts[0].point;
-        if (collision.gameObject.layer == 0 || collision.gameObject.layer == 14)
+        if (collision.gameObject.layer == 0 || collision.gameObject.layer == (int)Overload.UnityObjectLayers.LEVEL)
         {
             Vector3 to_contact = last_contact_pos - c_transform.position;
             Collided_with_wall = true;
@@ -766,11 +765,11 @@ public partial class Robot : MonoBehaviour
             // the contact is from the centre.
             c_rigidbody.AddForce(to_contact * (c_rigidbody.mass * UnityEngine.Random.Range(0.9f, 1.2f)), ForceMode.Impulse);
         }
-        else if (collision.gameObject.layer == 9)
+        else if (collision.gameObject.layer == (int)Overload.UnityObjectLayers.PLAYER)
         {
             Collided_with_player = true;
         }
-        else if (collision.gameObject.layer == 11)
+        else if (collision.gameObject.layer == (int)Overload.UnityObjectLayers.ENEMIES)
         {
             AI_collided_robot_stay_count++;
         }
@@ -942,8 +941,8 @@ public partial class Robot : MonoBehaviour
     {
         if (!(angry_sound_timer > 0f))
         {
-            // Type 0 growls every 3 to 4 seconds; other types every 8 to 12.
-            angry_sound_timer = (((int)type == 0) ? UnityEngine.Random.Range(3f, 4f) : UnityEngine.Random.Range(8f, 12f));
+            // Chargers growl every 3 to 4 seconds; other types every 8 to 12.
+            angry_sound_timer = ((type == Overload.EnemyType.CHARGER) ? UnityEngine.Random.Range(3f, 4f) : UnityEngine.Random.Range(8f, 12f));
             GameManager.m_audio_layer.PlayCuePos((int)m_sound_angry, c_transform.position, 1.5f, UnityEngine.Random.Range(0f, 0.1f));
         }
     }
@@ -971,9 +970,8 @@ public partial class Robot : MonoBehaviour
 
     private void MaybeDodge()
     {
-        // No dodging in GRIND, in CHARGE, or in the mode with enum value 0, or while dodge_timer
-        // is positive.
-        if (AI_dodge_enabled && AI_mode != Overload.AIModeType.GRIND && AI_mode != Overload.AIModeType.CHARGE && AI_mode != 0 && !(dodge_timer > 0f) && GameManager.m_proj_manager != null)
+        // No dodging in GRIND, CHARGE or ASLEEP, or while dodge_timer is positive.
+        if (AI_dodge_enabled && AI_mode != Overload.AIModeType.GRIND && AI_mode != Overload.AIModeType.CHARGE && AI_mode != Overload.AIModeType.ASLEEP && !(dodge_timer > 0f) && GameManager.m_proj_manager != null)
         {
             int manager_count = GameManager.m_proj_manager.Length;
             for (int i = 0; i < manager_count; i++)
@@ -982,7 +980,7 @@ public partial class Robot : MonoBehaviour
                 for (int j = 0; j < proj_count; j++)
                 {
                     // Only live projectiles whose owner is the target are considered.
-                    if (GameManager.m_proj_manager[i].m_proj[j].m_alive && !((UnityEngine.Object)GameManager.m_proj_manager[i].m_proj[j].m_owner != (UnityEngine.Object)target_go))
+                    if (GameManager.m_proj_manager[i].m_proj[j].m_alive && !(GameManager.m_proj_manager[i].m_proj[j].m_owner != target_go))
                     {
                         Transform proj_transform = GameManager.m_proj_manager[i].m_proj[j].c_transform;
                         Rigidbody proj_rigidbody = GameManager.m_proj_manager[i].m_proj[j].c_rigidbody;
@@ -1017,7 +1015,7 @@ public partial class Robot : MonoBehaviour
         }
     }
 
-    public static void TrackPojectile(int m_type, int slot)
+    public static void TrackProjectile(int m_type, int slot)
     {
         ProjectileList[m_next_proj].type = m_type;
         ProjectileList[m_next_proj].slot = slot;

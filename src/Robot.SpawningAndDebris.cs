@@ -24,7 +24,7 @@ public partial class Robot : MonoBehaviour {
 				
 				// Only robots within this distance of the impact are considered. They wake only if
 				// the line from the impact is not blocked by the masked layers.
-				if(dist < MAX_YAW_DIFF){
+				if(dist < 10f){
 					
 					bool blocked;
 					
@@ -49,10 +49,10 @@ public partial class Robot : MonoBehaviour {
 			Spawn_robot = false;
 
 			// spawn enemy
-			Vector3 pos = new Vector3(8f, 0f, 6f + 2.5f*t);
-			GameManager.SpawnNewRobotNoParent(pos, t);
-			++t;
-			if(t >= GameManager.m_enemy_prefab_static.Length) t = 0;
+			Vector3 pos = new Vector3(8f, 0f, 6f + 2.5f*m_test_spawn_type);
+			GameManager.SpawnNewRobotNoParent(pos, m_test_spawn_type);
+			++m_test_spawn_type;
+			if(m_test_spawn_type >= GameManager.m_enemy_prefab_static.Length) m_test_spawn_type = 0;
 		}
 	}
 
@@ -68,7 +68,7 @@ public partial class Robot : MonoBehaviour {
 	}
 
 	private static void SpawnRobot() {
-		int seg = SpawnRobot2(-1);
+		int seg = SpawnSingleRobot(-1);
 		int n = GetTotalRobotCount();
 		// The challenge maximum keeps the highest live count seen after a first spawn, before any
 		// second spawn.
@@ -78,7 +78,7 @@ public partial class Robot : MonoBehaviour {
 		// first segment so it lands elsewhere.
 		if(n < MaxRobotCount() && UnityEngine.Random.value > 0.5f) {
 			print ("Spawning second robot, MaxRobotCount() returns " + MaxRobotCount());
-			SpawnRobot2(seg);
+			SpawnSingleRobot(seg);
 		}
 	}
 
@@ -89,10 +89,10 @@ public partial class Robot : MonoBehaviour {
 		else if(m_spawn_count < 30) return 4;
 		else if(m_spawn_count < 50) return 5;
 		else if(m_spawn_count < 100) return 6;
-		else return 7;
+		else return m_robot_count_max;
 	}
 
-	private static int SpawnRobot2(int prev_seg) {
+	private static int SpawnSingleRobot(int prev_seg) {
 		
 		int index;
 		
@@ -132,8 +132,8 @@ public partial class Robot : MonoBehaviour {
 		GameObject go = GameManager.SpawnNewRobotNoParent(pos, (int)(enemy == spawn_blades ? Overload.EnemyType.BLADES : (enemy == spawn_recoil ? Overload.EnemyType.RECOIL : Overload.EnemyType.RECOIL_RED)));
 
 		Robot ro = go.GetComponent<Robot>();
-		// Type 0 keeps its default AI, and only the other types get random behaviour tweaks.
-		if(enemy != 0){
+		// Blades keep their default AI, and only the other types get random behaviour tweaks.
+		if(enemy != spawn_blades){
 			SpawnRobotTweakAI(ro);
 		}
 		
@@ -172,28 +172,28 @@ public partial class Robot : MonoBehaviour {
 	private static int ChooseSpawnType() {
 		
 		// The red band widens by 0.1 for every 4 spawns, capped at 3 steps. At 8 spawns n is 2, so
-		// p in 0.25 to 0.45 picks type 2.
+		// p in 0.25 to 0.45 picks red recoil.
 		int n = Mathf.Min (3, m_spawn_count/4);
 		
 		int enemy;
 		
 		float p = UnityEngine.Random.value;
-		// The first quarter of rolls picks type 0 only while at most one Blades robot exists,
-		// otherwise type 1.
+		// The first quarter of rolls picks blades only while at most one Blades robot exists,
+		// otherwise recoil.
 		if(p < 0.25f){
 			if(GetBladesCount() <= 1)
-				enemy = 0;
+				enemy = spawn_blades;
 			else 
-				enemy = 1;
+				enemy = spawn_recoil;
 		}
 		else if(p < 0.25f + n*0.1f){
 			if(GetRedCount() < 2)
-				enemy = 2;
+				enemy = spawn_recoil_red;
 			else 
-				enemy = 1;
+				enemy = spawn_recoil;
 		}
 		else{
-			enemy = 1;
+			enemy = spawn_recoil;
 		}
 		return enemy;
 	}
@@ -330,7 +330,7 @@ public partial class Robot : MonoBehaviour {
 	public void InitThrustersAndLights(){
 		foreach(Transform ch in c_go.GetComponentsInChildren<Transform>()){
 			if(ch.name.StartsWith("fx_thruster")){
-				GameObject thr = GameObject.Instantiate(thruster_prefab) as GameObject;
+				GameObject thr = GameObject.Instantiate(thruster_prefab);
 				thr.transform.position = ch.position;
 				thr.transform.rotation = ch.rotation;
 				thr.transform.localScale = ch.localScale;
@@ -404,14 +404,14 @@ public partial class Robot : MonoBehaviour {
 					// mesh collider
 					MeshCollider mc = go.GetComponent<MeshCollider>();
 					if(mc == null){
-						mc = go.AddComponent<MeshCollider>() as MeshCollider;
+						mc = go.AddComponent<MeshCollider>();
 						mc.sharedMesh = m;
 						mc.convex = true;
 					}
 					mc.material = m_phys_material;
 
 					// physics
-					Rigidbody rb = go.AddComponent<Rigidbody>() as Rigidbody;
+					Rigidbody rb = go.AddComponent<Rigidbody>();
 					rb.useGravity = false;
 					// Mass never drops below 10% of the robot's mass. With rel_size 0.354 and
 					// robot mass 10, the piece mass is about 4.54.
@@ -437,7 +437,7 @@ public partial class Robot : MonoBehaviour {
 					rb.angularVelocity = ang_vel/Mathf.Sqrt(rel_size);
 
 					
-					go.layer = 8;
+					go.layer = (int)UnityObjectLayers.DEBRIS;
 
 					switch(m_explosion_type){
 					default:
@@ -611,8 +611,8 @@ public partial class Robot : MonoBehaviour {
 	}
 
 	public void AssignDebrisProps(DebrisType dt, GameObject go, float apprx_size, float rel_size, Rigidbody rb){
-		RobotDebris rd = go.AddComponent<RobotDebris>() as RobotDebris;
-		rd.m_part_scale = ParticelScale(apprx_size);
+		RobotDebris rd = go.AddComponent<RobotDebris>();
+		rd.m_part_scale = ParticleScale(apprx_size);
 		rd.m_part_emit = (rd.m_part_scale + 1)*0.5f;
 		rd.m_part_speed = (rd.m_part_scale + rd.m_part_emit)*0.5f;
 		switch(dt){
@@ -755,7 +755,7 @@ public partial class Robot : MonoBehaviour {
 		}
 	}
 
-	public float ParticelScale(float sz){
+	public float ParticleScale(float sz){
 		// The squared term adds at most 0.25. With sz 1 the scale is 1.5, emit is 1.25 and speed
 		// is 1.375.
 		return sz*0.75f + 0.5f + Mathf.Clamp(sz*sz, 0f, 0.25f);
