@@ -402,15 +402,15 @@ public partial class UIManager
 		Vector2 pos;
 
 		// Each corner tests its own bit and passes on the two bits of its neighbouring edges. Bit
-		// 1 uses MAX_SL and 2, bit 4 uses 2 and 8, bit 16 uses 8 and ARC360_SEGMENTS, and
-		// ARC360_SEGMENTS2 uses ARC360_SEGMENTS and MAX_SL. Each edge bit is shared by the two
-		// corners it joins. A clear edge bit means that side is open.
+		// 1 uses 128 and 2, bit 4 uses 2 and 8, bit 16 uses 8 and 32, and bit 64 uses 32 and
+		// 128. Each edge bit is shared by the two corners it joins. A clear edge bit means that
+		// side is open.
 		if ((corner_flags & 1) == 1)
 		{
 			pos = position;
 			pos.x -= scaleh;
 			pos.y -= scaleh;
-			DrawCornerQuad(pos, scaleh, z, thick, c, tex_index, (corner_flags & MAX_SL) != MAX_SL, (corner_flags & 2) != 2);
+			DrawCornerQuad(pos, scaleh, z, thick, c, tex_index, (corner_flags & 128) != 128, (corner_flags & 2) != 2);
 		}
 
 		if ((corner_flags & 4) == 4)
@@ -433,17 +433,17 @@ public partial class UIManager
 			pos.x += scaleh;
 			pos.y += scaleh;
 			starting_quad = m_quad_index;
-			DrawCornerQuad(pos, scaleh, z, thick, c, tex_index, (corner_flags & 8) != 8, (corner_flags & ARC360_SEGMENTS) != ARC360_SEGMENTS);
+			DrawCornerQuad(pos, scaleh, z, thick, c, tex_index, (corner_flags & 8) != 8, (corner_flags & 32) != 32);
 			PreviousQuadsRotate(starting_quad, pos, Mathf.PI);
 		}
 
-		if ((corner_flags & ARC360_SEGMENTS2) == ARC360_SEGMENTS2)
+		if ((corner_flags & 64) == 64)
 		{
 			pos = position;
 			pos.x -= scaleh;
 			pos.y += scaleh;
 			starting_quad = m_quad_index;
-			DrawCornerQuad(pos, scaleh, z, thick, c, tex_index, (corner_flags & ARC360_SEGMENTS) != ARC360_SEGMENTS, (corner_flags & MAX_SL) != MAX_SL);
+			DrawCornerQuad(pos, scaleh, z, thick, c, tex_index, (corner_flags & 32) != 32, (corner_flags & 128) != 128);
 			PreviousQuadsRotate(starting_quad, pos, 1.5707964f);
 		}
 	}
@@ -562,7 +562,7 @@ public partial class UIManager
 				// open side fade out, while a side that joins another corner keeps colour c and
 				// blends into it.
 				if ((corner_flags & 2) != 2) m_colors[bi + 2].a *= 0f;
-				if ((corner_flags & MAX_SL) != MAX_SL) m_colors[bi + 0].a *= 0f;
+				if ((corner_flags & 128) != 128) m_colors[bi + 0].a *= 0f;
 
 				m_uvs[bi + 0].x = m_uvs[bi + 1].x = m_uvs[bi + 2].x = m_uvs[bi + 3].x = uv_mid.x;
 				m_uvs[bi + 0].y = m_uvs[bi + 1].y = m_uvs[bi + 2].y = m_uvs[bi + 3].y = uv_mid.y;
@@ -612,7 +612,7 @@ public partial class UIManager
 
 				m_colors[bi + 0] = m_colors[bi + 1] = m_colors[bi + 2] = m_colors[bi + 3] = c;
 				m_colors[bi + 3].a *= 0f;
-				if ((corner_flags & ARC360_SEGMENTS) != ARC360_SEGMENTS) m_colors[bi + 2].a *= 0f;
+				if ((corner_flags & 32) != 32) m_colors[bi + 2].a *= 0f;
 				if ((corner_flags & 8) != 8) m_colors[bi + 0].a *= 0f;
 
 				m_uvs[bi + 0].x = m_uvs[bi + 1].x = m_uvs[bi + 2].x = m_uvs[bi + 3].x = uv_mid.x;
@@ -621,7 +621,7 @@ public partial class UIManager
 				m_quad_index++;
 			}
 
-			if ((corner_flags & ARC360_SEGMENTS2) == ARC360_SEGMENTS2) // bottom left
+			if ((corner_flags & 64) == 64) // bottom left
 			{
 				m_vertices[bi + 0].x = position.x;
 				m_vertices[bi + 1].x = position.x - scale;
@@ -635,8 +635,8 @@ public partial class UIManager
 
 				m_colors[bi + 0] = m_colors[bi + 1] = m_colors[bi + 2] = m_colors[bi + 3] = c;
 				m_colors[bi + 3].a *= 0f;
-				if ((corner_flags & MAX_SL) != MAX_SL) m_colors[bi + 2].a *= 0f;
-				if ((corner_flags & ARC360_SEGMENTS) != ARC360_SEGMENTS) m_colors[bi + 0].a *= 0f;
+				if ((corner_flags & 128) != 128) m_colors[bi + 2].a *= 0f;
+				if ((corner_flags & 32) != 32) m_colors[bi + 0].a *= 0f;
 
 				m_uvs[bi + 0].x = m_uvs[bi + 1].x = m_uvs[bi + 2].x = m_uvs[bi + 3].x = uv_mid.x;
 				m_uvs[bi + 0].y = m_uvs[bi + 1].y = m_uvs[bi + 2].y = m_uvs[bi + 3].y = uv_mid.y;
