@@ -864,7 +864,7 @@ namespace Overload
 		}
 
 		/// <summary>
-		/// Steps by 1 up to 25 and by 5 above it, wrapping between 1 and BACK_INDEX. For example 24
+		/// Steps by 1 up to 25 and by 5 above it, wrapping between 1 and 100. For example 24
 		/// goes to 25, 25 goes to 30, 100 wraps to 1, and going down, 1 wraps to 100 and 30 goes to
 		/// 25. The final clamp holds the result in 1..100 even when the input started outside that
 		/// range.
@@ -877,7 +877,7 @@ namespace Overload
 				{
 					original++;
 				}
-				else if (original >= StateManager.BACK_INDEX)
+				else if (original >= 100)
 				{
 					original = 1;
 				}
@@ -892,13 +892,13 @@ namespace Overload
 			}
 			else if (original <= 1)
 			{
-				original = StateManager.BACK_INDEX;
+				original = 100;
 			}
 			else
 			{
 				original--;
 			}
-			original = Mathf.Clamp(original, 1, StateManager.BACK_INDEX);
+			original = Mathf.Clamp(original, 1, 100);
 			return original;
 		}
 
