@@ -21,8 +21,8 @@ namespace Overload
 			gm = g;
 			
 			//one preset per camera shake type
-			m_preset = new CameraShakePreset[14];
-			for(int i = 0; i < 14; i++)
+			m_preset = new CameraShakePreset[(int)CameraShakeType.NUM];
+			for(int i = 0; i < (int)CameraShakeType.NUM; i++)
 			{
 				m_preset[i] = new CameraShakePreset();
 			}
@@ -150,7 +150,7 @@ namespace Overload
 				int type_id = (int)System.Enum.Parse(typeof(CameraShakeType), type_str);
 				
 				//validate that this is a camera shake we set
-				if(type_id >= 0 && type_id < 14)
+				if(type_id >= 0 && type_id < (int)CameraShakeType.NUM)
 				{
 					CameraShakePreset csp = m_preset[type_id];
 					string ret_str = sr.ReadLine();

@@ -247,11 +247,7 @@ namespace Overload
         public bool player_weapons;
         public float repeat_delay = 1.0f;
         public Vector3 size = Vector3.zero;
-        /// <summary>
-        /// The array length is written as 5 rather than MAX_LINKS; the loop below assumes the two
-        /// match.
-        /// </summary>
-        public EntityGuid[] entity_link = new EntityGuid[5];
+        public EntityGuid[] entity_link = new EntityGuid[MAX_LINKS];
 
         public EntityPropsTrigger()
         {

@@ -180,11 +180,11 @@ namespace Overload
 					StateManager.uim.ShowBackground(BackgroundImages.MAIN_MENU);
 					if (finished)
 					{
-						StateManager.uim.CreateUIElement(UIManager.SCREEN_CENTER, 7000, UIElementType.TEASER_COMPLETE_MENU);
+						StateManager.uim.CreateUIElement(UIManager.SCREEN_CENTER, UIManager.SORT_HIGH1, UIElementType.TEASER_COMPLETE_MENU);
 					}
 					else
 					{
-						StateManager.uim.CreateUIElement(UIManager.SCREEN_CENTER, 7000, UIElementType.UPSELL_MENU);
+						StateManager.uim.CreateUIElement(UIManager.SCREEN_CENTER, UIManager.SORT_HIGH1, UIElementType.UPSELL_MENU);
 					}
 					StateManager.m_menu_sub_state = 1;
 					this.SetDefaultSelection(0);
@@ -215,7 +215,7 @@ namespace Overload
 						StateManager.uim.DestroyAll();
 						StateManager.audio.PlayCue2D(81, 1f, 0f);
 						break;
-					case 100:
+					case StateManager.BACK_INDEX:
 						StateManager.m_menu_state_timer = 0f;
 						StateManager.m_menu_sub_state = 2;
 						StateManager.uim.DestroyAll();
@@ -240,7 +240,7 @@ namespace Overload
 			{
 			case 0:
 				StateManager.uim.ShowBackground(BackgroundImages.MAIN_MENU);
-				StateManager.uim.CreateUIElement(UIManager.SCREEN_CENTER, 7000, UIElementType.TEASER_WARNING);
+				StateManager.uim.CreateUIElement(UIManager.SCREEN_CENTER, UIManager.SORT_HIGH1, UIElementType.TEASER_WARNING);
 				StateManager.m_menu_sub_state = 1;
 				this.SetDefaultSelection(StateManager.BACK_INDEX);
 				break;
@@ -280,7 +280,7 @@ namespace Overload
 			{
 			case 0:
 				StateManager.uim.ShowBackground(BackgroundImages.MAIN_MENU);
-				StateManager.uim.CreateUIElement(UIManager.SCREEN_CENTER, 7000, UIElementType.MAIN_MENU);
+				StateManager.uim.CreateUIElement(UIManager.SCREEN_CENTER, UIManager.SORT_HIGH1, UIElementType.MAIN_MENU);
 				StateManager.m_menu_sub_state = 1;
 				this.SetDefaultSelection(0);
 				StateManager.audio.PlayMusic(1, false);
@@ -357,7 +357,7 @@ namespace Overload
 				if (StateManager.m_menu_state_timer > 0.5f)
 				{
 					StateManager.uim.ShowBackground(BackgroundImages.MAIN_MENU);
-					StateManager.uim.CreateUIElement(UIManager.SCREEN_CENTER, 7000, UIElementType.LEVEL_SELECT_MENU);
+					StateManager.uim.CreateUIElement(UIManager.SCREEN_CENTER, UIManager.SORT_HIGH1, UIElementType.LEVEL_SELECT_MENU);
 					StateManager.m_menu_sub_state = 1;
 					this.SetDefaultSelection(StateManager.m_level_to_load - 1);
 				}
@@ -395,7 +395,7 @@ namespace Overload
 						StateManager.uim.DestroyAll();
 						StateManager.audio.PlayCue2D(81, 1f, 0f);
 						break;
-					case 100:
+					case StateManager.BACK_INDEX:
 						StateManager.m_menu_state_timer = 0f;
 						StateManager.m_menu_sub_state = 2;
 						StateManager.uim.DestroyAll();
@@ -422,7 +422,7 @@ namespace Overload
 				if (StateManager.m_menu_state_timer > 0.5f)
 				{
 					StateManager.uim.ShowBackground(BackgroundImages.MAIN_MENU);
-					StateManager.uim.CreateUIElement(UIManager.SCREEN_CENTER, 7000, UIElementType.DIFFICULTY_MENU);
+					StateManager.uim.CreateUIElement(UIManager.SCREEN_CENTER, UIManager.SORT_HIGH1, UIElementType.DIFFICULTY_MENU);
 					StateManager.m_menu_sub_state = 1;
 					this.SetDefaultSelection(1);
 				}
@@ -442,7 +442,7 @@ namespace Overload
 						StateManager.uim.DestroyAll();
 						StateManager.audio.PlayCue2D(81, 1f, 0f);
 						break;
-					case 100:
+					case StateManager.BACK_INDEX:
 						StateManager.m_menu_state_timer = 0f;
 						StateManager.m_menu_sub_state = 2;
 						StateManager.uim.DestroyAll();
@@ -477,7 +477,7 @@ namespace Overload
 			{
 			case 0:
 				StateManager.uim.ShowBackground(BackgroundImages.MAIN_MENU);
-				StateManager.uim.CreateUIElement(UIManager.SCREEN_CENTER, 7000, UIElementType.LOAD_LEVEL_MENU);
+				StateManager.uim.CreateUIElement(UIManager.SCREEN_CENTER, UIManager.SORT_HIGH1, UIElementType.LOAD_LEVEL_MENU);
 				StateManager.m_menu_sub_state = 1;
 				this.SetDefaultSelection(StateManager.BACK_INDEX + 1);
 				// Scene 0 is left out of the level count; the other scenes are labelled "Level 1"
@@ -546,7 +546,7 @@ namespace Overload
 			case 0:
 				if (StateManager.m_menu_state_timer > 0.5f)
 				{
-					StateManager.uim.CreateUIElement(UIManager.SCREEN_CENTER, 7000, UIElementType.OPTIONS_MENU);
+					StateManager.uim.CreateUIElement(UIManager.SCREEN_CENTER, UIManager.SORT_HIGH1, UIElementType.OPTIONS_MENU);
 					StateManager.m_menu_sub_state = 1;
 					this.SetDefaultSelection(0);
 				}
@@ -572,7 +572,7 @@ namespace Overload
 						StateManager.uim.DestroyAll();
 						StateManager.audio.PlayCue2D(81, 1f, 0f);
 						break;
-					case 100:
+					case StateManager.BACK_INDEX:
 						StateManager.SavePreferences();
 						StateManager.m_menu_state_timer = 0f;
 						StateManager.m_menu_sub_state = 2;
@@ -611,7 +611,7 @@ namespace Overload
 			case 0:
 				if (StateManager.m_menu_state_timer > 0.5f)
 				{
-					StateManager.uim.CreateUIElement(UIManager.SCREEN_CENTER, 7000, UIElementType.CONTROLS_MENU);
+					StateManager.uim.CreateUIElement(UIManager.SCREEN_CENTER, UIManager.SORT_HIGH1, UIElementType.CONTROLS_MENU);
 					StateManager.m_menu_sub_state = 1;
 					StateManager.m_menu_micro_state = 0;
 					this.SetDefaultSelection(0);
@@ -692,7 +692,7 @@ namespace Overload
 							StateManager.opt_joy_sensitivity = (StateManager.opt_joy_sensitivity + 4 + StateManager.uim.m_select_dir) % 4;
 							StateManager.audio.PlayCue2D(83, 1f, 0f);
 							break;
-						case 100:
+						case StateManager.BACK_INDEX:
 							Controls.SaveControlData();
 							StateManager.ChangeMenuState(GameState.OPTIONS);
 							StateManager.uim.DestroyAll();
@@ -715,7 +715,7 @@ namespace Overload
 							Controls.ClearKBMouse();
 							StateManager.audio.PlayCue2D(83, 1f, 0f);
 							break;
-						case 100:
+						case StateManager.BACK_INDEX:
 							Controls.SaveControlData();
 							StateManager.m_menu_micro_state = 0;
 							StateManager.audio.PlayCue2D(81, 1f, 0f);
@@ -760,7 +760,7 @@ namespace Overload
 							StateManager.opt_mouse_limit = (StateManager.opt_mouse_limit + 3 + StateManager.uim.m_select_dir) % 3;
 							StateManager.audio.PlayCue2D(83, 1f, 0f);
 							break;
-						case 100:
+						case StateManager.BACK_INDEX:
 							Controls.SaveControlData();
 							StateManager.m_menu_micro_state = 0;
 							this.SetDefaultSelection(2);
@@ -787,7 +787,7 @@ namespace Overload
 							Controls.ClearJoystick();
 							StateManager.audio.PlayCue2D(83, 1f, 0f);
 							break;
-						case 100:
+						case StateManager.BACK_INDEX:
 							Controls.SaveControlData();
 							StateManager.m_menu_micro_state = 0;
 							StateManager.audio.PlayCue2D(81, 1f, 0f);
@@ -910,7 +910,7 @@ namespace Overload
 			case 0:
 				if (StateManager.m_menu_state_timer > 0.5f)
 				{
-					StateManager.uim.CreateUIElement(UIManager.SCREEN_CENTER, 7000, UIElementType.GRAPHICS_MENU);
+					StateManager.uim.CreateUIElement(UIManager.SCREEN_CENTER, UIManager.SORT_HIGH1, UIElementType.GRAPHICS_MENU);
 					StateManager.m_menu_sub_state = 1;
 					this.SetDefaultSelection(0);
 				}
@@ -964,7 +964,7 @@ namespace Overload
 						// GameManager.m_player_ship being set.
 						GameManager.m_player_ship.AdjustFOV();
 						break;
-					case 100:
+					case StateManager.BACK_INDEX:
 						StateManager.ChangeMenuState(GameState.OPTIONS);
 						StateManager.uim.DestroyAll();
 						StateManager.audio.PlayCue2D(81, 1f, 0f);
@@ -983,7 +983,7 @@ namespace Overload
 			case 0:
 				if (StateManager.m_menu_state_timer > 0.5f)
 				{
-					StateManager.uim.CreateUIElement(UIManager.SCREEN_CENTER, 7000, UIElementType.SOUND_MENU);
+					StateManager.uim.CreateUIElement(UIManager.SCREEN_CENTER, UIManager.SORT_HIGH1, UIElementType.SOUND_MENU);
 					StateManager.m_menu_sub_state = 1;
 					this.SetDefaultSelection(0);
 				}
@@ -1005,7 +1005,7 @@ namespace Overload
 						StateManager.audio.PlayCurrentTrack();
 						StateManager.audio.PlayCue2D(83, 1f, 0f);
 						break;
-					case 100:
+					case StateManager.BACK_INDEX:
 						StateManager.ChangeMenuState(GameState.OPTIONS);
 						StateManager.uim.DestroyAll();
 						StateManager.audio.PlayCue2D(81, 1f, 0f);
@@ -1074,8 +1074,8 @@ namespace Overload
 		{
 			if (!StateManager.uim.TypeExists(UIElementType.HUD))
 			{
-				StateManager.uim.CreateUIElement(UIManager.SCREEN_CENTER, 1500, UIElementType.HUD);
-				StateManager.uim.CreateUIElement(UIManager.SCREEN_CENTER, 1000, UIElementType.HUD_DAMAGE);
+				StateManager.uim.CreateUIElement(UIManager.SCREEN_CENTER, UIManager.SORT_LOW2, UIElementType.HUD);
+				StateManager.uim.CreateUIElement(UIManager.SCREEN_CENTER, UIManager.SORT_LOW1, UIElementType.HUD_DAMAGE);
 			}
 			Time.timeScale = 1f;
 			StateManager.m_paused = false;
@@ -1112,8 +1112,8 @@ namespace Overload
 				{
 				case 0:
 					StateManager.audio.PlayMusic(0, false);
-					StateManager.uim.CreateUIElement(UIManager.SCREEN_CENTER, 1500, UIElementType.HUD);
-					StateManager.uim.CreateUIElement(UIManager.SCREEN_CENTER, 1000, UIElementType.HUD_DAMAGE);
+					StateManager.uim.CreateUIElement(UIManager.SCREEN_CENTER, UIManager.SORT_LOW2, UIElementType.HUD);
+					StateManager.uim.CreateUIElement(UIManager.SCREEN_CENTER, UIManager.SORT_LOW1, UIElementType.HUD_DAMAGE);
 					StateManager.uim.HideBackground();
 					StateManager.m_sub_state = 1;
 					StateManager.m_must_escape = false;
@@ -1221,7 +1221,7 @@ namespace Overload
 			switch (StateManager.m_menu_sub_state)
 			{
 			case 0:
-				StateManager.uim.CreateUIElement(UIManager.SCREEN_CENTER, 7000, UIElementType.PAUSE_MENU);
+				StateManager.uim.CreateUIElement(UIManager.SCREEN_CENTER, UIManager.SORT_HIGH1, UIElementType.PAUSE_MENU);
 				this.SetDefaultSelection(0);
 				StateManager.m_menu_sub_state = 1;
 				break;
@@ -1279,7 +1279,7 @@ namespace Overload
 			switch (StateManager.m_menu_sub_state)
 			{
 			case 0:
-				StateManager.uim.CreateUIElement(UIManager.SCREEN_CENTER, 7000, UIElementType.DEATH_MENU);
+				StateManager.uim.CreateUIElement(UIManager.SCREEN_CENTER, UIManager.SORT_HIGH1, UIElementType.DEATH_MENU);
 				this.SetDefaultSelection(0);
 				StateManager.m_menu_sub_state = 1;
 				break;
@@ -1634,7 +1634,7 @@ namespace Overload
 			StateManager.opt_volume_music = StateManager.LocalGetInt("O_VOLUME_MUSIC", StateManager.opt_volume_music);
 			StateManager.m_bonus_vortex = StateManager.LocalGetBool("BONUS_VORTEX", StateManager.m_bonus_vortex);
 			// Two challenge slots, one for each challenge level, indexed by m_challenge_index.
-			for (int num = 0; num < 2; num++)
+			for (int num = 0; num < StateManager.NUM_CHALLENGE_LEVELS; num++)
 			{
 				StateManager.m_challenge_best[num] = StateManager.LocalGetInt("CHAL_NORMAL" + num.ToString(), StateManager.m_challenge_best[num]);
 				StateManager.m_challenge_best_hard[num] = StateManager.LocalGetInt("CHAL_HARD" + num.ToString(), StateManager.m_challenge_best_hard[num]);
@@ -1666,7 +1666,7 @@ namespace Overload
 			StateManager.LocalSetInt("O_VOLUME_SFX", StateManager.opt_volume_sfx);
 			StateManager.LocalSetInt("O_VOLUME_MUSIC", StateManager.opt_volume_music);
 			StateManager.LocalSetBool("BONUS_VORTEX", StateManager.m_bonus_vortex);
-			for (int num = 0; num < 2; num++)
+			for (int num = 0; num < StateManager.NUM_CHALLENGE_LEVELS; num++)
 			{
 				StateManager.LocalSetInt("CHAL_NORMAL" + num.ToString(), StateManager.m_challenge_best[num]);
 				StateManager.LocalSetInt("CHAL_HARD" + num.ToString(), StateManager.m_challenge_best_hard[num]);
@@ -1881,9 +1881,9 @@ namespace Overload
 		
 		public static int m_challenge_max_robots = 2;
 		
-		public static int[] m_challenge_best = new int[2];
+		public static int[] m_challenge_best = new int[StateManager.NUM_CHALLENGE_LEVELS];
 		
-		public static int[] m_challenge_best_hard = new int[2];
+		public static int[] m_challenge_best_hard = new int[StateManager.NUM_CHALLENGE_LEVELS];
 		
 		public static int m_challenge_index = 0;
 

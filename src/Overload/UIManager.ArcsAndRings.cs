@@ -619,15 +619,15 @@ namespace Overload
             my = -position.y;
 
             // The whole arc is skipped unless all 8 quads fit.
-            if (m_quad_index >= m_num_total_quads - 8)
+            if (m_quad_index >= m_num_total_quads - ARC90_SEGMENTS)
                 return;
 
-            for (int i = 0; i < 8; i++)
+            for (int i = 0; i < ARC90_SEGMENTS; i++)
             {
                 up = oldx;
                 c1 = oldy;
 
-                a = a1 + (i + 1) * (Mathf.PI * (2.0f / 32.0f));
+                a = a1 + (i + 1) * (Mathf.PI * (2.0f / ARC360_SEGMENTS));
                 oldx = Mathf.Sin(a);
                 oldy = Mathf.Cos(a);
 
@@ -679,7 +679,7 @@ namespace Overload
             float a;
             float b;
             float end_b = 1f;
-            float segment_rad = Mathf.PI * (2.0f / 32.0f);
+            float segment_rad = Mathf.PI * (2.0f / ARC360_SEGMENTS);
 
             float up, mx, my, c1_o;
 

@@ -26,7 +26,7 @@ public partial class UIManager
 		// below. A slot that is never set keeps zero width and zero xadvance, so it draws nothing
 		// and moves the cursor by nothing. Without this loop, a reused FontInfo would keep the
 		// values from an earlier font.
-		for (int i=0; i<256; i++)
+		for (int i=0; i<FontInfo.NUM_CHARS; i++)
 		{
 			font_info.char_infos[i].x = 0;
 			font_info.char_infos[i].y = 0;
