@@ -74,21 +74,21 @@ namespace Overload
 			camera_shake = Vector3.zero;
 			player_shake = Vector3.zero;
 			
-			//calculate the muscle impulse -- not very cheap, this.
-			float maximum_impulse = 0.0f;
-			float impulse_falloff = 0.0f;
+			//calculate the stick vibration -- not very cheap, this.
+			float vibrate_left = 0.0f;
+			float vibrate_right = 0.0f;
 			
 			for(int i = 0; i < MAX_SHAKES; i++)
 			{
 				if(!m_active_shakes[i].m_done_playing)
 				{
-					// Each active shake adds its offset to the totals and can raise the peak
-					// impulse that drives stick vibration.
-					m_active_shakes[i].CalculateShake(ref camera_shake, ref player_shake, ref maximum_impulse, ref impulse_falloff);
+					// Each active shake adds its offset to the totals and can raise the left and
+					// right motor strengths of the stick vibration.
+					m_active_shakes[i].CalculateShake(ref camera_shake, ref player_shake, ref vibrate_left, ref vibrate_right);
 				}
 			}
 			
-			Controls.VibrateStick(maximum_impulse, impulse_falloff);
+			Controls.VibrateStick(vibrate_left, vibrate_right);
 		}
 
 		public void KillAllShakes()
