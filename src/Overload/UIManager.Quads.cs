@@ -21,9 +21,9 @@ namespace Overload
                 return;
 
             // The corner offsets (±scale.x, ±scale.y) are rotated by this sine and cosine. With
-            // rotation 0, num is 0 and num2 is 1, so the corners reduce to those of DrawQuad.
-            float num = Mathf.Sin(rotation);
-            float num2 = Mathf.Cos(rotation);
+            // rotation 0, sine is 0 and cosine is 1, so the corners reduce to those of DrawQuad.
+            float sine = Mathf.Sin(rotation);
+            float cosine = Mathf.Cos(rotation);
 
             // Each quad owns four consecutive slots in the vertex, colour and uv buffers. Quad 3,
             // for example, writes slots 12 to 15.
@@ -31,14 +31,14 @@ namespace Overload
 
             // Screen y grows downward while vertex y grows upward, so position.y is negated.
             // Vertex 0 is the bottom-left corner before rotation.
-            m_vertices[index + 0].x = position.x - (num2 * scale.x) - (num * scale.y);		// vertex 0's x position
-            m_vertices[index + 1].x = position.x - (num2 * scale.x) + (num * scale.y);
-            m_vertices[index + 2].x = position.x + (num2 * scale.x) + (num * scale.y);
-            m_vertices[index + 3].x = position.x + (num2 * scale.x) - (num * scale.y);
-            m_vertices[index + 0].y = -position.y - (num2 * scale.y) + (num * scale.x);		// vertex 0's y position
-            m_vertices[index + 1].y = -position.y + (num2 * scale.y) + (num * scale.x);
-            m_vertices[index + 2].y = -position.y + (num2 * scale.y) - (num * scale.x);
-            m_vertices[index + 3].y = -position.y - (num2 * scale.y) - (num * scale.x);
+            m_vertices[index + 0].x = position.x - (cosine * scale.x) - (sine * scale.y);		// vertex 0's x position
+            m_vertices[index + 1].x = position.x - (cosine * scale.x) + (sine * scale.y);
+            m_vertices[index + 2].x = position.x + (cosine * scale.x) + (sine * scale.y);
+            m_vertices[index + 3].x = position.x + (cosine * scale.x) - (sine * scale.y);
+            m_vertices[index + 0].y = -position.y - (cosine * scale.y) + (sine * scale.x);		// vertex 0's y position
+            m_vertices[index + 1].y = -position.y + (cosine * scale.y) + (sine * scale.x);
+            m_vertices[index + 2].y = -position.y + (cosine * scale.y) - (sine * scale.x);
+            m_vertices[index + 3].y = -position.y - (cosine * scale.y) - (sine * scale.x);
             // All four corners share one z, so the quad stays flat at the current layer offset.
             m_vertices[index + 0].z = m_vertices[index + 1].z = m_vertices[index + 2].z = m_vertices[index + 3].z = m_z_offset; // z offset
 
@@ -88,18 +88,18 @@ namespace Overload
                 return;
 
 
-            float num = Mathf.Sin(rotation);
-            float num2 = Mathf.Cos(rotation);
+            float sine = Mathf.Sin(rotation);
+            float cosine = Mathf.Cos(rotation);
 
             int index = m_quad_index * 4;
-            m_vertices[index + 0].x = position.x - (num2 * scale.x) - (num * scale.y);
-            m_vertices[index + 1].x = position.x - (num2 * scale.x) + (num * scale.y);
-            m_vertices[index + 2].x = position.x + (num2 * scale.x) + (num * scale.y);
-            m_vertices[index + 3].x = position.x + (num2 * scale.x) - (num * scale.y);
-            m_vertices[index + 0].y = -position.y - (num2 * scale.y) + (num * scale.x);
-            m_vertices[index + 1].y = -position.y + (num2 * scale.y) + (num * scale.x);
-            m_vertices[index + 2].y = -position.y + (num2 * scale.y) - (num * scale.x);
-            m_vertices[index + 3].y = -position.y - (num2 * scale.y) - (num * scale.x);
+            m_vertices[index + 0].x = position.x - (cosine * scale.x) - (sine * scale.y);
+            m_vertices[index + 1].x = position.x - (cosine * scale.x) + (sine * scale.y);
+            m_vertices[index + 2].x = position.x + (cosine * scale.x) + (sine * scale.y);
+            m_vertices[index + 3].x = position.x + (cosine * scale.x) - (sine * scale.y);
+            m_vertices[index + 0].y = -position.y - (cosine * scale.y) + (sine * scale.x);
+            m_vertices[index + 1].y = -position.y + (cosine * scale.y) + (sine * scale.x);
+            m_vertices[index + 2].y = -position.y + (cosine * scale.y) - (sine * scale.x);
+            m_vertices[index + 3].y = -position.y - (cosine * scale.y) - (sine * scale.x);
             // With depth 0 this gives the same z as the other methods.
             m_vertices[index + 0].z = m_vertices[index + 1].z = m_vertices[index + 2].z = m_vertices[index + 3].z = depth + m_z_offset;
 
@@ -208,8 +208,8 @@ namespace Overload
             if (m_quad_index >= m_num_total_quads)
                 return;
 
-            float num = Mathf.Sin(rotation);
-            float num2 = Mathf.Cos(rotation);
+            float sine = Mathf.Sin(rotation);
+            float cosine = Mathf.Cos(rotation);
 
             c.a = a;
 
@@ -217,14 +217,14 @@ namespace Overload
 
             // each quad has 4 vertices, which are the corners of the image being drawn on the screen.
             // the vertex positions are determined by the offset position (position), the width (w) and the height (h)
-            m_vertices[index + 0].x = position.x - (num2 * w) - (num * h);
-            m_vertices[index + 1].x = position.x - (num2 * w) + (num * h);
-            m_vertices[index + 2].x = position.x + (num2 * w) + (num * h);
-            m_vertices[index + 3].x = position.x + (num2 * w) - (num * h);
-            m_vertices[index + 0].y = -position.y - (num2 * h) + (num * w);
-            m_vertices[index + 1].y = -position.y + (num2 * h) + (num * w);
-            m_vertices[index + 2].y = -position.y + (num2 * h) - (num * w);
-            m_vertices[index + 3].y = -position.y - (num2 * h) - (num * w);
+            m_vertices[index + 0].x = position.x - (cosine * w) - (sine * h);
+            m_vertices[index + 1].x = position.x - (cosine * w) + (sine * h);
+            m_vertices[index + 2].x = position.x + (cosine * w) + (sine * h);
+            m_vertices[index + 3].x = position.x + (cosine * w) - (sine * h);
+            m_vertices[index + 0].y = -position.y - (cosine * h) + (sine * w);
+            m_vertices[index + 1].y = -position.y + (cosine * h) + (sine * w);
+            m_vertices[index + 2].y = -position.y + (cosine * h) - (sine * w);
+            m_vertices[index + 3].y = -position.y - (cosine * h) - (sine * w);
             m_vertices[index + 0].z = m_vertices[index + 1].z = m_vertices[index + 2].z = m_vertices[index + 3].z = m_z_offset;
 
             m_colors[index + 0] = m_colors[index + 1] = m_colors[index + 2] = m_colors[index + 3] = c;
@@ -259,21 +259,21 @@ namespace Overload
             if (m_quad_index >= m_num_total_quads)
                 return;
 
-            float num = Mathf.Sin(rotation);
-            float num2 = Mathf.Cos(rotation);
+            float sine = Mathf.Sin(rotation);
+            float cosine = Mathf.Cos(rotation);
 
             c.a = a;
 
             int index = m_quad_index * 4;
 
-            m_vertices[index + 0].x = position.x - (num2 * w) - (num * h);
-            m_vertices[index + 1].x = position.x - (num2 * w) + (num * h);
-            m_vertices[index + 2].x = position.x + (num2 * w) + (num * h);
-            m_vertices[index + 3].x = position.x + (num2 * w) - (num * h);
-            m_vertices[index + 0].y = -position.y - (num2 * h) + (num * w);
-            m_vertices[index + 1].y = -position.y + (num2 * h) + (num * w);
-            m_vertices[index + 2].y = -position.y + (num2 * h) - (num * w);
-            m_vertices[index + 3].y = -position.y - (num2 * h) - (num * w);
+            m_vertices[index + 0].x = position.x - (cosine * w) - (sine * h);
+            m_vertices[index + 1].x = position.x - (cosine * w) + (sine * h);
+            m_vertices[index + 2].x = position.x + (cosine * w) + (sine * h);
+            m_vertices[index + 3].x = position.x + (cosine * w) - (sine * h);
+            m_vertices[index + 0].y = -position.y - (cosine * h) + (sine * w);
+            m_vertices[index + 1].y = -position.y + (cosine * h) + (sine * w);
+            m_vertices[index + 2].y = -position.y + (cosine * h) - (sine * w);
+            m_vertices[index + 3].y = -position.y - (cosine * h) - (sine * w);
             m_vertices[index + 0].z = m_vertices[index + 1].z = m_vertices[index + 2].z = m_vertices[index + 3].z = m_z_offset;
             m_colors[index + 0] = m_colors[index + 1] = m_colors[index + 2] = m_colors[index + 3] = c;
 
@@ -318,21 +318,21 @@ namespace Overload
             if (m_quad_index >= m_num_total_quads)
                 return;
 
-            float num	= Mathf.Sin(rotation);
-            float num2	= Mathf.Cos(rotation);
+            float sine	= Mathf.Sin(rotation);
+            float cosine	= Mathf.Cos(rotation);
 
             c.a = a;
 
             int index = m_quad_index * 4;
 
-            m_vertices[index + 0].x = position.x - (num2 * w) - (num * h);
-            m_vertices[index + 1].x = position.x - (num2 * w) + (num * h);
-            m_vertices[index + 2].x = position.x + (num2 * w) + (num * h);
-            m_vertices[index + 3].x = position.x + (num2 * w) - (num * h);
-            m_vertices[index + 0].y = -position.y - (num2 * h) + (num * w);
-            m_vertices[index + 1].y = -position.y + (num2 * h) + (num * w);
-            m_vertices[index + 2].y = -position.y + (num2 * h) - (num * w);
-            m_vertices[index + 3].y = -position.y - (num2 * h) - (num * w);
+            m_vertices[index + 0].x = position.x - (cosine * w) - (sine * h);
+            m_vertices[index + 1].x = position.x - (cosine * w) + (sine * h);
+            m_vertices[index + 2].x = position.x + (cosine * w) + (sine * h);
+            m_vertices[index + 3].x = position.x + (cosine * w) - (sine * h);
+            m_vertices[index + 0].y = -position.y - (cosine * h) + (sine * w);
+            m_vertices[index + 1].y = -position.y + (cosine * h) + (sine * w);
+            m_vertices[index + 2].y = -position.y + (cosine * h) - (sine * w);
+            m_vertices[index + 3].y = -position.y - (cosine * h) - (sine * w);
             m_vertices[index + 0].z = m_vertices[index + 1].z = m_vertices[index + 2].z = m_vertices[index + 3].z = m_z_offset;
 
             m_colors[index + 0] = m_colors[index + 1] = m_colors[index + 2] = m_colors[index + 3] = c;
@@ -406,20 +406,20 @@ namespace Overload
             if (m_quad_index >= m_num_total_quads)
                 return;
 
-            float num	= Mathf.Sin(rotation);
-            float num2	= Mathf.Cos(rotation);
+            float sine	= Mathf.Sin(rotation);
+            float cosine	= Mathf.Cos(rotation);
 
             c.a	= a;
             int index = m_quad_index * 4;
 
-            m_vertices[index + 0].x = position.x - (num2 * w) - (num * h);
-            m_vertices[index + 1].x = position.x - (num2 * w) + (num * h);
-            m_vertices[index + 2].x = position.x + (num2 * w) + (num * h);
-            m_vertices[index + 3].x = position.x + (num2 * w) - (num * h);
-            m_vertices[index + 0].y = -position.y - (num2 * h) + (num * w);
-            m_vertices[index + 1].y = -position.y + (num2 * h) + (num * w);
-            m_vertices[index + 2].y = -position.y + (num2 * h) - (num * w);
-            m_vertices[index + 3].y = -position.y - (num2 * h) - (num * w);
+            m_vertices[index + 0].x = position.x - (cosine * w) - (sine * h);
+            m_vertices[index + 1].x = position.x - (cosine * w) + (sine * h);
+            m_vertices[index + 2].x = position.x + (cosine * w) + (sine * h);
+            m_vertices[index + 3].x = position.x + (cosine * w) - (sine * h);
+            m_vertices[index + 0].y = -position.y - (cosine * h) + (sine * w);
+            m_vertices[index + 1].y = -position.y + (cosine * h) + (sine * w);
+            m_vertices[index + 2].y = -position.y + (cosine * h) - (sine * w);
+            m_vertices[index + 3].y = -position.y - (cosine * h) - (sine * w);
             m_vertices[index + 0].z = m_vertices[index + 1].z = m_vertices[index + 2].z = m_vertices[index + 3].z = m_z_offset;
 
             m_colors[index + 0] = m_colors[index + 1] = m_colors[index + 2] = m_colors[index + 3] = c;
@@ -566,18 +566,18 @@ namespace Overload
             if (m_quad_index >= m_num_total_quads)
                 return;
 
-            float num = Mathf.Sin(rotation);
-            float num2 = Mathf.Cos(rotation);
+            float sine = Mathf.Sin(rotation);
+            float cosine = Mathf.Cos(rotation);
 
             int index = m_quad_index * 4;
-            m_vertices[index + 0].x = position.x - (num2 * scale.x) - (num * scale.y);
-            m_vertices[index + 1].x = position.x - (num2 * scale.x) + (num * scale.y);
-            m_vertices[index + 2].x = position.x + (num2 * scale.x) + (num * scale.y);
-            m_vertices[index + 3].x = position.x + (num2 * scale.x) - (num * scale.y);
-            m_vertices[index + 0].y = -position.y - (num2 * scale.y) + (num * scale.x);
-            m_vertices[index + 1].y = -position.y + (num2 * scale.y) + (num * scale.x);
-            m_vertices[index + 2].y = -position.y + (num2 * scale.y) - (num * scale.x);
-            m_vertices[index + 3].y = -position.y - (num2 * scale.y) - (num * scale.x);
+            m_vertices[index + 0].x = position.x - (cosine * scale.x) - (sine * scale.y);
+            m_vertices[index + 1].x = position.x - (cosine * scale.x) + (sine * scale.y);
+            m_vertices[index + 2].x = position.x + (cosine * scale.x) + (sine * scale.y);
+            m_vertices[index + 3].x = position.x + (cosine * scale.x) - (sine * scale.y);
+            m_vertices[index + 0].y = -position.y - (cosine * scale.y) + (sine * scale.x);
+            m_vertices[index + 1].y = -position.y + (cosine * scale.y) + (sine * scale.x);
+            m_vertices[index + 2].y = -position.y + (cosine * scale.y) - (sine * scale.x);
+            m_vertices[index + 3].y = -position.y - (cosine * scale.y) - (sine * scale.x);
             m_vertices[index + 0].z = m_vertices[index + 1].z = m_vertices[index + 2].z = m_vertices[index + 3].z = m_z_offset;
 
             m_colors[index + 0] = m_colors[index + 1] = m_colors[index + 2] = m_colors[index + 3] = c;
@@ -762,14 +762,14 @@ namespace Overload
             m_colors[index + 0] = m_colors[index + 1] = m_colors[index + 2] = m_colors[index + 3] = c;
             // These use the same fractions as the vertex edges, so each u lines up with its cut
             // edge.
-            float value = RUtility.WeightedAverage(m_cur_atlas.m_left_top[tex_index].x, m_cur_atlas.m_right_bottom[tex_index].x, left);
-            float value2 = RUtility.WeightedAverage(m_cur_atlas.m_left_top[tex_index].x, m_cur_atlas.m_right_bottom[tex_index].x, right);
+            float u_left = RUtility.WeightedAverage(m_cur_atlas.m_left_top[tex_index].x, m_cur_atlas.m_right_bottom[tex_index].x, left);
+            float u_right = RUtility.WeightedAverage(m_cur_atlas.m_left_top[tex_index].x, m_cur_atlas.m_right_bottom[tex_index].x, right);
 
             // uv0
-            m_uvs[index + 0].x = value;
-            m_uvs[index + 1].x = value;
-            m_uvs[index + 2].x = value2;
-            m_uvs[index + 3].x = value2;
+            m_uvs[index + 0].x = u_left;
+            m_uvs[index + 1].x = u_left;
+            m_uvs[index + 2].x = u_right;
+            m_uvs[index + 3].x = u_right;
             m_uvs[index + 2].y = m_cur_atlas.m_left_top[tex_index].y;
             m_uvs[index + 3].y = m_cur_atlas.m_right_bottom[tex_index].y;
             m_uvs[index + 0].y = m_cur_atlas.m_right_bottom[tex_index].y;
