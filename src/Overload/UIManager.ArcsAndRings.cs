@@ -520,7 +520,7 @@ namespace Overload
         }
 
         /// <summary>
-        /// Same as DrawArc360Inverted, except it uses ARC360_SEGMENTS2 steps of DEGREES_ARC3602
+        /// Same as DrawArc360Inverted, except it uses ARC360_SEGMENTS2 steps of RADIANS_ARC3602
         /// radians each.
         /// </summary>
         public void DrawArc360Inverted2(Vector2 position, float radius, float thickness, Color c, int tex_index)
@@ -553,9 +553,9 @@ namespace Overload
                 up = oldx;
                 c1 = oldy;
 
-                // The ring closes only when ARC360_SEGMENTS2 * DEGREES_ARC3602 equals 2*pi,
+                // The ring closes only when ARC360_SEGMENTS2 * RADIANS_ARC3602 equals 2*pi,
                 // because the angle is not derived from the segment count here.
-                a = (i + 1) * DEGREES_ARC3602;
+                a = (i + 1) * RADIANS_ARC3602;
                 oldx = Mathf.Sin(a);
                 oldy = Mathf.Cos(a);
 

@@ -12,21 +12,21 @@ namespace Overload
 		const float STRING_OFFSETY = 1.38f;
 		public const int ARC360_SEGMENTS = 32;
 		/// <summary>
-		/// This is an angle step in radians, despite the name. Example: 2π / 32 ≈ 0.196 rad, which
+		/// This is an angle step in radians. Example: 2π / 32 ≈ 0.196 rad, which
 		/// is 11.25°.
 		/// </summary>
-		public const float DEGREES_ARC360 = 2f * Mathf.PI / ARC360_SEGMENTS;
+		public const float RADIANS_ARC360 = 2f * Mathf.PI / ARC360_SEGMENTS;
 		public const int ARC360_SEGMENTS2 = 64;
 		/// <summary>
 		/// 2π / 64 ≈ 0.098 rad, which is 5.625° per segment.
 		/// </summary>
-		public const float DEGREES_ARC3602 = 2f * Mathf.PI / ARC360_SEGMENTS2;
+		public const float RADIANS_ARC3602 = 2f * Mathf.PI / ARC360_SEGMENTS2;
 
 		public const int ARC90_SEGMENTS = 8;
 		/// <summary>
-		/// This quarter-turn step is π/2 / 8 ≈ 0.196 rad, the same size as DEGREES_ARC360.
+		/// This quarter-turn step is π/2 / 8 ≈ 0.196 rad, the same size as RADIANS_ARC360.
 		/// </summary>
-		public const float DEGREES_ARC90 = Mathf.PI * 0.5f / ARC90_SEGMENTS;
+		public const float RADIANS_ARC90 = Mathf.PI * 0.5f / ARC90_SEGMENTS;
 		
 		// for sorted ui elements
 		public const int SORT_LOW1 = 1000;
@@ -95,7 +95,7 @@ namespace Overload
 		public int m_mouse_menu_selection;				//	contains state of current submenu
 
 		/// <summary>
-		/// This equals DEGREES_ARC360 (2π / 32), but it is a mutable static field.
+		/// This equals RADIANS_ARC360 (2π / 32), but it is a mutable static field.
 		/// </summary>
 		public static float ARC_SEGMENT = (2f * Mathf.PI / ARC360_SEGMENTS);			//	same name for fixed UI and selection list
 
