@@ -150,7 +150,7 @@ namespace Overload
             // A falloff_time of zero gives infinity (or NaN when the timer is also zero) in float
             // division, which fails the <= 1 test, so that component never plays rather than
             // throwing.
-            float pct_time = (float)m_timer / (float)m_csp.m_noise_props.falloff_time;
+            float pct_time = m_timer / m_csp.m_noise_props.falloff_time;
             if (pct_time <= 1f && m_csp.m_noise > 0f)
             {
                 still_playing = true;

@@ -859,7 +859,7 @@ public static class Controls
                         line = sr.ReadLine();
                         // Names are parsed by enum name, so renaming a CCInput member makes older
                         // files fail at that entry.
-                        CCInput idx = (CCInput)(int)Enum.Parse(typeof(CCInput), line);
+                        CCInput idx = (CCInput)Enum.Parse(typeof(CCInput), line);
                         if (idx != CCInput.NUM)
                         {
                             ReadRWI(sr, (int)idx);

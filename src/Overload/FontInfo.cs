@@ -31,7 +31,7 @@ namespace Overload
 			AtlasCoord ac = atlas.m_coordinates[atlas_index];
 			float sx = (float)ac.width / (float)char_res_w;
 			float sy = (float)ac.height / (float)char_res_h;
-			float unit = 2f / (float)char_base;
+			float unit = 2f / char_base;
 
 			for (int i = 0; i < NUM_CHARS; i++)
 			{
@@ -43,10 +43,10 @@ namespace Overload
 				text_width_height[i].y = ci.height * unit;
 				text_advance[i] = ci.xadvance * unit;
 
-				text_left_top[i].x = (ac.left + ci.x * sx) / (float)atlas.m_width;
-				text_left_top[i].y = 1f - (ac.top + ci.y * sy) / (float)atlas.m_height;
-				text_right_bottom[i].x = (ac.left + (ci.x + ci.width) * sx) / (float)atlas.m_width;
-				text_right_bottom[i].y = 1f - (ac.top + (ci.y + ci.height) * sy) / (float)atlas.m_height;
+				text_left_top[i].x = (ac.left + ci.x * sx) / atlas.m_width;
+				text_left_top[i].y = 1f - (ac.top + ci.y * sy) / atlas.m_height;
+				text_right_bottom[i].x = (ac.left + (ci.x + ci.width) * sx) / atlas.m_width;
+				text_right_bottom[i].y = 1f - (ac.top + (ci.y + ci.height) * sy) / atlas.m_height;
 			}
 		}
 	}

@@ -727,7 +727,7 @@ namespace Overload
                 // value for every edge.
                 if (pinch > 0f)
                 {
-                    end_b = Mathf.Min(1, (1 - Mathf.Abs((float)((float)(i + 1) / (float)segments))) / pinch);
+                    end_b = Mathf.Min(1, (1 - Mathf.Abs((float)(i + 1) / (float)segments)) / pinch);
                 }
 
                 a = rotation + (i + 1) * segment_rad;
