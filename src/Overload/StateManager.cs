@@ -483,9 +483,9 @@ namespace Overload
 				// Scene 0 is left out of the level count; the other scenes are labelled "Level 1"
 				// onward.
 				StateManager.m_available_levels = new string[Application.levelCount - 1];
-				for (int num = 0; num < StateManager.m_available_levels.Length; num++)
+				for (int i = 0; i < StateManager.m_available_levels.Length; i++)
 				{
-					StateManager.m_available_levels[num] = "Level " + (num + 1);
+					StateManager.m_available_levels[i] = "Level " + (i + 1);
 				}
 				StateManager.m_loadlevel_first = 0;
 				StateManager.m_loadlevel_last = Mathf.Min(StateManager.m_loadlevel_first + 3, StateManager.m_available_levels.Length - 1);
@@ -623,10 +623,10 @@ namespace Overload
 				// numbered from ALT_CONTROL, onto their primary index.
 				if (Input.GetKeyDown(KeyCode.Space) && StateManager.uim.m_menu_selection > -1 && StateManager.uim.m_menu_selection < StateManager.BACK_INDEX)
 				{
-					int m_menu_micro_state = StateManager.m_menu_micro_state;
-					if (m_menu_micro_state != 1)
+					int micro_state = StateManager.m_menu_micro_state;
+					if (micro_state != 1)
 					{
-						if (m_menu_micro_state == 4)
+						if (micro_state == 4)
 						{
 							Controls.ResetControlJoy(StateManager.uim.m_menu_selection % StateManager.ALT_CONTROL);
 						}
@@ -808,16 +808,16 @@ namespace Overload
 				break;
 			case 2:
 			{
-				bool flag = false;
-				int m_menu_micro_state2 = StateManager.m_menu_micro_state;
-				if (m_menu_micro_state2 != 2)
+				bool remap_done = false;
+				int micro_state = StateManager.m_menu_micro_state;
+				if (micro_state != 2)
 				{
-					if (m_menu_micro_state2 == 5)
+					if (micro_state == 5)
 					{
 						if (Input.GetKeyDown(KeyCode.Escape))
 						{
 							StateManager.audio.PlayCue2D(81, 1f, 0f);
-							flag = true;
+							remap_done = true;
 						}
 						else
 						{
@@ -826,10 +826,10 @@ namespace Overload
 							{
 								Controls.SetInputJoystick(StateManager.control_remap_index, StateManager.control_remap_alt, rwinput);
 								StateManager.audio.PlayCue2D(83, 1f, 0f);
-								flag = true;
+								remap_done = true;
 							}
 						}
-						if (flag)
+						if (remap_done)
 						{
 							StateManager.m_menu_sub_state = 1;
 							StateManager.m_menu_micro_state = 4;
@@ -843,15 +843,15 @@ namespace Overload
 					if (Input.GetKeyDown(KeyCode.Escape))
 					{
 						StateManager.audio.PlayCue2D(81, 1f, 0f);
-						flag = true;
+						remap_done = true;
 					}
 					else if (Controls.DetectKBType())
 					{
 						Controls.SetInputKB(StateManager.control_remap_index, StateManager.control_remap_alt, Controls.m_captured_input);
 						StateManager.audio.PlayCue2D(83, 1f, 0f);
-						flag = true;
+						remap_done = true;
 					}
-					if (flag)
+					if (remap_done)
 					{
 						StateManager.m_menu_sub_state = 1;
 						StateManager.m_menu_micro_state = 1;
@@ -1634,10 +1634,10 @@ namespace Overload
 			StateManager.opt_volume_music = StateManager.LocalGetInt("O_VOLUME_MUSIC", StateManager.opt_volume_music);
 			StateManager.m_bonus_vortex = StateManager.LocalGetBool("BONUS_VORTEX", StateManager.m_bonus_vortex);
 			// Two challenge slots, one for each challenge level, indexed by m_challenge_index.
-			for (int num = 0; num < StateManager.NUM_CHALLENGE_LEVELS; num++)
+			for (int i = 0; i < StateManager.NUM_CHALLENGE_LEVELS; i++)
 			{
-				StateManager.m_challenge_best[num] = StateManager.LocalGetInt("CHAL_NORMAL" + num.ToString(), StateManager.m_challenge_best[num]);
-				StateManager.m_challenge_best_hard[num] = StateManager.LocalGetInt("CHAL_HARD" + num.ToString(), StateManager.m_challenge_best_hard[num]);
+				StateManager.m_challenge_best[i] = StateManager.LocalGetInt("CHAL_NORMAL" + i.ToString(), StateManager.m_challenge_best[i]);
+				StateManager.m_challenge_best_hard[i] = StateManager.LocalGetInt("CHAL_HARD" + i.ToString(), StateManager.m_challenge_best_hard[i]);
 			}
 			StateManager.gfx_ssao = StateManager.LocalGetInt("GFX_SSAO", StateManager.gfx_ssao);
 			StateManager.gfx_smaa = StateManager.LocalGetInt("GFX_SMAA", StateManager.gfx_smaa);
@@ -1666,10 +1666,10 @@ namespace Overload
 			StateManager.LocalSetInt("O_VOLUME_SFX", StateManager.opt_volume_sfx);
 			StateManager.LocalSetInt("O_VOLUME_MUSIC", StateManager.opt_volume_music);
 			StateManager.LocalSetBool("BONUS_VORTEX", StateManager.m_bonus_vortex);
-			for (int num = 0; num < StateManager.NUM_CHALLENGE_LEVELS; num++)
+			for (int i = 0; i < StateManager.NUM_CHALLENGE_LEVELS; i++)
 			{
-				StateManager.LocalSetInt("CHAL_NORMAL" + num.ToString(), StateManager.m_challenge_best[num]);
-				StateManager.LocalSetInt("CHAL_HARD" + num.ToString(), StateManager.m_challenge_best_hard[num]);
+				StateManager.LocalSetInt("CHAL_NORMAL" + i.ToString(), StateManager.m_challenge_best[i]);
+				StateManager.LocalSetInt("CHAL_HARD" + i.ToString(), StateManager.m_challenge_best_hard[i]);
 			}
 			StateManager.LocalSetInt("GFX_SSAO", StateManager.gfx_ssao);
 			StateManager.LocalSetInt("GFX_SMAA", StateManager.gfx_smaa);
