@@ -613,7 +613,7 @@ namespace Overload
 				{
 					StateManager.uim.CreateUIElement(UIManager.SCREEN_CENTER, UIManager.SORT_HIGH1, UIElementType.CONTROLS_MENU);
 					StateManager.m_menu_sub_state = 1;
-					StateManager.m_menu_micro_state = 0;
+					StateManager.m_menu_micro_state = (int)ControlsMicroState.MAIN;
 					this.SetDefaultSelection(0);
 				}
 				break;
@@ -624,9 +624,9 @@ namespace Overload
 				if (Input.GetKeyDown(KeyCode.Space) && StateManager.uim.m_menu_selection > -1 && StateManager.uim.m_menu_selection < StateManager.BACK_INDEX)
 				{
 					int micro_state = StateManager.m_menu_micro_state;
-					if (micro_state != 1)
+					if (micro_state != (int)ControlsMicroState.KEYBOARD)
 					{
-						if (micro_state == 4)
+						if (micro_state == (int)ControlsMicroState.JOYSTICK)
 						{
 							Controls.ResetControlJoy(StateManager.uim.m_menu_selection % StateManager.ALT_CONTROL);
 						}
@@ -640,21 +640,21 @@ namespace Overload
 				{
 					switch (StateManager.m_menu_micro_state)
 					{
-					case 0:
+					case (int)ControlsMicroState.MAIN:
 						switch (StateManager.uim.m_menu_selection)
 						{
 						case 0:
-							StateManager.m_menu_micro_state = 4;
+							StateManager.m_menu_micro_state = (int)ControlsMicroState.JOYSTICK;
 							StateManager.audio.PlayCue2D(81, 1f, 0f);
 							this.SetDefaultSelection(0);
 							break;
 						case 1:
-							StateManager.m_menu_micro_state = 1;
+							StateManager.m_menu_micro_state = (int)ControlsMicroState.KEYBOARD;
 							StateManager.audio.PlayCue2D(81, 1f, 0f);
 							this.SetDefaultSelection(0);
 							break;
 						case 2:
-							StateManager.m_menu_micro_state = 3;
+							StateManager.m_menu_micro_state = (int)ControlsMicroState.MOUSE;
 							StateManager.audio.PlayCue2D(81, 1f, 0f);
 							this.SetDefaultSelection(0);
 							break;
@@ -700,7 +700,7 @@ namespace Overload
 							break;
 						}
 						break;
-					case 1:
+					case (int)ControlsMicroState.KEYBOARD:
 						switch (StateManager.uim.m_menu_selection)
 						{
 						case 101:
@@ -717,12 +717,12 @@ namespace Overload
 							break;
 						case StateManager.BACK_INDEX:
 							Controls.SaveControlData();
-							StateManager.m_menu_micro_state = 0;
+							StateManager.m_menu_micro_state = (int)ControlsMicroState.MAIN;
 							StateManager.audio.PlayCue2D(81, 1f, 0f);
 							this.SetDefaultSelection(1);
 							break;
 						default:
-							StateManager.m_menu_micro_state = 2;
+							StateManager.m_menu_micro_state = (int)ControlsMicroState.KEYBOARD_PRESS;
 							StateManager.m_menu_sub_state = 2;
 							// Any unlisted selection is a binding row. Selections at or above
 							// ALT_CONTROL edit the alternate binding of the same control.
@@ -733,7 +733,7 @@ namespace Overload
 							break;
 						}
 						break;
-					case 3:
+					case (int)ControlsMicroState.MOUSE:
 						switch (StateManager.uim.m_menu_selection)
 						{
 						case 0:
@@ -762,13 +762,13 @@ namespace Overload
 							break;
 						case StateManager.BACK_INDEX:
 							Controls.SaveControlData();
-							StateManager.m_menu_micro_state = 0;
+							StateManager.m_menu_micro_state = (int)ControlsMicroState.MAIN;
 							this.SetDefaultSelection(2);
 							StateManager.audio.PlayCue2D(81, 1f, 0f);
 							break;
 						}
 						break;
-					case 4:
+					case (int)ControlsMicroState.JOYSTICK:
 						switch (StateManager.uim.m_menu_selection)
 						{
 						case 101:
@@ -789,12 +789,12 @@ namespace Overload
 							break;
 						case StateManager.BACK_INDEX:
 							Controls.SaveControlData();
-							StateManager.m_menu_micro_state = 0;
+							StateManager.m_menu_micro_state = (int)ControlsMicroState.MAIN;
 							StateManager.audio.PlayCue2D(81, 1f, 0f);
 							this.SetDefaultSelection(0);
 							break;
 						default:
-							StateManager.m_menu_micro_state = 5;
+							StateManager.m_menu_micro_state = (int)ControlsMicroState.JOYSTICK_PRESS;
 							StateManager.m_menu_sub_state = 2;
 							StateManager.control_remap_alt = (StateManager.uim.m_menu_selection >= StateManager.ALT_CONTROL);
 							StateManager.control_remap_index = StateManager.uim.m_menu_selection % StateManager.ALT_CONTROL;
@@ -810,9 +810,9 @@ namespace Overload
 			{
 				bool remap_done = false;
 				int micro_state = StateManager.m_menu_micro_state;
-				if (micro_state != 2)
+				if (micro_state != (int)ControlsMicroState.KEYBOARD_PRESS)
 				{
-					if (micro_state == 5)
+					if (micro_state == (int)ControlsMicroState.JOYSTICK_PRESS)
 					{
 						if (Input.GetKeyDown(KeyCode.Escape))
 						{
@@ -832,7 +832,7 @@ namespace Overload
 						if (remap_done)
 						{
 							StateManager.m_menu_sub_state = 1;
-							StateManager.m_menu_micro_state = 4;
+							StateManager.m_menu_micro_state = (int)ControlsMicroState.JOYSTICK;
 							// Puts the highlight back on the row that was just remapped.
 							StateManager.uim.m_menu_selection = StateManager.control_remap_index + ((!StateManager.control_remap_alt) ? 0 : StateManager.ALT_CONTROL);
 						}
@@ -854,7 +854,7 @@ namespace Overload
 					if (remap_done)
 					{
 						StateManager.m_menu_sub_state = 1;
-						StateManager.m_menu_micro_state = 1;
+						StateManager.m_menu_micro_state = (int)ControlsMicroState.KEYBOARD;
 						StateManager.uim.m_menu_selection = StateManager.control_remap_index + ((!StateManager.control_remap_alt) ? 0 : StateManager.ALT_CONTROL);
 					}
 				}
