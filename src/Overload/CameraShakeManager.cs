@@ -157,36 +157,36 @@ namespace Overload
 
 					while(ret_str != "END_ENTRY")
 					{
-						string[] ptr = ret_str.Split(new char[]{';'});
+						string[] name_value = ret_str.Split(new char[]{';'});
 
 						// "group.field;value" sets a field inside one of the four prop groups;
 						// other group names are ignored.
-						string[] ptr0 = ptr[0].Split(new char[]{'.'});
+						string[] name_parts = name_value[0].Split(new char[]{'.'});
 
-						if(ptr0.Length > 1)
+						if(name_parts.Length > 1)
 						{
 							// A name that is not a field gives null info and throws here.
-							FieldInfo info = csp.GetType().GetField(ptr0[0]);
+							FieldInfo info = csp.GetType().GetField(name_parts[0]);
 
 							switch(info.Name)
 							{
 								case "m_noise_props": 
-									RUtility.ReadField(csp.m_noise_props, ptr0[1], ptr[1]);
+									RUtility.ReadField(csp.m_noise_props, name_parts[1], name_value[1]);
 									break;
 								case "m_wave_props":
-									RUtility.ReadField(csp.m_wave_props, ptr0[1], ptr[1]);
+									RUtility.ReadField(csp.m_wave_props, name_parts[1], name_value[1]);
 									break;
 								case "m_linear_props":
-									RUtility.ReadField(csp.m_linear_props, ptr0[1], ptr[1]);
+									RUtility.ReadField(csp.m_linear_props, name_parts[1], name_value[1]);
 									break;
 								case "m_drift_props":
-									RUtility.ReadField(csp.m_drift_props, ptr0[1], ptr[1]);
+									RUtility.ReadField(csp.m_drift_props, name_parts[1], name_value[1]);
 									break;
 							}
 						}
 						else
 						{
-							RUtility.ReadField(csp, ptr[0], ptr[1]);
+							RUtility.ReadField(csp, name_value[0], name_value[1]);
 						}
 						
 						ret_str = sr.ReadLine();
