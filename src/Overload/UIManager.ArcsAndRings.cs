@@ -277,7 +277,7 @@ namespace Overload
             float a;
             float b;
 
-            float up, mx, my, c1;
+            float prev_x, mx, my, prev_y;
 
             float oldx, oldy;
             float newx, newy;
@@ -315,8 +315,8 @@ namespace Overload
 
                 // The previous edge's direction is saved before oldx and oldy are reused for the
                 // new edge. Each quad joins the last without a gap.
-                up = oldx;
-                c1 = oldy;
+                prev_x = oldx;
+                prev_y = oldy;
 
                 oldx = Mathf.Sin(b);
                 oldy = Mathf.Cos(b);
@@ -328,11 +328,11 @@ namespace Overload
 
                 // Vertices 3 and 2 lie on the starting edge and vertices 0 and 1 on the ending
                 // edge, outer and inner respectively.
-                m_vertices[index + 3].x = mx + up * out_thickness;
-                m_vertices[index + 3].y = my + c1 * out_thickness;
+                m_vertices[index + 3].x = mx + prev_x * out_thickness;
+                m_vertices[index + 3].y = my + prev_y * out_thickness;
 
-                m_vertices[index + 2].x = mx + up * in_thickness;
-                m_vertices[index + 2].y = my + c1 * in_thickness;
+                m_vertices[index + 2].x = mx + prev_x * in_thickness;
+                m_vertices[index + 2].y = my + prev_y * in_thickness;
 
                 m_vertices[index + 1].x = mx + newx * in_thickness;
                 m_vertices[index + 1].y = my + newy * in_thickness;
@@ -375,7 +375,7 @@ namespace Overload
 
             float a;
 
-            float up, mx, my, c1;
+            float prev_x, mx, my, prev_y;
 
             float oldx, oldy;
             float newx, newy;
@@ -399,8 +399,8 @@ namespace Overload
 
             for (int i = 0; i < ARC360_SEGMENTS; i++)
             {
-                up = oldx;
-                c1 = oldy;
+                prev_x = oldx;
+                prev_y = oldy;
 
                 // Each edge angle is computed from i rather than accumulated, so rounding does not
                 // drift. The last edge lands on exactly 2*pi, closing the ring where it started.
@@ -413,11 +413,11 @@ namespace Overload
 
                 index = m_quad_index * 4;
 
-                m_vertices[index + 3].x = mx + up * out_thickness;
-                m_vertices[index + 3].y = my + c1 * out_thickness;
+                m_vertices[index + 3].x = mx + prev_x * out_thickness;
+                m_vertices[index + 3].y = my + prev_y * out_thickness;
 
-                m_vertices[index + 2].x = mx + up * in_thickness;
-                m_vertices[index + 2].y = my + c1 * in_thickness;
+                m_vertices[index + 2].x = mx + prev_x * in_thickness;
+                m_vertices[index + 2].y = my + prev_y * in_thickness;
 
                 m_vertices[index + 1].x = mx + newx * in_thickness;
                 m_vertices[index + 1].y = my + newy * in_thickness;
@@ -452,7 +452,7 @@ namespace Overload
 
             float a;
 
-            float up, mx, my, c1;
+            float prev_x, mx, my, prev_y;
 
             float oldx, oldy;
             float newx, newy;
@@ -474,8 +474,8 @@ namespace Overload
             {
                 // The edge directions advance on every step, including the skipped ones, so the
                 // gaps keep the same angular width as the dashes.
-                up = oldx;
-                c1 = oldy;
+                prev_x = oldx;
+                prev_y = oldy;
 
                 a = (i + 1) * (Mathf.PI * (2.0f / ARC360_SEGMENTS)) + rot_offset;
                 oldx = Mathf.Sin(a);
@@ -490,11 +490,11 @@ namespace Overload
                 {
                     index = m_quad_index * 4;
 
-                    m_vertices[index + 3].x = mx + up * out_thickness;
-                    m_vertices[index + 3].y = my + c1 * out_thickness;
+                    m_vertices[index + 3].x = mx + prev_x * out_thickness;
+                    m_vertices[index + 3].y = my + prev_y * out_thickness;
 
-                    m_vertices[index + 2].x = mx + up * in_thickness;
-                    m_vertices[index + 2].y = my + c1 * in_thickness;
+                    m_vertices[index + 2].x = mx + prev_x * in_thickness;
+                    m_vertices[index + 2].y = my + prev_y * in_thickness;
 
                     m_vertices[index + 1].x = mx + newx * in_thickness;
                     m_vertices[index + 1].y = my + newy * in_thickness;
@@ -529,7 +529,7 @@ namespace Overload
 
             float a;
 
-            float up, mx, my, c1;
+            float prev_x, mx, my, prev_y;
 
             float oldx, oldy;
             float newx, newy;
@@ -550,8 +550,8 @@ namespace Overload
             float uv_middle = (m_cur_atlas.m_left_top[tex_index].x + m_cur_atlas.m_right_bottom[tex_index].x) * 0.5f;
             for (int i = 0; i < ARC360_SEGMENTS2; i++)
             {
-                up = oldx;
-                c1 = oldy;
+                prev_x = oldx;
+                prev_y = oldy;
 
                 // The ring closes only when ARC360_SEGMENTS2 * RADIANS_ARC3602 equals 2*pi,
                 // because the angle is not derived from the segment count here.
@@ -564,11 +564,11 @@ namespace Overload
 
                 index = m_quad_index * 4;
 
-                m_vertices[index + 3].x = mx + up * out_thickness;
-                m_vertices[index + 3].y = my + c1 * out_thickness;
+                m_vertices[index + 3].x = mx + prev_x * out_thickness;
+                m_vertices[index + 3].y = my + prev_y * out_thickness;
 
-                m_vertices[index + 2].x = mx + up * in_thickness;
-                m_vertices[index + 2].y = my + c1 * in_thickness;
+                m_vertices[index + 2].x = mx + prev_x * in_thickness;
+                m_vertices[index + 2].y = my + prev_y * in_thickness;
 
                 m_vertices[index + 1].x = mx + newx * in_thickness;
                 m_vertices[index + 1].y = my + newy * in_thickness;
@@ -603,7 +603,7 @@ namespace Overload
 
             float a;
 
-            float up, mx, my, c1;
+            float prev_x, mx, my, prev_y;
 
             float oldx, oldy;
             float newx, newy;
@@ -624,8 +624,8 @@ namespace Overload
 
             for (int i = 0; i < ARC90_SEGMENTS; i++)
             {
-                up = oldx;
-                c1 = oldy;
+                prev_x = oldx;
+                prev_y = oldy;
 
                 a = a1 + (i + 1) * (Mathf.PI * (2.0f / ARC360_SEGMENTS));
                 oldx = Mathf.Sin(a);
@@ -636,11 +636,11 @@ namespace Overload
 
                 index = m_quad_index * 4;
 
-                m_vertices[index + 3].x = mx + up * out_thickness;
-                m_vertices[index + 3].y = my + c1 * out_thickness;
+                m_vertices[index + 3].x = mx + prev_x * out_thickness;
+                m_vertices[index + 3].y = my + prev_y * out_thickness;
 
-                m_vertices[index + 2].x = mx + up * in_thickness;
-                m_vertices[index + 2].y = my + c1 * in_thickness;
+                m_vertices[index + 2].x = mx + prev_x * in_thickness;
+                m_vertices[index + 2].y = my + prev_y * in_thickness;
 
                 m_vertices[index + 1].x = mx + newx * in_thickness;
                 m_vertices[index + 1].y = my + newy * in_thickness;
@@ -681,7 +681,7 @@ namespace Overload
             float end_b = 1f;
             float segment_rad = Mathf.PI * (2.0f / ARC360_SEGMENTS);
 
-            float up, mx, my, c1_o;
+            float prev_x, mx, my, prev_y;
 
             float oldx, oldy;
             float newx, newy;
@@ -718,8 +718,8 @@ namespace Overload
                 // recomputed for the new edge at vertices 0 and 1, so alpha blends smoothly along
                 // each quad.
                 b = end_b;
-                up = oldx;
-                c1_o = oldy;
+                prev_x = oldx;
+                prev_y = oldy;
 
                 // With pinch > 0, the factor is min(1, (1 - |k / segments|) / pinch) for edge k.
                 // For segments=8 and pinch=0.5, k=4 gives 1, k=6 gives 0.5 and k=8 gives 0, so the
@@ -739,11 +739,11 @@ namespace Overload
 
                 index = m_quad_index * 4;
 
-                m_vertices[index + 3].x = mx + up * out_thickness;
-                m_vertices[index + 3].y = my + c1_o * out_thickness;
+                m_vertices[index + 3].x = mx + prev_x * out_thickness;
+                m_vertices[index + 3].y = my + prev_y * out_thickness;
 
-                m_vertices[index + 2].x = mx + up * in_thickness;
-                m_vertices[index + 2].y = my + c1_o * in_thickness;
+                m_vertices[index + 2].x = mx + prev_x * in_thickness;
+                m_vertices[index + 2].y = my + prev_y * in_thickness;
 
                 m_vertices[index + 1].x = mx + newx * in_thickness;
                 m_vertices[index + 1].y = my + newy * in_thickness;
@@ -792,7 +792,7 @@ namespace Overload
             // For example, segments=12 gives pi/6 per quad.
             float segment_rad = (Mathf.PI * 2f) / segments;
 
-            float up, mx, my, c1_o;
+            float prev_x, mx, my, prev_y;
 
             float oldx, oldy;
             float newx, newy;
@@ -815,8 +815,8 @@ namespace Overload
 
             for (int i = 0; i < segments; i++)
             {
-                up = oldx;
-                c1_o = oldy;
+                prev_x = oldx;
+                prev_y = oldy;
 
                 a = rotation + (i + 1) * segment_rad;
                 oldx = Mathf.Sin(a);
@@ -827,11 +827,11 @@ namespace Overload
 
                 index = m_quad_index * 4;
 
-                m_vertices[index + 3].x = mx + up * out_thickness;
-                m_vertices[index + 3].y = my + c1_o * out_thickness;
+                m_vertices[index + 3].x = mx + prev_x * out_thickness;
+                m_vertices[index + 3].y = my + prev_y * out_thickness;
 
-                m_vertices[index + 2].x = mx + up * in_thickness;
-                m_vertices[index + 2].y = my + c1_o * in_thickness;
+                m_vertices[index + 2].x = mx + prev_x * in_thickness;
+                m_vertices[index + 2].y = my + prev_y * in_thickness;
 
                 m_vertices[index + 1].x = mx + newx * in_thickness;
                 m_vertices[index + 1].y = my + newy * in_thickness;
