@@ -594,8 +594,8 @@ namespace Overload
 
  
         /// <summary>
-        /// Draws a quarter ring starting at a1. It has 8 steps of 2*pi/32, which is pi/4 total... 8
-        /// steps of pi/16 each, giving pi/2 in total.
+        /// Draws a quarter ring starting at a1. It has 8 steps of 2*pi/32, which is pi/16 each,
+        /// giving pi/2 in total.
         /// </summary>
         public void DrawArc90(Vector2 position, float radius, float a1, float thickness, Color c, int tex_index)
         {
