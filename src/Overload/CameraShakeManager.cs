@@ -21,8 +21,8 @@ namespace Overload
 			gm = g;
 			
 			//one preset per camera shake type
-			m_preset = new CameraShakePreset[14];
-			for(int i = 0; i < 14; i++)
+			m_preset = new CameraShakePreset[(int)CameraShakeType.NUM];
+			for(int i = 0; i < (int)CameraShakeType.NUM; i++)
 			{
 				m_preset[i] = new CameraShakePreset();
 			}
@@ -74,21 +74,21 @@ namespace Overload
 			camera_shake = Vector3.zero;
 			player_shake = Vector3.zero;
 			
-			//calculate the muscle impulse -- not very cheap, this.
-			float maximum_impulse = 0.0f;
-			float impulse_falloff = 0.0f;
+			//calculate the stick vibration -- not very cheap, this.
+			float vibrate_left = 0.0f;
+			float vibrate_right = 0.0f;
 			
 			for(int i = 0; i < MAX_SHAKES; i++)
 			{
 				if(!m_active_shakes[i].m_done_playing)
 				{
-					// Each active shake adds its offset to the totals and can raise the peak
-					// impulse that drives stick vibration.
-					m_active_shakes[i].CalculateShake(ref camera_shake, ref player_shake, ref maximum_impulse, ref impulse_falloff);
+					// Each active shake adds its offset to the totals and can raise the left and
+					// right motor strengths of the stick vibration.
+					m_active_shakes[i].CalculateShake(ref camera_shake, ref player_shake, ref vibrate_left, ref vibrate_right);
 				}
 			}
 			
-			Controls.VibrateStick(maximum_impulse, impulse_falloff);
+			Controls.VibrateStick(vibrate_left, vibrate_right);
 		}
 
 		public void KillAllShakes()
@@ -150,43 +150,43 @@ namespace Overload
 				int type_id = (int)System.Enum.Parse(typeof(CameraShakeType), type_str);
 				
 				//validate that this is a camera shake we set
-				if(type_id >= 0 && type_id < 14)
+				if(type_id >= 0 && type_id < (int)CameraShakeType.NUM)
 				{
 					CameraShakePreset csp = m_preset[type_id];
 					string ret_str = sr.ReadLine();
 
 					while(ret_str != "END_ENTRY")
 					{
-						string[] ptr = ret_str.Split(new char[]{';'});
+						string[] name_value = ret_str.Split(new char[]{';'});
 
 						// "group.field;value" sets a field inside one of the four prop groups;
 						// other group names are ignored.
-						string[] ptr0 = ptr[0].Split(new char[]{'.'});
+						string[] name_parts = name_value[0].Split(new char[]{'.'});
 
-						if(ptr0.Length > 1)
+						if(name_parts.Length > 1)
 						{
 							// A name that is not a field gives null info and throws here.
-							FieldInfo info = csp.GetType().GetField(ptr0[0]);
+							FieldInfo info = csp.GetType().GetField(name_parts[0]);
 
 							switch(info.Name)
 							{
 								case "m_noise_props": 
-									RUtility.ReadField(csp.m_noise_props, ptr0[1], ptr[1]);
+									RUtility.ReadField(csp.m_noise_props, name_parts[1], name_value[1]);
 									break;
 								case "m_wave_props":
-									RUtility.ReadField(csp.m_wave_props, ptr0[1], ptr[1]);
+									RUtility.ReadField(csp.m_wave_props, name_parts[1], name_value[1]);
 									break;
 								case "m_linear_props":
-									RUtility.ReadField(csp.m_linear_props, ptr0[1], ptr[1]);
+									RUtility.ReadField(csp.m_linear_props, name_parts[1], name_value[1]);
 									break;
 								case "m_drift_props":
-									RUtility.ReadField(csp.m_drift_props, ptr0[1], ptr[1]);
+									RUtility.ReadField(csp.m_drift_props, name_parts[1], name_value[1]);
 									break;
 							}
 						}
 						else
 						{
-							RUtility.ReadField(csp, ptr[0], ptr[1]);
+							RUtility.ReadField(csp, name_value[0], name_value[1]);
 						}
 						
 						ret_str = sr.ReadLine();

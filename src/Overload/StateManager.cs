@@ -180,11 +180,11 @@ namespace Overload
 					StateManager.uim.ShowBackground(BackgroundImages.MAIN_MENU);
 					if (finished)
 					{
-						StateManager.uim.CreateUIElement(UIManager.SCREEN_CENTER, 7000, UIElementType.TEASER_COMPLETE_MENU);
+						StateManager.uim.CreateUIElement(UIManager.SCREEN_CENTER, UIManager.SORT_HIGH1, UIElementType.TEASER_COMPLETE_MENU);
 					}
 					else
 					{
-						StateManager.uim.CreateUIElement(UIManager.SCREEN_CENTER, 7000, UIElementType.UPSELL_MENU);
+						StateManager.uim.CreateUIElement(UIManager.SCREEN_CENTER, UIManager.SORT_HIGH1, UIElementType.UPSELL_MENU);
 					}
 					StateManager.m_menu_sub_state = 1;
 					this.SetDefaultSelection(0);
@@ -215,7 +215,7 @@ namespace Overload
 						StateManager.uim.DestroyAll();
 						StateManager.audio.PlayCue2D(81, 1f, 0f);
 						break;
-					case 100:
+					case StateManager.BACK_INDEX:
 						StateManager.m_menu_state_timer = 0f;
 						StateManager.m_menu_sub_state = 2;
 						StateManager.uim.DestroyAll();
@@ -240,7 +240,7 @@ namespace Overload
 			{
 			case 0:
 				StateManager.uim.ShowBackground(BackgroundImages.MAIN_MENU);
-				StateManager.uim.CreateUIElement(UIManager.SCREEN_CENTER, 7000, UIElementType.TEASER_WARNING);
+				StateManager.uim.CreateUIElement(UIManager.SCREEN_CENTER, UIManager.SORT_HIGH1, UIElementType.TEASER_WARNING);
 				StateManager.m_menu_sub_state = 1;
 				this.SetDefaultSelection(StateManager.BACK_INDEX);
 				break;
@@ -280,7 +280,7 @@ namespace Overload
 			{
 			case 0:
 				StateManager.uim.ShowBackground(BackgroundImages.MAIN_MENU);
-				StateManager.uim.CreateUIElement(UIManager.SCREEN_CENTER, 7000, UIElementType.MAIN_MENU);
+				StateManager.uim.CreateUIElement(UIManager.SCREEN_CENTER, UIManager.SORT_HIGH1, UIElementType.MAIN_MENU);
 				StateManager.m_menu_sub_state = 1;
 				this.SetDefaultSelection(0);
 				StateManager.audio.PlayMusic(1, false);
@@ -357,7 +357,7 @@ namespace Overload
 				if (StateManager.m_menu_state_timer > 0.5f)
 				{
 					StateManager.uim.ShowBackground(BackgroundImages.MAIN_MENU);
-					StateManager.uim.CreateUIElement(UIManager.SCREEN_CENTER, 7000, UIElementType.LEVEL_SELECT_MENU);
+					StateManager.uim.CreateUIElement(UIManager.SCREEN_CENTER, UIManager.SORT_HIGH1, UIElementType.LEVEL_SELECT_MENU);
 					StateManager.m_menu_sub_state = 1;
 					this.SetDefaultSelection(StateManager.m_level_to_load - 1);
 				}
@@ -395,7 +395,7 @@ namespace Overload
 						StateManager.uim.DestroyAll();
 						StateManager.audio.PlayCue2D(81, 1f, 0f);
 						break;
-					case 100:
+					case StateManager.BACK_INDEX:
 						StateManager.m_menu_state_timer = 0f;
 						StateManager.m_menu_sub_state = 2;
 						StateManager.uim.DestroyAll();
@@ -422,7 +422,7 @@ namespace Overload
 				if (StateManager.m_menu_state_timer > 0.5f)
 				{
 					StateManager.uim.ShowBackground(BackgroundImages.MAIN_MENU);
-					StateManager.uim.CreateUIElement(UIManager.SCREEN_CENTER, 7000, UIElementType.DIFFICULTY_MENU);
+					StateManager.uim.CreateUIElement(UIManager.SCREEN_CENTER, UIManager.SORT_HIGH1, UIElementType.DIFFICULTY_MENU);
 					StateManager.m_menu_sub_state = 1;
 					this.SetDefaultSelection(1);
 				}
@@ -442,7 +442,7 @@ namespace Overload
 						StateManager.uim.DestroyAll();
 						StateManager.audio.PlayCue2D(81, 1f, 0f);
 						break;
-					case 100:
+					case StateManager.BACK_INDEX:
 						StateManager.m_menu_state_timer = 0f;
 						StateManager.m_menu_sub_state = 2;
 						StateManager.uim.DestroyAll();
@@ -477,15 +477,15 @@ namespace Overload
 			{
 			case 0:
 				StateManager.uim.ShowBackground(BackgroundImages.MAIN_MENU);
-				StateManager.uim.CreateUIElement(UIManager.SCREEN_CENTER, 7000, UIElementType.LOAD_LEVEL_MENU);
+				StateManager.uim.CreateUIElement(UIManager.SCREEN_CENTER, UIManager.SORT_HIGH1, UIElementType.LOAD_LEVEL_MENU);
 				StateManager.m_menu_sub_state = 1;
 				this.SetDefaultSelection(StateManager.BACK_INDEX + 1);
 				// Scene 0 is left out of the level count; the other scenes are labelled "Level 1"
 				// onward.
 				StateManager.m_available_levels = new string[Application.levelCount - 1];
-				for (int num = 0; num < StateManager.m_available_levels.Length; num++)
+				for (int i = 0; i < StateManager.m_available_levels.Length; i++)
 				{
-					StateManager.m_available_levels[num] = "Level " + (num + 1);
+					StateManager.m_available_levels[i] = "Level " + (i + 1);
 				}
 				StateManager.m_loadlevel_first = 0;
 				StateManager.m_loadlevel_last = Mathf.Min(StateManager.m_loadlevel_first + 3, StateManager.m_available_levels.Length - 1);
@@ -546,7 +546,7 @@ namespace Overload
 			case 0:
 				if (StateManager.m_menu_state_timer > 0.5f)
 				{
-					StateManager.uim.CreateUIElement(UIManager.SCREEN_CENTER, 7000, UIElementType.OPTIONS_MENU);
+					StateManager.uim.CreateUIElement(UIManager.SCREEN_CENTER, UIManager.SORT_HIGH1, UIElementType.OPTIONS_MENU);
 					StateManager.m_menu_sub_state = 1;
 					this.SetDefaultSelection(0);
 				}
@@ -572,7 +572,7 @@ namespace Overload
 						StateManager.uim.DestroyAll();
 						StateManager.audio.PlayCue2D(81, 1f, 0f);
 						break;
-					case 100:
+					case StateManager.BACK_INDEX:
 						StateManager.SavePreferences();
 						StateManager.m_menu_state_timer = 0f;
 						StateManager.m_menu_sub_state = 2;
@@ -611,9 +611,9 @@ namespace Overload
 			case 0:
 				if (StateManager.m_menu_state_timer > 0.5f)
 				{
-					StateManager.uim.CreateUIElement(UIManager.SCREEN_CENTER, 7000, UIElementType.CONTROLS_MENU);
+					StateManager.uim.CreateUIElement(UIManager.SCREEN_CENTER, UIManager.SORT_HIGH1, UIElementType.CONTROLS_MENU);
 					StateManager.m_menu_sub_state = 1;
-					StateManager.m_menu_micro_state = 0;
+					StateManager.m_menu_micro_state = (int)ControlsMicroState.MAIN;
 					this.SetDefaultSelection(0);
 				}
 				break;
@@ -623,10 +623,10 @@ namespace Overload
 				// numbered from ALT_CONTROL, onto their primary index.
 				if (Input.GetKeyDown(KeyCode.Space) && StateManager.uim.m_menu_selection > -1 && StateManager.uim.m_menu_selection < StateManager.BACK_INDEX)
 				{
-					int m_menu_micro_state = StateManager.m_menu_micro_state;
-					if (m_menu_micro_state != 1)
+					int micro_state = StateManager.m_menu_micro_state;
+					if (micro_state != (int)ControlsMicroState.KEYBOARD)
 					{
-						if (m_menu_micro_state == 4)
+						if (micro_state == (int)ControlsMicroState.JOYSTICK)
 						{
 							Controls.ResetControlJoy(StateManager.uim.m_menu_selection % StateManager.ALT_CONTROL);
 						}
@@ -640,21 +640,21 @@ namespace Overload
 				{
 					switch (StateManager.m_menu_micro_state)
 					{
-					case 0:
+					case (int)ControlsMicroState.MAIN:
 						switch (StateManager.uim.m_menu_selection)
 						{
 						case 0:
-							StateManager.m_menu_micro_state = 4;
+							StateManager.m_menu_micro_state = (int)ControlsMicroState.JOYSTICK;
 							StateManager.audio.PlayCue2D(81, 1f, 0f);
 							this.SetDefaultSelection(0);
 							break;
 						case 1:
-							StateManager.m_menu_micro_state = 1;
+							StateManager.m_menu_micro_state = (int)ControlsMicroState.KEYBOARD;
 							StateManager.audio.PlayCue2D(81, 1f, 0f);
 							this.SetDefaultSelection(0);
 							break;
 						case 2:
-							StateManager.m_menu_micro_state = 3;
+							StateManager.m_menu_micro_state = (int)ControlsMicroState.MOUSE;
 							StateManager.audio.PlayCue2D(81, 1f, 0f);
 							this.SetDefaultSelection(0);
 							break;
@@ -692,7 +692,7 @@ namespace Overload
 							StateManager.opt_joy_sensitivity = (StateManager.opt_joy_sensitivity + 4 + StateManager.uim.m_select_dir) % 4;
 							StateManager.audio.PlayCue2D(83, 1f, 0f);
 							break;
-						case 100:
+						case StateManager.BACK_INDEX:
 							Controls.SaveControlData();
 							StateManager.ChangeMenuState(GameState.OPTIONS);
 							StateManager.uim.DestroyAll();
@@ -700,7 +700,7 @@ namespace Overload
 							break;
 						}
 						break;
-					case 1:
+					case (int)ControlsMicroState.KEYBOARD:
 						switch (StateManager.uim.m_menu_selection)
 						{
 						case 101:
@@ -715,14 +715,14 @@ namespace Overload
 							Controls.ClearKBMouse();
 							StateManager.audio.PlayCue2D(83, 1f, 0f);
 							break;
-						case 100:
+						case StateManager.BACK_INDEX:
 							Controls.SaveControlData();
-							StateManager.m_menu_micro_state = 0;
+							StateManager.m_menu_micro_state = (int)ControlsMicroState.MAIN;
 							StateManager.audio.PlayCue2D(81, 1f, 0f);
 							this.SetDefaultSelection(1);
 							break;
 						default:
-							StateManager.m_menu_micro_state = 2;
+							StateManager.m_menu_micro_state = (int)ControlsMicroState.KEYBOARD_PRESS;
 							StateManager.m_menu_sub_state = 2;
 							// Any unlisted selection is a binding row. Selections at or above
 							// ALT_CONTROL edit the alternate binding of the same control.
@@ -733,7 +733,7 @@ namespace Overload
 							break;
 						}
 						break;
-					case 3:
+					case (int)ControlsMicroState.MOUSE:
 						switch (StateManager.uim.m_menu_selection)
 						{
 						case 0:
@@ -760,15 +760,15 @@ namespace Overload
 							StateManager.opt_mouse_limit = (StateManager.opt_mouse_limit + 3 + StateManager.uim.m_select_dir) % 3;
 							StateManager.audio.PlayCue2D(83, 1f, 0f);
 							break;
-						case 100:
+						case StateManager.BACK_INDEX:
 							Controls.SaveControlData();
-							StateManager.m_menu_micro_state = 0;
+							StateManager.m_menu_micro_state = (int)ControlsMicroState.MAIN;
 							this.SetDefaultSelection(2);
 							StateManager.audio.PlayCue2D(81, 1f, 0f);
 							break;
 						}
 						break;
-					case 4:
+					case (int)ControlsMicroState.JOYSTICK:
 						switch (StateManager.uim.m_menu_selection)
 						{
 						case 101:
@@ -787,14 +787,14 @@ namespace Overload
 							Controls.ClearJoystick();
 							StateManager.audio.PlayCue2D(83, 1f, 0f);
 							break;
-						case 100:
+						case StateManager.BACK_INDEX:
 							Controls.SaveControlData();
-							StateManager.m_menu_micro_state = 0;
+							StateManager.m_menu_micro_state = (int)ControlsMicroState.MAIN;
 							StateManager.audio.PlayCue2D(81, 1f, 0f);
 							this.SetDefaultSelection(0);
 							break;
 						default:
-							StateManager.m_menu_micro_state = 5;
+							StateManager.m_menu_micro_state = (int)ControlsMicroState.JOYSTICK_PRESS;
 							StateManager.m_menu_sub_state = 2;
 							StateManager.control_remap_alt = (StateManager.uim.m_menu_selection >= StateManager.ALT_CONTROL);
 							StateManager.control_remap_index = StateManager.uim.m_menu_selection % StateManager.ALT_CONTROL;
@@ -808,16 +808,16 @@ namespace Overload
 				break;
 			case 2:
 			{
-				bool flag = false;
-				int m_menu_micro_state2 = StateManager.m_menu_micro_state;
-				if (m_menu_micro_state2 != 2)
+				bool remap_done = false;
+				int micro_state = StateManager.m_menu_micro_state;
+				if (micro_state != (int)ControlsMicroState.KEYBOARD_PRESS)
 				{
-					if (m_menu_micro_state2 == 5)
+					if (micro_state == (int)ControlsMicroState.JOYSTICK_PRESS)
 					{
 						if (Input.GetKeyDown(KeyCode.Escape))
 						{
 							StateManager.audio.PlayCue2D(81, 1f, 0f);
-							flag = true;
+							remap_done = true;
 						}
 						else
 						{
@@ -826,13 +826,13 @@ namespace Overload
 							{
 								Controls.SetInputJoystick(StateManager.control_remap_index, StateManager.control_remap_alt, rwinput);
 								StateManager.audio.PlayCue2D(83, 1f, 0f);
-								flag = true;
+								remap_done = true;
 							}
 						}
-						if (flag)
+						if (remap_done)
 						{
 							StateManager.m_menu_sub_state = 1;
-							StateManager.m_menu_micro_state = 4;
+							StateManager.m_menu_micro_state = (int)ControlsMicroState.JOYSTICK;
 							// Puts the highlight back on the row that was just remapped.
 							StateManager.uim.m_menu_selection = StateManager.control_remap_index + ((!StateManager.control_remap_alt) ? 0 : StateManager.ALT_CONTROL);
 						}
@@ -843,18 +843,18 @@ namespace Overload
 					if (Input.GetKeyDown(KeyCode.Escape))
 					{
 						StateManager.audio.PlayCue2D(81, 1f, 0f);
-						flag = true;
+						remap_done = true;
 					}
 					else if (Controls.DetectKBType())
 					{
 						Controls.SetInputKB(StateManager.control_remap_index, StateManager.control_remap_alt, Controls.m_captured_input);
 						StateManager.audio.PlayCue2D(83, 1f, 0f);
-						flag = true;
+						remap_done = true;
 					}
-					if (flag)
+					if (remap_done)
 					{
 						StateManager.m_menu_sub_state = 1;
-						StateManager.m_menu_micro_state = 1;
+						StateManager.m_menu_micro_state = (int)ControlsMicroState.KEYBOARD;
 						StateManager.uim.m_menu_selection = StateManager.control_remap_index + ((!StateManager.control_remap_alt) ? 0 : StateManager.ALT_CONTROL);
 					}
 				}
@@ -864,7 +864,7 @@ namespace Overload
 		}
 
 		/// <summary>
-		/// Steps by 1 up to 25 and by 5 above it, wrapping between 1 and BACK_INDEX. For example 24
+		/// Steps by 1 up to 25 and by 5 above it, wrapping between 1 and 100. For example 24
 		/// goes to 25, 25 goes to 30, 100 wraps to 1, and going down, 1 wraps to 100 and 30 goes to
 		/// 25. The final clamp holds the result in 1..100 even when the input started outside that
 		/// range.
@@ -877,7 +877,7 @@ namespace Overload
 				{
 					original++;
 				}
-				else if (original >= StateManager.BACK_INDEX)
+				else if (original >= 100)
 				{
 					original = 1;
 				}
@@ -892,13 +892,13 @@ namespace Overload
 			}
 			else if (original <= 1)
 			{
-				original = StateManager.BACK_INDEX;
+				original = 100;
 			}
 			else
 			{
 				original--;
 			}
-			original = Mathf.Clamp(original, 1, StateManager.BACK_INDEX);
+			original = Mathf.Clamp(original, 1, 100);
 			return original;
 		}
 
@@ -910,7 +910,7 @@ namespace Overload
 			case 0:
 				if (StateManager.m_menu_state_timer > 0.5f)
 				{
-					StateManager.uim.CreateUIElement(UIManager.SCREEN_CENTER, 7000, UIElementType.GRAPHICS_MENU);
+					StateManager.uim.CreateUIElement(UIManager.SCREEN_CENTER, UIManager.SORT_HIGH1, UIElementType.GRAPHICS_MENU);
 					StateManager.m_menu_sub_state = 1;
 					this.SetDefaultSelection(0);
 				}
@@ -964,7 +964,7 @@ namespace Overload
 						// GameManager.m_player_ship being set.
 						GameManager.m_player_ship.AdjustFOV();
 						break;
-					case 100:
+					case StateManager.BACK_INDEX:
 						StateManager.ChangeMenuState(GameState.OPTIONS);
 						StateManager.uim.DestroyAll();
 						StateManager.audio.PlayCue2D(81, 1f, 0f);
@@ -983,7 +983,7 @@ namespace Overload
 			case 0:
 				if (StateManager.m_menu_state_timer > 0.5f)
 				{
-					StateManager.uim.CreateUIElement(UIManager.SCREEN_CENTER, 7000, UIElementType.SOUND_MENU);
+					StateManager.uim.CreateUIElement(UIManager.SCREEN_CENTER, UIManager.SORT_HIGH1, UIElementType.SOUND_MENU);
 					StateManager.m_menu_sub_state = 1;
 					this.SetDefaultSelection(0);
 				}
@@ -1005,7 +1005,7 @@ namespace Overload
 						StateManager.audio.PlayCurrentTrack();
 						StateManager.audio.PlayCue2D(83, 1f, 0f);
 						break;
-					case 100:
+					case StateManager.BACK_INDEX:
 						StateManager.ChangeMenuState(GameState.OPTIONS);
 						StateManager.uim.DestroyAll();
 						StateManager.audio.PlayCue2D(81, 1f, 0f);
@@ -1074,8 +1074,8 @@ namespace Overload
 		{
 			if (!StateManager.uim.TypeExists(UIElementType.HUD))
 			{
-				StateManager.uim.CreateUIElement(UIManager.SCREEN_CENTER, 1500, UIElementType.HUD);
-				StateManager.uim.CreateUIElement(UIManager.SCREEN_CENTER, 1000, UIElementType.HUD_DAMAGE);
+				StateManager.uim.CreateUIElement(UIManager.SCREEN_CENTER, UIManager.SORT_LOW2, UIElementType.HUD);
+				StateManager.uim.CreateUIElement(UIManager.SCREEN_CENTER, UIManager.SORT_LOW1, UIElementType.HUD_DAMAGE);
 			}
 			Time.timeScale = 1f;
 			StateManager.m_paused = false;
@@ -1112,8 +1112,8 @@ namespace Overload
 				{
 				case 0:
 					StateManager.audio.PlayMusic(0, false);
-					StateManager.uim.CreateUIElement(UIManager.SCREEN_CENTER, 1500, UIElementType.HUD);
-					StateManager.uim.CreateUIElement(UIManager.SCREEN_CENTER, 1000, UIElementType.HUD_DAMAGE);
+					StateManager.uim.CreateUIElement(UIManager.SCREEN_CENTER, UIManager.SORT_LOW2, UIElementType.HUD);
+					StateManager.uim.CreateUIElement(UIManager.SCREEN_CENTER, UIManager.SORT_LOW1, UIElementType.HUD_DAMAGE);
 					StateManager.uim.HideBackground();
 					StateManager.m_sub_state = 1;
 					StateManager.m_must_escape = false;
@@ -1221,7 +1221,7 @@ namespace Overload
 			switch (StateManager.m_menu_sub_state)
 			{
 			case 0:
-				StateManager.uim.CreateUIElement(UIManager.SCREEN_CENTER, 7000, UIElementType.PAUSE_MENU);
+				StateManager.uim.CreateUIElement(UIManager.SCREEN_CENTER, UIManager.SORT_HIGH1, UIElementType.PAUSE_MENU);
 				this.SetDefaultSelection(0);
 				StateManager.m_menu_sub_state = 1;
 				break;
@@ -1279,7 +1279,7 @@ namespace Overload
 			switch (StateManager.m_menu_sub_state)
 			{
 			case 0:
-				StateManager.uim.CreateUIElement(UIManager.SCREEN_CENTER, 7000, UIElementType.DEATH_MENU);
+				StateManager.uim.CreateUIElement(UIManager.SCREEN_CENTER, UIManager.SORT_HIGH1, UIElementType.DEATH_MENU);
 				this.SetDefaultSelection(0);
 				StateManager.m_menu_sub_state = 1;
 				break;
@@ -1634,10 +1634,10 @@ namespace Overload
 			StateManager.opt_volume_music = StateManager.LocalGetInt("O_VOLUME_MUSIC", StateManager.opt_volume_music);
 			StateManager.m_bonus_vortex = StateManager.LocalGetBool("BONUS_VORTEX", StateManager.m_bonus_vortex);
 			// Two challenge slots, one for each challenge level, indexed by m_challenge_index.
-			for (int num = 0; num < 2; num++)
+			for (int i = 0; i < StateManager.NUM_CHALLENGE_LEVELS; i++)
 			{
-				StateManager.m_challenge_best[num] = StateManager.LocalGetInt("CHAL_NORMAL" + num.ToString(), StateManager.m_challenge_best[num]);
-				StateManager.m_challenge_best_hard[num] = StateManager.LocalGetInt("CHAL_HARD" + num.ToString(), StateManager.m_challenge_best_hard[num]);
+				StateManager.m_challenge_best[i] = StateManager.LocalGetInt("CHAL_NORMAL" + i.ToString(), StateManager.m_challenge_best[i]);
+				StateManager.m_challenge_best_hard[i] = StateManager.LocalGetInt("CHAL_HARD" + i.ToString(), StateManager.m_challenge_best_hard[i]);
 			}
 			StateManager.gfx_ssao = StateManager.LocalGetInt("GFX_SSAO", StateManager.gfx_ssao);
 			StateManager.gfx_smaa = StateManager.LocalGetInt("GFX_SMAA", StateManager.gfx_smaa);
@@ -1666,10 +1666,10 @@ namespace Overload
 			StateManager.LocalSetInt("O_VOLUME_SFX", StateManager.opt_volume_sfx);
 			StateManager.LocalSetInt("O_VOLUME_MUSIC", StateManager.opt_volume_music);
 			StateManager.LocalSetBool("BONUS_VORTEX", StateManager.m_bonus_vortex);
-			for (int num = 0; num < 2; num++)
+			for (int i = 0; i < StateManager.NUM_CHALLENGE_LEVELS; i++)
 			{
-				StateManager.LocalSetInt("CHAL_NORMAL" + num.ToString(), StateManager.m_challenge_best[num]);
-				StateManager.LocalSetInt("CHAL_HARD" + num.ToString(), StateManager.m_challenge_best_hard[num]);
+				StateManager.LocalSetInt("CHAL_NORMAL" + i.ToString(), StateManager.m_challenge_best[i]);
+				StateManager.LocalSetInt("CHAL_HARD" + i.ToString(), StateManager.m_challenge_best_hard[i]);
 			}
 			StateManager.LocalSetInt("GFX_SSAO", StateManager.gfx_ssao);
 			StateManager.LocalSetInt("GFX_SMAA", StateManager.gfx_smaa);
@@ -1881,9 +1881,9 @@ namespace Overload
 		
 		public static int m_challenge_max_robots = 2;
 		
-		public static int[] m_challenge_best = new int[2];
+		public static int[] m_challenge_best = new int[StateManager.NUM_CHALLENGE_LEVELS];
 		
-		public static int[] m_challenge_best_hard = new int[2];
+		public static int[] m_challenge_best_hard = new int[StateManager.NUM_CHALLENGE_LEVELS];
 		
 		public static int m_challenge_index = 0;
 
